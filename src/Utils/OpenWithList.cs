@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace WinOfflineReader.Utils
+{
+	public class OpenWithList
+	{
+		public readonly string[] List;
+
+		public OpenWithList(string[] openWithPaths)
+		{
+			List<string> list = new List<string>();
+			foreach (string path in openWithPaths)
+			{
+				FileInfo fileInfo = new FileInfo(path);
+				// Keeps only the file name and drops the directory. Duplicates stay.
+				list.Add(fileInfo.Name);
+			}
+			List = list.ToArray();
+		}
+	}
+}

@@ -1,0 +1,36 @@
+namespace WinOfflineReader.View
+{
+	using System;
+	using System.IO;
+	using System.Linq;
+	using System.Management;
+	using System.Windows;
+	using System.Windows.Controls;
+	using System.Windows.Input;
+	using System.Windows.Media.Imaging;
+	using WinOfflineReader.Model;
+	using WinOfflineReader.Properties;
+	using Cursors = System.Windows.Input.Cursors;
+	using File = System.IO.File;
+	using MessageBox = System.Windows.MessageBox;
+
+	/// <summary>
+	/// Interaction logic for BSPublisherLoginView.xaml
+	/// </summary>
+	public partial class BSPublisherLoginView : UserControl
+    {
+		/// <summary>
+		/// Initializes a new instance of the <see cref="BSPublisherLoginView"/> class.
+		/// </summary>
+		public BSPublisherLoginView()
+        {
+            this.InitializeComponent();
+            // pub_Icon is appended to the application pack root, so it must name a resource built
+            // into the application. Both values are read once here, and later changes are not
+            // shown.
+            this.clientLogo.Source = new BitmapImage(new Uri(string.Concat("pack://application:,,,/", OfflineModel.Instance.pub_Icon), UriKind.RelativeOrAbsolute));    
+			Account.Content = OfflineModel.Instance.pub_Name;
+        }
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace WinOfflineReader.View
+{
+    /// <summary>
+    /// No state or behaviour beyond a parameterless constructor.
+    /// </summary>
+    class MyCustomPromptService
+    {
+        public MyCustomPromptService()
+        {
+        }
+    }
+}
