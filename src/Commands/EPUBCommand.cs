@@ -5,7 +5,6 @@ using WinOfflineReader.ViewModel;
 using WinOfflineReader.Utils;
 using System.Windows;
 using WinOfflineReader.Managers;
-using WinOfflineReader.Entity;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Epub;
 using WinOfflineReader.Properties;

@@ -5,7 +5,6 @@ using WinOfflineReader.Utils;
 using WinOfflineReader.Json;
 using WinOfflineReader.Managers;
 using WinOfflineReader.Model;
-using WinOfflineReader.Entity;
 using WinOfflineReader.Properties;
 using System.Windows.Threading;
 using System.Windows;

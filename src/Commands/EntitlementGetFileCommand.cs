@@ -10,7 +10,6 @@ using WinOfflineReader.Services;
 using System.Windows;
 using WinOfflineReader.Properties;
 using WinOfflineReader.ViewModel;
-using WinOfflineReader.Entity;
 
 namespace WinOfflineReader.Commands
 {

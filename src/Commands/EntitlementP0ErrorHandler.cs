@@ -7,7 +7,6 @@ using WinOfflineReader.Model;
 
 using System.IO;
 using WinOfflineReader.Properties;
-using WinOfflineReader.Entity;
 using WinOfflineReader.Utils;
 
 namespace WinOfflineReader.Commands

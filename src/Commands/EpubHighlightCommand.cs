@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using WinOfflineReader.Model;
 using System.Windows;
-using WinOfflineReader.Entity;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Managers;
 using WinOfflineReader.Utils;

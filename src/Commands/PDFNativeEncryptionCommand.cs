@@ -10,7 +10,6 @@ using WinOfflineReader.Enum;
 using WinOfflineReader.Managers;
 using WinOfflineReader.Model;
 using WinOfflineReader.Utils;
-using WinOfflineReader.View.Module;
 using WinOfflineReader.ViewModel;
 
 namespace WinOfflineReader.Commands

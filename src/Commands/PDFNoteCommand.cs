@@ -8,11 +8,9 @@ using Newtonsoft.Json;
 using System.Net.NetworkInformation;
 using WinOfflineReader.Managers;
 using WinOfflineReader.Enum;
-using WinOfflineReader.Converter;
 using WinOfflineReader.Services;
 using WinOfflineReader.Model;
 using System.Windows.Controls;
-using WinOfflineReader.Helpers;
 using Newtonsoft.Json.Linq;
 using System.Web;
 

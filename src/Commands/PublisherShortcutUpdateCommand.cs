@@ -4,8 +4,6 @@ using System.Windows;
 using WinOfflineReader.Utils;
 using WinOfflineReader.Managers;
 using WinOfflineReader.Services;
-using WinOfflineReader.DataLogic;
-using WinOfflineReader_V4;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
 using WinOfflineReader.ViewModel;

@@ -8,29 +8,22 @@ using WinOfflineReader.Utils;
 using WinOfflineReader.ViewModel;
 using WinOfflineReader.Json;
 using WinOfflineReader.Enum;
-using WinOfflineReader.Helpers;
 using System.Windows.Controls;
-using WinOfflineReader.Views.Pages;
 using System.Windows.Forms;
-using WinOfflineReader.Views.UserControls;
 using static WinOfflineReader.Model.EntitlementModel;
 using static WinOfflineReader.Views.Pages.Highlights;
 using Comment = WinOfflineReader.Model.Comment;
 using System.Text;
 using System.Security.Cryptography;
-using WinOfflineReader.Database.UserData;
 using RectangleF = System.Drawing.RectangleF;
 using Point = System.Drawing.Point;
 using static WinOfflineReader.ViewModel.BookmarksVM;
 using static WinOfflineReader.Models.AtricleBookmarksList;
-using WinOfflineReader.Views.Dialog;
 using static WinOfflineReader.Utils.DeviceInfo;
 using static WinOfflineReader.Database.UserData.Analytics;
-using WinOfflineReader.Database.UserData.Library;
 using static WinOfflineReader.ViewModel.LibraryPageVM;
 using System.Linq;
 using TaskAwaiter = System.Runtime.CompilerServices.TaskAwaiter;
-using WinOfflineReader.AppConfig.Models;
 
 namespace WinOfflineReader.Commands
 {

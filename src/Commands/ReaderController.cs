@@ -4,26 +4,20 @@ using System.Windows;
 using WinOfflineReader.ViewModel;
 using WinOfflineReader.Model;
 using WinOfflineReader.View;
-using WinOfflineReader.Converter;
-using WinOfflineReader.Common;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Utils;
-using WinOfflineReader.Databases;
 using WinOfflineReader.Managers;
 using System.Windows.Controls;
 using System.Resources;
-using WinOfflineReader.Common.Helper;
 using System.Windows.Forms;
 using System.Data.SQLite;
 using WinOfflineReader.Epub;
-using WinOfflineReader.Parser;
 
 
 using WinOfflineReader.Json;
 using Microsoft.Win32;
 using System.Windows.Media.Animation;
 using System.Web;
-using WinOfflineReader.Calabash;
 using Newtonsoft.Json;
 
 using System.Drawing.Printing;
@@ -34,8 +28,6 @@ using System.Windows.Xps;
 using System.Security.Principal;
 
 using System.Windows.Interop;
-using WinOfflineReader.Multilanguage.Constants;
-using WinOfflineReader.Multilanguage.Properties;
 
 namespace WinOfflineReader.Commands
 {

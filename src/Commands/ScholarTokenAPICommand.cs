@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.IO;
-using QuaveZa.Utils;
 using WinOfflineReader.Managers;
 using WinOfflineReader.Services;
 using WinOfflineReader.Model;

@@ -9,7 +9,6 @@ using WinOfflineReader.Utils;
 using WinOfflineReader.Model;
 using WinOfflineReader.Managers;
 using WinOfflineReader.Services;
-using WinOfflineReader.DataLogic;
 using WinOfflineReader.ViewModel;
 using WinOfflineReader.Json;
 

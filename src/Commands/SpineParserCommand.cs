@@ -13,7 +13,6 @@ using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
 
 using System.Runtime.Serialization;
-using QuaveZa.Utils;
 
 namespace WinOfflineReader.Commands
 {

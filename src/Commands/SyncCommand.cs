@@ -10,7 +10,6 @@ using WinOfflineReader.Model;
 using WinOfflineReader.Services;
 using WinOfflineReader.ViewModel;
 using System.Threading;
-using WinOfflineReader.Threads;
 using System.Text;
 using Newtonsoft.Json.Linq;
 

@@ -15,8 +15,6 @@ using System.Security.Cryptography;
 using System.Data.SQLite;
 using WinOfflineReader.Enum;
 using WinOfflineReader.ViewModel;
-using WinOfflineReader.Videoplayer.Util;
-using WinOfflineReader.View.Customcontrols;
 using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 

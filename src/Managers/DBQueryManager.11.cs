@@ -8,8 +8,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
-using WinOfflineReader.Pages;
-using WinOfflineReader.Users_Controls;
 using WinOfflineReader.ViewModel;
 
 namespace WinOfflineReader.Managers
@@ -596,13 +594,6 @@ namespace WinOfflineReader.Managers
             }
             dt.Dispose();
             return offlineHighlightList;
-        }
-
-        private static string EscapeSqlLiteral(string value)
-        {
-            // Doubling single quotes keeps a value inside its quoted SQL literal. Null becomes an
-            // empty literal, which matches only empty-text columns.
-            return value == null ? "" : value.Replace("'", "''");
         }
     }
 }

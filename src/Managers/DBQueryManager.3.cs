@@ -7,11 +7,9 @@ using System.Management;
 using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
-using WinOfflineReader.Requests;
 using WinOfflineReader.Utils;
 
 using WinOfflineReader.ViewModel;
-using WinOfflineReader.Views;
 using System.Data;
 using Amazon.Runtime.CredentialManagement;
 using System.Collections.ObjectModel;

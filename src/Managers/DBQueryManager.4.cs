@@ -10,9 +10,8 @@ using System.Windows;
 
 namespace WinOfflineReader.Managers
 {
-    public class DBQueryManager
+    public partial class DBQueryManager
     {
-        public static DBQueryManager Instance { get; } = new DBQueryManager();
 
         public void DeleteAllEpubAnnotations(string uid)
         {

@@ -6,15 +6,10 @@ using WinOfflineReader.Model;
 using WinOfflineReader.ViewModel;
 using System.Collections.ObjectModel;
 using System.Data;
-using WinOfflineReader.Manager;
-using WinOfflineReader.Constants;
-using WinOfflineReader.Utility;
 using Microsoft.Web.WebView2.Wpf;
 using System.IO;
 using System.Windows.Controls;
-using WinOfflineReader.Model.EpubJs;
 using Newtonsoft.Json;
-using BrainSTORM.Model;
 using System.Data.SQLite;
 using WinOfflineReader.Json;
 
@@ -43,7 +38,6 @@ namespace WinOfflineReader.Managers
 
         public string commandName;
         public string action;
-        private Version version;
 
         /// <summary>
         /// This method returns the number of stored sites with the given id.

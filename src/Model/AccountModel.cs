@@ -1,8 +1,6 @@
 using System;
 using System.Web;
 using WinOfflineReader.Properties;
-using WinOfflineReader.Utility;
-using WinOfflineReader.Controls;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;

@@ -1,5 +1,3 @@
-using WinOfflineReader.Constants;
-using WinOfflineReader.Util;
 
 namespace WinOfflineReader.Model
 {

@@ -1,12 +1,8 @@
 using WinOfflineReader.Model;
 using System.Windows;
 using System.Windows.Controls;
-using WinOfflineReader.View.Base;
-using WinOfflineReader.Utility;
 using WinOfflineReader.Properties;
-using WinOfflineReader.Controller;
 using WinOfflineReader.View;
-using WinOfflineReader.Controls;
 
 namespace WinOfflineReader.Model
 {

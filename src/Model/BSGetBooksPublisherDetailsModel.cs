@@ -4,8 +4,6 @@ using System.Windows;
 using System.Xml;
 
 using WinOfflineReader.Commands;
-using WinOfflineReader.Control;
-using WinOfflineReader.Util;
 using WinOfflineReader.View;
 
 namespace WinOfflineReader.Model

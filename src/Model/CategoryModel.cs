@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using WinOfflineReader.Controls;
 using WinOfflineReader.Model;
 using WinOfflineReader.View;
 

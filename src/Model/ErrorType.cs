@@ -1,4 +1,3 @@
-using WinOfflineReader.Utility;
 
 namespace WinOfflineReader.Model
 {

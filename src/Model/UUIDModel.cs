@@ -1,6 +1,5 @@
 using System.Management;
 using System.Windows;
-using WinOfflineReader.Utility;
 using WinOfflineReader.Properties;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;

@@ -2,9 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using WinOfflineReader.Controls;
 using WinOfflineReader.Model;
-using WinOfflineReader.Utility;
 using WinOfflineReader.View;
 using System.Data.SQLite;
 

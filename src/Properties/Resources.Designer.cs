@@ -107,12 +107,6 @@ namespace WinOfflineReader.Properties {
             }
         }
         
-        public static string BRIVILIO {
-            get {
-                return ResourceManager.GetString("BRIVILIO", resourceCulture);
-            }
-        }
-        
         public static string algorithm {
             get {
                 return ResourceManager.GetString("algorithm", resourceCulture);

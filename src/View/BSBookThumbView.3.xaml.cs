@@ -12,8 +12,6 @@ using System;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
 using WinOfflineReader.ViewModel;
-using WinOfflineReader.Common;
-using WinOfflineReader.Components;
 
 namespace WinOfflineReader.View
 {

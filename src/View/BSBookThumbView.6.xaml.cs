@@ -7,8 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
-using WinOfflineReader.Database;
-using WinOfflineReader.DataProvider;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Managers;
 using WinOfflineReader.Model;

@@ -14,7 +14,6 @@ using WinOfflineReader.Enum;
 using WinOfflineReader.Services;
 using WinOfflineReader.Commands;
 using WinOfflineReader.Json;
-using WinOfflineReader.Util;
 using WinOfflineReader.ViewModel;
 using System.Reflection;
 using System.Windows.Threading;

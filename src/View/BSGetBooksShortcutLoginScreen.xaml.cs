@@ -6,7 +6,6 @@ namespace WinOfflineReader.View
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Media;
-    using WinOfflineReader.Model.Serializable;
     using WinOfflineReader.Commands;
     using WinOfflineReader.Model;
     using WinOfflineReader.Enum;

@@ -9,21 +9,14 @@ using System.Windows.Media.Imaging;
 using System.Collections.ObjectModel;
 using WinOfflineReader.Model;
 using WinOfflineReader.Enum;
-using WinOfflineReader.Reader.PDF;
-using WinOfflineReader.Resources.Model;
 using WinOfflineReader.ViewModel;
-using WinOfflineReader.Helpers;
 using WinOfflineReader.Commands;
-using WinOfflineReader.Util;
-using WinOfflineReader.Service;
-using WinOfflineReader.Log;
 using Newtonsoft.Json;
 using Amazon.Kinesis.Model;
 using System.Windows.Media.Animation;
 using System.Security.Cryptography.X509Certificates;
 using System.Collections.Specialized;
 using System.Collections.Concurrent;
-using WinOfflineReader.Util.S3;
 using System.Windows.Input;
 
 namespace WinOfflineReader.View

@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WinOfflineReader.Common;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
 using WinOfflineReader.Services;

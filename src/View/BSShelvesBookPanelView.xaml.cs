@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Windows.Threading;
-using WinOfflineReader.Common;
-using WinOfflineReader.Viewmodel;
 using WinOfflineReader.Model;
 
 

@@ -23,7 +23,6 @@ using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
 using WinOfflineReader.Utils;
-using WinOfflineReader.View.Popups;
 using WinOfflineReader.ViewModel;
 using WinOfflineReader.Properties;
 

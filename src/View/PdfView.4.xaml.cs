@@ -19,17 +19,13 @@ using WinOfflineReader.Model;
 using WinOfflineReader.ViewModel;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json.Linq;
-using WinOfflineReader.Helper;
 using WinOfflineReader.Utils;
 using WinOfflineReader.Managers;
 using static WinOfflineReader.Utils.LogUtil;
 using WinOfflineReader.Commands;
 using Gecko;
-using WinOfflineReader.Commands.U5_Commands;
 using System.Windows.Forms;
 using MessageBox = WinOfflineReader.Controls.MyMessageBox;
-using WinOfflineReader.Commands.U9_Commands;
-using WinOfflineReader.Helper.MessageQueue;
 
 namespace WinOfflineReader.View
 {

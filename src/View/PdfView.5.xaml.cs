@@ -9,12 +9,9 @@ using System.Windows.Input;
 using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
-using WinOfflineReader.Networking;
 using WinOfflineReader.ViewModel;
 using System.Windows.Media;
 using WinOfflineReader.Properties;
-using WinOfflineReader.Util;
-using WinOfflineReader.Model.OfflineReader;
 
 namespace WinOfflineReader.View
 {

@@ -11,7 +11,6 @@ using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
 using WinOfflineReader.Pdf;
-using WinOfflineReader.UserControls;
 using WinOfflineReader.Utils;
 using WinOfflineReader.ViewModel;
 

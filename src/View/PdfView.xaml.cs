@@ -441,7 +441,6 @@ namespace WinOfflineReader.View
 
         public event ReaderEventHandler ReaderEvent;
 
-        public delegate void ReaderEventHandler(object sender);
 
         public void RemoveNoteIcons()
         {

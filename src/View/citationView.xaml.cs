@@ -7,12 +7,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using WinOfflineReader.Common;
 using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
 using WinOfflineReader.Utils;
-using WinOfflineReader.View.Reader;
 using WinOfflineReader.ViewModel;
 
 namespace WinOfflineReader.View

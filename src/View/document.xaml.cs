@@ -17,7 +17,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
-using WinOfflineReader.Manager;
 using WinOfflineReader.Model;
 using WinOfflineReader.Utils;
 using WinOfflineReader.ViewModel;

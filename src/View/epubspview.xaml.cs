@@ -32,7 +32,6 @@ using Gecko.Events;
 using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using System.Windows.Threading;
-using WinOfflineReader.View.Common;
 
 namespace WinOfflineReader.View
 {
