@@ -25,10 +25,9 @@ namespace WinOfflineReader.View
 		public BSPublisherLoginView()
         {
             this.InitializeComponent();
-            // pub_Icon is appended to the application pack root, so it must name a resource built
-            // into the application. Both values are read once here, and later changes are not
-            // shown.
-            this.clientLogo.Source = new BitmapImage(new Uri(string.Concat("pack://application:,,,/", OfflineModel.Instance.pub_Icon), UriKind.RelativeOrAbsolute));    
+            // pub_Icon is already a pack URI of a resource built into the application. Both values
+            // are read once here, and later changes are not shown.
+            this.clientLogo.Source = new BitmapImage(new Uri(OfflineModel.Instance.pub_Icon, UriKind.RelativeOrAbsolute));    
 			Account.Content = OfflineModel.Instance.pub_Name;
         }
 

@@ -51,6 +51,8 @@ namespace WinOfflineReader.View
             // Must run before InitializeComponent and the handlers below, which compare branding
             // against this value.
             Enum.ApplicationName.IPCReader.Value = Properties.Resources.IPC_Reader;
+            // The bookshelf controls built by InitializeComponent load their styles through it.
+            OfflineModel.Instance.AssemblyName = this.GetType().Assembly.GetName().Name;
             InitializeComponent();
             AddHandler(BSBookThumbItemView.OpenReaderEvent, new RoutedEventHandler(OpenReader));
             AddHandler(PdfView.FullScreenEvent, new RoutedEventHandler(Fullscreen));
@@ -61,7 +63,6 @@ namespace WinOfflineReader.View
             this.AddHandler(Keyboard.KeyDownEvent, new RoutedEventHandler(KeyDownPublisher));
             AddHandler(BSSettingsItemView.LoginScreenEvent, new RoutedEventHandler(LoginScreen));
             AddHandler(BSSettingsView.PublisherLoginEvent, new RoutedEventHandler(publisherLogin));
-             OfflineModel.Instance.AssemblyName = this.GetType().Assembly.GetName().Name;
 
 
             // Only the ValmeRa assembly gets a folder named after itself. All other builds share
