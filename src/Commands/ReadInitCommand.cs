@@ -9,7 +9,6 @@ using WinOfflineReader.Model;
 using WinOfflineReader.Enum;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps;
-using static WinOfflineReader.Commands.BookLoadCommand;
 
 namespace WinOfflineReader.Commands
 {

@@ -11,17 +11,10 @@ using WinOfflineReader.Enum;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using static WinOfflineReader.Model.EntitlementModel;
-using static WinOfflineReader.Views.Pages.Highlights;
-using Comment = WinOfflineReader.Model.Comment;
 using System.Text;
 using System.Security.Cryptography;
 using RectangleF = System.Drawing.RectangleF;
 using Point = System.Drawing.Point;
-using static WinOfflineReader.ViewModel.BookmarksVM;
-using static WinOfflineReader.Models.AtricleBookmarksList;
-using static WinOfflineReader.Utils.DeviceInfo;
-using static WinOfflineReader.Database.UserData.Analytics;
-using static WinOfflineReader.ViewModel.LibraryPageVM;
 using System.Linq;
 using TaskAwaiter = System.Runtime.CompilerServices.TaskAwaiter;
 

@@ -13,7 +13,6 @@ using WinOfflineReader.Managers;
 using System.Security.Cryptography;
 using WinOfflineReader.Utils;
 using WinOfflineReader.ViewModel;
-using ErrorEventArgs = WinOfflineReader.Model.ErrorEventArgs;
 using WinOfflineReader.Properties;
 using Newtonsoft.Json;
 using Application = System.Windows.Application;

@@ -25,7 +25,6 @@ using static WinOfflineReader.Utils.LogUtil;
 using WinOfflineReader.Commands;
 using Gecko;
 using System.Windows.Forms;
-using MessageBox = WinOfflineReader.Controls.MyMessageBox;
 
 namespace WinOfflineReader.View
 {
