@@ -1,4 +1,3 @@
-using MahApps.Metro.Controls.Dialogs;
 using System;
 using System.Collections;
 using System.Collections.Generic;

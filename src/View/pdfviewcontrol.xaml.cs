@@ -1,4 +1,3 @@
-using MahApps.Metro.Controls.Dialogs;
 using pdftron.Common;
 using pdftron.PDF;
 using pdftron.PDF.Tools;
@@ -3025,7 +3024,7 @@ namespace WinOfflineReader.View
         /// but lstPageNo only those with a valid destination page, so the two lists can fall out of
         /// step.
         /// </summary>
-        private void chapterListing(Bookmark item)
+        private void chapterListing(pdftron.PDF.Bookmark item)
         {
             if (!item.IsValid())
             {
@@ -3060,7 +3059,7 @@ namespace WinOfflineReader.View
             }
         }
 
-        private string ChapterSearch(Bookmark item, long pageno)
+        private string ChapterSearch(pdftron.PDF.Bookmark item, long pageno)
         {
             string result = string.Empty;
             // A chapter is the last start page not greater than pageno. Pages at or after the

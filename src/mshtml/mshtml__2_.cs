@@ -91,6 +91,15 @@ namespace mshtml
     }
     #endregion
 
+    #region interface IHTMLDocument
+    [ComImport, TypeIdentifier, Guid("626FC520-A41E-11CF-A731-00A0C9082637")]
+    public interface IHTMLDocument
+    {
+        [DispId(1001)]
+        object Script { [MethodImpl(MethodImplOptions.InternalCall), DispId(1001)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+    }
+    #endregion
+
     #region interface IHTMLDocument2
     /// <summary>
     /// Because the interface derives from IHTMLDocument, its base members come first in the vtable;
