@@ -66,6 +66,7 @@ namespace WinOfflineReader.Commands
             {
                 SetServerTimeCommand serverTimeCom = new SetServerTimeCommand();
                 serverTimeCom.CompleteEvent += new Complete(serverTimeCom_CompleteEvent);
+                serverTimeCom.execute();
 
                 syncBookshelfCommand = new SyncBookshelfCommand();
                 syncBookshelfCommand.CompleteEvent += new Complete(syncBookshelfCommand_CompleteEvent);

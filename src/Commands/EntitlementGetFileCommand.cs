@@ -83,7 +83,7 @@ namespace WinOfflineReader.Commands
 			                  };
 
                 Console.WriteLine("EntitlementGetFileCommand() :: GetEntitlementFile :: " + apiUrl + " :: " + argsArray);
-                result = RESTService.Instance.HttpGetEntitlementFile(apiUrl.ToString(), UUIDModel.Instance.solriniagetEntitlementFile, argsArray1);
+                result = RESTService.Instance.HttpGetEntitlementFile(apiUrl.ToString(), UUIDModel.Instance.eliobrogetEntitlementFile, argsArray1);
 
             }
             else

@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows;
 using pdftron;
 using pdftron.PDF;
-using pdftron.Filters;
 using pdftron.SDF;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Managers;

@@ -1,7 +1,7 @@
 using PDFPrintClass;
 using pdftron.Common;
 using pdftron.PDF;
-using pdftron.PDF.PDFViewWPF;
+using static pdftron.PDF.PDFViewWPF;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -77,10 +77,10 @@ namespace WinOfflineReader.Json
         [DataMember(Name = "noteYcoordinate")]
         public string noteYcoordinate { get; set; }
 
-        [DataMember(Name = "noteXcoordinate")]
+        [DataMember(Name = "noteX2coordinate")]
         public string noteX2coordinate { get; set; }
 
-        [DataMember(Name = "noteYcoordinate")]
+        [DataMember(Name = "noteY2coordinate")]
         public string noteY2coordinate { get; set; }
 
         /// <summary>

@@ -242,7 +242,7 @@ namespace WinOfflineReader.Pdf
         /// return the page-5 title. An empty result means no bookmark reached pageno. A bookmark
         /// whose target page can't be read is logged and skipped.
         /// </summary>
-        private static string chapterSearch(Bookmark item, long pageno, ArrayList lstHeader)
+        private static string chapterSearch(pdftron.PDF.Bookmark item, long pageno, ArrayList lstHeader)
         {
             string chapter = "";
             int lstcount = 0;

@@ -424,7 +424,7 @@ namespace WinOfflineReader.View
         /// Builds one TreeViewItem per bookmark and recurses into children. Each node's Tag holds
         /// the pdftron Bookmark so the selection handler can resolve its destination page.
         /// </summary>
-        private static void BuildTOC_Tree(Bookmark item, ItemCollection nodes, double width)
+        private static void BuildTOC_Tree(pdftron.PDF.Bookmark item, ItemCollection nodes, double width)
         {
             int i = 0;
             for (; item.IsValid(); item = item.GetNext(), i++)
@@ -527,7 +527,7 @@ namespace WinOfflineReader.View
         /// titles. Each node is added first and then removed if neither it nor any descendant
         /// matches. The return value is true only when a leaf at this level matched.
         /// </summary>
-        private static bool TOCSearch(Bookmark item, ItemCollection nodes, double width, string search)
+        private static bool TOCSearch(pdftron.PDF.Bookmark item, ItemCollection nodes, double width, string search)
         {
             bool status = false;
             int i = 0;
@@ -895,7 +895,7 @@ namespace WinOfflineReader.View
         /// children, so chapter names come from first-level outline entries only. The lists are
         /// never cleared, so calling createTabs again appends a second copy of every entry.
         /// </summary>
-        void chapterListing(Bookmark item)
+        void chapterListing(pdftron.PDF.Bookmark item)
         {
             for (; item.IsValid(); item = item.GetNext())
             {
@@ -917,7 +917,7 @@ namespace WinOfflineReader.View
         /// lstPageNo and lstHeader are used. Example: with start pages [1, 12, 30] and titles [A,
         /// B, C], page 15 gives B because 12 &lt;= 15 &lt; 30.
         /// </summary>
-        string ChapterSearch(Bookmark item, long pageno)
+        string ChapterSearch(pdftron.PDF.Bookmark item, long pageno)
         {
             string chapter = string.Empty;
             // The loop starts at 1 so each pair of adjacent start pages forms a half-open range

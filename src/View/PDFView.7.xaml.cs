@@ -1,6 +1,5 @@
 using pdftron;
 using pdftron.Common;
-using pdftron.Filters;
 using pdftron.PDF;
 using System;
 using System.Collections.Concurrent;

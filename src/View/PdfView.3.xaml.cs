@@ -11,12 +11,8 @@ using System.Windows.Media.Imaging;
 
 using pdftron.PDF;
 using pdftron.PDF.Tools;
-using pdftron.PDF.Tools.Utilities;
 using pdftron.PDF.Annots;
-using pdftron.PDF.Config;
-using pdftron.PDF.Tools.Controls;
-using pdftron.PDF.Tools.Controls.Utilities;
-using pdftron.PDF.PDFViewWPF;
+using static pdftron.PDF.PDFViewWPF;
 using pdftron.SDF;
 
 using WinOfflineReader.Commands;

@@ -38,7 +38,7 @@ namespace WinOfflineReader.View
         /// each bookmark's children. The counter i restarts at 0 on every level, so row shading
         /// alternates within a level only.
         /// </summary>
-        public static void BuildTOC_Tree(Bookmark item, System.Windows.Controls.ItemCollection nodes, double width)
+        public static void BuildTOC_Tree(pdftron.PDF.Bookmark item, System.Windows.Controls.ItemCollection nodes, double width)
         {
             int i = 0;
             for (; item.IsValid(); item = item.GetNext(), i++)

@@ -17,11 +17,10 @@ using System.Windows.Media.Imaging;
 
 using System.Windows.Resources;
 
-using pdftron.PDF.PDFViewWPF;
+using static pdftron.PDF.PDFViewWPF;
 
 using pdftron.PDF;
 
-using pdftron.PDF.Controls;
 
 
 using gecko_fx_wpf;

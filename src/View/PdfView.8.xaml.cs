@@ -1,4 +1,4 @@
-using PDFViewWPF;
+using static pdftron.PDF.PDFViewWPF;
 using pdftron.PDF;
 using System;
 using System.Linq;
