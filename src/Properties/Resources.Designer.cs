@@ -2518,5 +2518,77 @@ namespace WinOfflineReader.Properties {
                 return ResourceManager.GetString("Zoom_out", resourceCulture);
             }
         }
+        
+        public static string CCHUS_AspenLaw {
+            get {
+                return ResourceManager.GetString("CCHUS_AspenLaw", resourceCulture);
+            }
+        }
+        
+        public static string ELSBR_Reader {
+            get {
+                return ResourceManager.GetString("ELSBR_Reader", resourceCulture);
+            }
+        }
+        
+        public static string FADAVIS {
+            get {
+                return ResourceManager.GetString("FADAVIS", resourceCulture);
+            }
+        }
+        
+        public static string FA_Briverel {
+            get {
+                return ResourceManager.GetString("FA_Briverel", resourceCulture);
+            }
+        }
+        
+        public static string LorveLor {
+            get {
+                return ResourceManager.GetString("LorveLor", resourceCulture);
+            }
+        }
+        
+        public static string TALVOVEX_AspenLaw {
+            get {
+                return ResourceManager.GetString("TALVOVEX_AspenLaw", resourceCulture);
+            }
+        }
+        
+        public static string TALVOVEX_BravilioLaw {
+            get {
+                return ResourceManager.GetString("TALVOVEX_BravilioLaw", resourceCulture);
+            }
+        }
+        
+        public static string Telbeno {
+            get {
+                return ResourceManager.GetString("Telbeno", resourceCulture);
+            }
+        }
+        
+        public static string Telbeno_Reader {
+            get {
+                return ResourceManager.GetString("Telbeno_Reader", resourceCulture);
+            }
+        }
+        
+        public static string Valmera {
+            get {
+                return ResourceManager.GetString("Valmera", resourceCulture);
+            }
+        }
+        
+        public static string Wiley {
+            get {
+                return ResourceManager.GetString("Wiley", resourceCulture);
+            }
+        }
+        
+        public static string Wiley_eBooks {
+            get {
+                return ResourceManager.GetString("Wiley_eBooks", resourceCulture);
+            }
+        }
     }
 }

@@ -25,7 +25,7 @@ namespace WinOfflineReader.Utils
 			}
 			else
 			{
-				ColorName colorName = Newtonsoft.Json.JsonConvert.DeserializeObject<ColorName>(text, new DefaultJsonSetting());
+				Colorname colorName = Newtonsoft.Json.JsonConvert.DeserializeObject<Colorname>(text, new DefaultJsonSetting());
 				// R=255, G=109, B=85 gives "#FF6D55", two uppercase hex digits per channel.
 				text2 = $"#{colorName.R:X2}{colorName.G:X2}{colorName.B:X2}";
 			}
