@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows;
 using Ionic.Zip;
 using Newtonsoft.Json;
+using pdftron;
 using pdftron.PDF;
 using pdftron.SDF;
 using WinOfflineReader.Json;

@@ -11,6 +11,7 @@ using WinOfflineReader.Json;
 using Amazon;
 using Amazon.Kinesis;
 using Amazon.Util;
+using Amazon.Runtime.CredentialManagement;
 using Amazon.Kinesis.Model;
 using WinOfflineReader.Enum;
 
@@ -62,7 +63,7 @@ namespace WinOfflineReader.Commands
             string ipAddr = NetworkMonitor.Instance.GetPublicIpAddress();
             // Registers the shared "default" credential profile on every call, using the current
             // keys from OfflineModel.
-            ProfileManager.RegisterProfile("default", OfflineModel.Instance.AccessKeyId, OfflineModel.Instance.InsightSecretKey);
+            new NetSDKCredentialsFile().RegisterProfile(new CredentialProfile("default", new CredentialProfileOptions { AccessKey = OfflineModel.Instance.AccessKeyId, SecretKey = OfflineModel.Instance.InsightSecretKey }));
             char _cm = '"';
             // The JSON is built by string concatenation with no escaping. A quote or backslash in
             // a title, keyword or other field makes the record invalid JSON. chapterCount is the

@@ -1279,7 +1279,7 @@ namespace WinOfflineReader.Commands
                                             }
                                         }
                                     }
-                                    var extramet = response.Data[i].extraMeta;
+                                    dynamic extramet = response.Data[i].extraMeta;
                                     isvideo = "NO";
                                     if (extramet != null)
                                     {

@@ -4,6 +4,7 @@ using System.Windows;
 using Amazon.Kinesis;
 using Amazon.Kinesis.Model;
 using Amazon.Util;
+using Amazon.Runtime.CredentialManagement;
 using Amazon;
 using WinOfflineReader.Model;
 using WinOfflineReader.Services;
@@ -64,7 +65,7 @@ namespace WinOfflineReader.Commands
         {
             // Credentials are registered under the "default" profile on every call, which the
             // client built below then picks up.
-            ProfileManager.RegisterProfile("default", OfflineModel.Instance.AccessKeyId, OfflineModel.Instance.InsightSecretKey);
+            new NetSDKCredentialsFile().RegisterProfile(new CredentialProfile("default", new CredentialProfileOptions { AccessKey = OfflineModel.Instance.AccessKeyId, SecretKey = OfflineModel.Instance.InsightSecretKey }));
             // c is the double-quote character, used to wrap every key and string value.
             char c = '\u0022';
             string jsonString = "{" + c + "device" + c + ": {" + c + "locale" + c + ": {" + c + "country" + c + ":" + c + OfflineModel.Instance.country + c + "," + c + "language" + c + ":" + c + OfflineModel.Instance.language + c + "," + c + "code" + c + ":" + c + OfflineModel.Instance.countryCode + c + "}, " + c + "model" + c + ":" + c + "Windows Desktop" + c + "," + c + "make" + c + ":" + c + OfflineModel.Instance.SystemManufacturer + c + "," + c + "platform" + c + ": {" + c + "name" + c + ":" + c + OfflineModel.Instance.systemOs + c + "," + c + "version" + c + ":" + c + OfflineModel.Instance.osVersion + c + "} }, " + c + "client" + c +

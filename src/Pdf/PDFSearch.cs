@@ -151,7 +151,7 @@ namespace WinOfflineReader.Pdf
                         SearchResult result = new SearchResult(page_num, bookmark_title, ambient_str, hlts);
                         // The chapter is found by walking the bookmark tree from the first
                         // bookmark; lstHeader gathers every visited title in walk order.
-                        Bookmark itemChild = _doc.GetFirstBookmark();
+                        pdftron.PDF.Bookmark itemChild = _doc.GetFirstBookmark();
                         lstHeader.Clear();
                         string chapter = "";
                         int chapterNo = 0;

@@ -18,6 +18,62 @@ namespace WinOfflineReader.View
     /// </summary>
     public partial class BSBookThumbView : UserControl
     {
+        private BSPaginationViewModel viewModel;
+        /// <summary>
+        /// Copy of the current account that the sort box passes to GetBooks (addAccountModel).
+        /// </summary>
+        private AccountModel citem;
+        /// <summary>
+        /// Set until books whose status is "removed" have been purged from the shelf, which
+        /// getBookshelfScreen does once.
+        /// </summary>
+        private bool removeFNExec = true;
+        /// <summary>
+        /// Entry highlighted in the open sort box while it is moved with the arrow keys.
+        /// </summary>
+        private int tempSelectionIndex;
+        private gotoLocationView Loc;
+        private BSGetBooksView getbooksView;
+
+        public BSBookThumbView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Shows the new-shelf entries again for the rebuilt shelf: the menu hides them while it
+        /// is open on an expired book and nothing else brings them back. West academic keeps the
+        /// entry for a new shelf from the selection hidden (contextMain_Loaded).
+        /// </summary>
+        private void ContextMenu()
+        {
+            newShelf.Visibility = Visibility.Visible;
+            if (OfflineModel.Instance.publisher_branding != Properties.Resources.West_academic)
+                newSelfforMultiSelect.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Rows of the list layout were added or removed: as when the sort box loads, an empty
+        /// shelf shows its note and disables sorting.
+        /// </summary>
+        private void BookThumbPanel_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            ItemCollection rows = sender as ItemCollection;
+            if (rows == null)
+                return;
+            if (rows.Count > 0)
+            {
+                EmptyShelf.Visibility = Visibility.Hidden;
+                allBooks.IsEnabled = true;
+            }
+            else
+            {
+                EmptyShelf.Text = Properties.Resources.Your_bookshelf_is_empty;
+                EmptyShelf.Visibility = Visibility.Visible;
+                allBooks.IsEnabled = false;
+            }
+        }
+
         /// <summary>
         /// Marks the book with this dams_id as queued in whichever layout "value" names
         /// ("ThumbnailView" or "ListView"); any other value does nothing. If no book matches, no
@@ -158,6 +214,165 @@ namespace WinOfflineReader.View
                     BooksView("ListView");
                 }
             }
+        }
+
+        /// <summary>
+        /// Download progress for the book with this dams_id, in the layout "value" names: pause
+        /// button and a ring filled to per percent.
+        /// </summary>
+        public void DownloadingUpdates(string value, int per, string dams_id)
+        {
+            var Ds = new DataCollection<PieSegment>(){
+                        new PieSegment(){
+                             Color = Colors.Green,
+                             Value = per
+                        },
+                        new PieSegment(){
+                            Color = Colors.Transparent,
+                            Value = 100 - per
+                        }
+                    };
+            if (value == "ThumbnailView")
+            {
+                BSBookThumbItemView gridItem = findThumbItem(dams_id);
+                if (gridItem == null)
+                    return;
+                gridItem.downloadImg.Visibility = Visibility.Collapsed;
+                gridItem.pauseImg.Visibility = Visibility.Visible;
+                gridItem.ResumeImg.Visibility = Visibility.Collapsed;
+                gridItem.readImg.Visibility = Visibility.Collapsed;
+                gridItem.progressRing.Data = Ds;
+                gridItem.progressRing.Visibility = Visibility.Visible;
+                gridItem.expiryDate.Text = WinOfflineReader.Properties.Resources.Downloading + " " + per + "%";
+            }
+            else if (value == "ListView")
+            {
+                BSBookListItemView listItem = findListItem(dams_id);
+                if (listItem == null)
+                    return;
+                listItem.status.Text = WinOfflineReader.Properties.Resources.Downloading;
+                listItem.statusicon.Fill = new SolidColorBrush(Colors.Yellow);
+                listItem.download.Content = WinOfflineReader.Properties.Resources.Downloading;
+                listItem.downloadImg.Visibility = Visibility.Collapsed;
+                listItem.pauseImg.Visibility = Visibility.Visible;
+                listItem.ResumeImg.Visibility = Visibility.Collapsed;
+                listItem.progressRing.Data = Ds;
+                listItem.progressRing.Visibility = Visibility.Visible;
+            }
+        }
+
+        /// <summary>
+        /// The book with this dams_id has finished downloading: it shows as readable, with the
+        /// expiry text DownloadQueueManager has put in its status.
+        /// </summary>
+        public void DownloadedUpdates(string value, string dams_id)
+        {
+            BSBookModel model = BooksViewModel.instance.BookArrColl.FirstOrDefault(x => x.dams_id == dams_id);
+            if (value == "ThumbnailView")
+            {
+                BSBookThumbItemView gridItem = findThumbItem(dams_id);
+                if (gridItem == null)
+                    return;
+                gridItem.downloadImg.Visibility = Visibility.Collapsed;
+                gridItem.pauseImg.Visibility = Visibility.Collapsed;
+                gridItem.ResumeImg.Visibility = Visibility.Collapsed;
+                gridItem.readImg.Visibility = Visibility.Visible;
+                gridItem.progressRing.Visibility = Visibility.Collapsed;
+                if (model != null)
+                {
+                    gridItem.DataContext = null;
+                    gridItem.DataContext = model;
+                    gridItem.expiryDate.Text = model.status;
+                }
+            }
+            else if (value == "ListView")
+            {
+                BSBookListItemView listItem = findListItem(dams_id);
+                if (listItem == null)
+                    return;
+                listItem.downloadImg.Visibility = Visibility.Collapsed;
+                listItem.pauseImg.Visibility = Visibility.Collapsed;
+                listItem.ResumeImg.Visibility = Visibility.Collapsed;
+                listItem.download.Content = WinOfflineReader.Properties.Resources.Read;
+                listItem.download.IsEnabled = true;
+                listItem.status.Text = WinOfflineReader.Properties.Resources.Read;
+                listItem.statusicon.Fill = new SolidColorBrush(Colors.Blue);
+                listItem.downloadstatus.Text = "";
+                listItem.progressRing.Visibility = Visibility.Collapsed;
+                if (model != null)
+                {
+                    listItem.DataContext = null;
+                    listItem.DataContext = model;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The download of the book with this dams_id failed: it offers Retry, which downloads it
+        /// again.
+        /// </summary>
+        public void DownloadFailed(string value, string dams_id)
+        {
+            if (value == "ThumbnailView")
+            {
+                BSBookThumbItemView gridItem = findThumbItem(dams_id);
+                if (gridItem == null)
+                    return;
+                gridItem.downloadImg.Visibility = Visibility.Visible;
+                gridItem.pauseImg.Visibility = Visibility.Collapsed;
+                gridItem.ResumeImg.Visibility = Visibility.Collapsed;
+                gridItem.readImg.Visibility = Visibility.Collapsed;
+                gridItem.progressRing.Visibility = Visibility.Collapsed;
+                gridItem.expiryDate.Text = WinOfflineReader.Properties.Resources.Retry;
+            }
+            else if (value == "ListView")
+            {
+                BSBookListItemView listItem = findListItem(dams_id);
+                if (listItem == null)
+                    return;
+                listItem.downloadImg.Visibility = Visibility.Visible;
+                listItem.pauseImg.Visibility = Visibility.Collapsed;
+                listItem.ResumeImg.Visibility = Visibility.Collapsed;
+                listItem.status.Text = WinOfflineReader.Properties.Resources.Retry;
+                listItem.statusicon.Fill = new SolidColorBrush(Colors.Yellow);
+                listItem.download.Content = WinOfflineReader.Properties.Resources.Retry;
+                listItem.downloadstatus.Text = WinOfflineReader.Properties.Resources.Retry;
+                listItem.progressRing.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        /// <summary>
+        /// The tile of the book with this dams_id in the thumbnail layout, or null.
+        /// </summary>
+        private BSBookThumbItemView findThumbItem(string dams_id)
+        {
+            foreach (object item in BookThumbPanel.Items)
+            {
+                BSBookThumbItemView gridItem = item as BSBookThumbItemView;
+                BSBookModel bookObj = gridItem == null ? null : gridItem.DataContext as BSBookModel;
+                if (bookObj != null && bookObj.dams_id == dams_id)
+                    return gridItem;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The row of the book with this dams_id in the list layout, whose rows all sit in the
+        /// BSBookListView that is the panel's first item; or null.
+        /// </summary>
+        private BSBookListItemView findListItem(string dams_id)
+        {
+            BSBookListView itemsControl = BookThumbPanel.Items.Count > 0 ? BookThumbPanel.Items[0] as BSBookListView : null;
+            if (itemsControl == null)
+                return null;
+            foreach (object item in itemsControl.InnerListView.Items)
+            {
+                BSBookListItemView listItem = item as BSBookListItemView;
+                BSBookModel bookObj = listItem == null ? null : listItem.DataContext as BSBookModel;
+                if (bookObj != null && bookObj.dams_id == dams_id)
+                    return listItem;
+            }
+            return null;
         }
 
         public void SortRefresh()

@@ -339,6 +339,16 @@ namespace WinOfflineReader.View
             return false;
         }
 
+        /// <summary>
+        /// Once the description has loaded, its context menu is routed to
+        /// webBrowser_ContextMenuOpening, which cancels it.
+        /// </summary>
+        private void webDesc_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            documentEvents = (mshtml.HTMLDocumentEvents2_Event)webDesc.Document;
+            documentEvents.oncontextmenu += webBrowser_ContextMenuOpening;
+        }
+
 
     }
 }

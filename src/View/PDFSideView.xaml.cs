@@ -228,7 +228,7 @@ namespace WinOfflineReader.View
 
                 _current_doc = viewer.GetDoc();
 
-                Bookmark bm = _current_doc.GetFirstBookmark();
+                pdftron.PDF.Bookmark bm = _current_doc.GetFirstBookmark();
                 // Chapter lookup lists must be filled before any list tab refreshes, because
                 // addBookmark, addHighlight and addNote call ChapterSearch, which relies on them.
                 chapterListing(bm);
@@ -247,7 +247,7 @@ namespace WinOfflineReader.View
                         // these lambdas is paired with the Unlock at the end; an exception in
                         // between would leave the document locked.
                         _current_doc.Lock();
-                        Bookmark TOCHolder = _current_doc.GetFirstBookmark();
+                        pdftron.PDF.Bookmark TOCHolder = _current_doc.GetFirstBookmark();
                         if (TOCHolder.IsValid())
                         {
                             TOC_Tree.BeginInit();
@@ -299,7 +299,7 @@ namespace WinOfflineReader.View
             _current_doc.Lock();
 
             TreeViewItem newItem = (TreeViewItem)e.NewValue;
-            Bookmark bitem = (Bookmark)newItem.Tag;
+            pdftron.PDF.Bookmark bitem = (pdftron.PDF.Bookmark)newItem.Tag;
 
             pdftron.PDF.Action bitemAction = bitem.GetAction();
             if (bitemAction.IsValid())
@@ -760,7 +760,7 @@ namespace WinOfflineReader.View
 
                     if (_current_doc != null)
                     {
-                        Bookmark TOCHolder = _current_doc.GetFirstBookmark();
+                        pdftron.PDF.Bookmark TOCHolder = _current_doc.GetFirstBookmark();
                         BookmarkList[i].Chapter = ChapterSearch(TOCHolder, pageno);
                     }
                 }
@@ -1231,7 +1231,7 @@ namespace WinOfflineReader.View
 
                     if (_current_doc != null)
                     {
-                        Bookmark TOCHolder = _current_doc.GetFirstBookmark();
+                        pdftron.PDF.Bookmark TOCHolder = _current_doc.GetFirstBookmark();
                         Console.WriteLine("Highlight :: " + ChapterSearch(TOCHolder, pageno));
                         _coll[i].Chapter = ChapterSearch(TOCHolder, pageno);
                     }
@@ -1908,7 +1908,7 @@ namespace WinOfflineReader.View
 
                     if (_current_doc != null)
                     {
-                        Bookmark TOCHolder = _current_doc.GetFirstBookmark();
+                        pdftron.PDF.Bookmark TOCHolder = _current_doc.GetFirstBookmark();
                         Console.WriteLine("Note :: " + ChapterSearch(TOCHolder, pageno));
                         notecollection[i].Chapter = ChapterSearch(TOCHolder, pageno);
                     }
@@ -2030,7 +2030,7 @@ namespace WinOfflineReader.View
             this.TOC_Tree.Dispatcher.BeginInvoke(new System.Action(() =>
             {
                 _current_doc.Lock();
-                Bookmark TOCHolder = _current_doc.GetFirstBookmark();
+                pdftron.PDF.Bookmark TOCHolder = _current_doc.GetFirstBookmark();
                 if (TOCHolder.IsValid())
                 {
                     TOC_Tree.BeginInit();
@@ -2076,7 +2076,7 @@ namespace WinOfflineReader.View
                 this.TOC_Tree.Dispatcher.BeginInvoke(new System.Action(() =>
                 {
                     _current_doc.Lock();
-                    Bookmark TOCHolder = _current_doc.GetFirstBookmark();
+                    pdftron.PDF.Bookmark TOCHolder = _current_doc.GetFirstBookmark();
                     if (TOCHolder.IsValid())
                     {
                         TOC_Tree.BeginInit();

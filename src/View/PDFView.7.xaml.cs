@@ -249,11 +249,11 @@ namespace WinOfflineReader.View
                     // The redraws are queued on the dispatcher rather than run inline. They run
                     // after this handler returns and in this order, bookmarks first and then
                     // notes, after the clear above has finished.
-                    this.Dispatcher.BeginInvoke((Action)(() =>
+                    this.Dispatcher.BeginInvoke((System.Action)(() =>
                     {
                         view.bookmarkMarking();
                     }));
-                    this.Dispatcher.BeginInvoke((Action)(() =>
+                    this.Dispatcher.BeginInvoke((System.Action)(() =>
                     {
                         view.NoteMarking();
                     }));
@@ -266,7 +266,7 @@ namespace WinOfflineReader.View
             // The usage event is sent only when the branding matches this resource string exactly.
             if (OfflineModel.Instance.publisher_branding == WinOfflineReader.Properties.Resources.Ixbetor_eBooks)
             {
-                DALROTIXInsightCall(Enum.ScholarInsightType.BOOKMARKADD);
+                CCRInsightCall(Enum.ScholarInsightType.BOOKMARKADD);
             }
         }
 
@@ -315,7 +315,7 @@ namespace WinOfflineReader.View
 
             if (OfflineModel.Instance.publisher_branding == WinOfflineReader.Properties.Resources.Ixbetor_eBooks)
             {
-                DALROTIXInsightCall(Enum.ScholarInsightType.BOOKMARKDELETE);
+                CCRInsightCall(Enum.ScholarInsightType.BOOKMARKDELETE);
             }
         }
 
@@ -385,7 +385,7 @@ namespace WinOfflineReader.View
                     // never when the docked panel closes.
                     if (OfflineModel.Instance.publisher_branding == WinOfflineReader.Properties.Resources.Ixbetor_eBooks)
                     {
-                        DALROTIXInsightCall(Enum.ScholarInsightType.TOCLISTCLICK);
+                        CCRInsightCall(Enum.ScholarInsightType.TOCLISTCLICK);
                     }
 
                 }

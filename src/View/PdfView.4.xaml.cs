@@ -25,6 +25,7 @@ using static WinOfflineReader.Utils.LogUtil;
 using WinOfflineReader.Commands;
 using Gecko;
 using System.Windows.Forms;
+using Image = System.Windows.Controls.Image;
 
 namespace WinOfflineReader.View
 {

@@ -23,7 +23,6 @@ using pdftron.PDF;
 
 
 
-using gecko_fx_wpf;
 
 
 

@@ -546,7 +546,7 @@ namespace WinOfflineReader.View
                 // The search is queued through BeginInvoke instead of being run inline, so the
                 // progress ring and the cleared list can render first. The search itself still
                 // runs on the UI thread.
-                this.Dispatcher.BeginInvoke(new Action(() => { PDFSearch(); }));
+                this.Dispatcher.BeginInvoke(new System.Action(() => { PDFSearch(); }));
             }
             else
             {

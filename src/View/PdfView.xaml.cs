@@ -539,5 +539,64 @@ namespace WinOfflineReader.View
             }
         }
 
+        /// <summary>
+        /// Single page in the settings panel: one page at a time when swiping, one continuous
+        /// column when scrolling. The choice is saved as the book's page view.
+        /// </summary>
+        private void single_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            isSinglePage = true;
+            singleTick.Visibility = Visibility.Visible;
+            doubleTick.Visibility = Visibility.Hidden;
+            PDFViewControl pdfview = PDFGrid.Children.Count > 0 ? (PDFViewControl)PDFGrid.Children[0] : null;
+            if (pdfview != null)
+            {
+                if (swipeEnable)
+                    pdfview.PageSingle();
+                else
+                    pdfview.PageSingleContinuous();
+                pdfview.UpdatePresentationModeButtonStates();
+            }
+            var command = new PDFSettingsCommand();
+            command.action = PDFSettingsEvent.UPDATEPAGEVIEW.Value;
+            command.pageview = PageType.SINGLE.Value;
+            command.execute();
+        }
+
+        /// <summary>
+        /// Leaves full screen: the window listens to FullScreenEvent, and false asks it to restore
+        /// its bounds.
+        /// </summary>
+        public void btnNormalScreen_Click(object sender, RoutedEventArgs e)
+        {
+            this.RaiseEvent(new RoutedEventArgs(FullScreenEvent, false));
+            btnNormalcreen.Visibility = Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// screenFit: index 0 fits the page width, index 1 the whole page. A typed zoom text
+        /// selects no item and changes nothing here.
+        /// </summary>
+        private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            PDFViewControl pdfview = PDFGrid.Children.Count > 0 ? (PDFViewControl)PDFGrid.Children[0] : null;
+            if (pdfview == null)
+                return;
+            if (screenFit.SelectedIndex == 0)
+                pdfview.FitWidth();
+            else if (screenFit.SelectedIndex == 1)
+                pdfview.FitPage();
+        }
+
+        /// <summary>
+        /// Clears the boxes drawn on the page for the previous search match.
+        /// </summary>
+        private void removeSearchHighlight()
+        {
+            PDFViewControl pdfview = PDFGrid.Children.Count > 0 ? (PDFViewControl)PDFGrid.Children[0] : null;
+            if (pdfview != null)
+                pdfview.ClearSearchSelection(true);
+        }
+
     }
 }

@@ -247,7 +247,7 @@ namespace WinOfflineReader.View
                                        
                     // The usage event is recorded only for this one publisher branding, and after
                     // navigation has already been requested.
-                    if (OfflineModel.Instance.publisher_branding == Resources.Ixbetor_eBooks)
+                    if (OfflineModel.Instance.publisher_branding == Properties.Resources.Ixbetor_eBooks)
                     {
                         ScholarInsightModel insightmodel = new ScholarInsightModel();
 
@@ -326,7 +326,7 @@ namespace WinOfflineReader.View
         /// </summary>
         private void gotoPage_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            string currentpage = gotoPage.Text + Resources.of + " " + TxtTotalChapter;
+            string currentpage = gotoPage.Text + Properties.Resources.of + " " + TxtTotalChapter;
             TextBox myTextBox = sender as TextBox;
             myTextBox.SetValue(System.Windows.Automation.AutomationProperties.NameProperty, currentpage);
         }

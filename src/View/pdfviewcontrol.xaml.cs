@@ -400,7 +400,7 @@ namespace WinOfflineReader.View
                 for (int i = 0; i < Current_Main.sideView.TOC_Tree.Items.Count; i++)
                 {
                     TreeViewItem item = Current_Main.sideView.TOC_Tree.Items[i] as TreeViewItem;
-                    Bookmark tbookmark = (Bookmark)item.Tag;
+                    pdftron.PDF.Bookmark tbookmark = (pdftron.PDF.Bookmark)item.Tag;
                     if (tbookmark.GetTitle().Trim().ToLower() == "contents")
                     {
                         OfflineModel.Instance.gotoPage = (int)tbookmark.GetAction().GetDest().GetPage().GetIndex();
@@ -416,13 +416,13 @@ namespace WinOfflineReader.View
                 for (int i = 0; i < Current_Main.sideView.TOC_Tree.Items.Count; i++)
                 {
                     TreeViewItem item = Current_Main.sideView.TOC_Tree.Items[i] as TreeViewItem;
-                    Bookmark tbookmark = (Bookmark)item.Tag;
+                    pdftron.PDF.Bookmark tbookmark = (pdftron.PDF.Bookmark)item.Tag;
                     if (tbookmark.GetTitle().Trim().ToLower() == "contents")
                     {
                         if (Current_Main.sideView.TOC_Tree.Items.Count > i + 1)
                         {
                             TreeViewItem nextitem = Current_Main.sideView.TOC_Tree.Items[i + 1] as TreeViewItem;
-                            Bookmark nexttbookmark = (Bookmark)nextitem.Tag;
+                            pdftron.PDF.Bookmark nexttbookmark = (pdftron.PDF.Bookmark)nextitem.Tag;
                             OfflineModel.Instance.gotoPage = (int)nexttbookmark.GetAction().GetDest().GetPage().GetIndex();
                             sliderValue = OfflineModel.Instance.gotoPage;
                             break;
@@ -2969,7 +2969,7 @@ namespace WinOfflineReader.View
                 margin.Left = 0;
             }
             toolTipGridHorizontal.Margin = margin;
-            Bookmark bmark = Current_View.GetDoc().GetFirstBookmark();
+            pdftron.PDF.Bookmark bmark = Current_View.GetDoc().GetFirstBookmark();
             ArrayList headers = new ArrayList();
             headers.Clear();
             string chapterName = ChapterSearch(Current_View.GetDoc().GetFirstBookmark(), page_no);
