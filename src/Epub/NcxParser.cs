@@ -191,8 +191,7 @@ namespace WinOfflineReader.Epub
         }
         /// <summary>
         /// A navPoint with more than two child nodes is walked again one level deeper, so its
-        /// nested navPoints follow it in the list. A childless node, such as an empty content
-        /// element, instead walks the children of its next sibling at the same level.
+        /// nested navPoints follow it in the list.
         /// </summary>
         public void buildTOC(XmlNode navPoint, int level, string opfid)
         {
@@ -267,7 +266,6 @@ namespace WinOfflineReader.Epub
                     {
                         if (navPointNode.NextSibling != null)
                         {
-                            buildTOC(navPointNode.NextSibling, level, string.Empty);
                         }
                     }
 
