@@ -52,7 +52,7 @@ namespace WinOfflineReader.Commands
         private void startDownload(string publisherlogoURL)
         {
             pubLogo = Path.GetFileName(publisherlogoURL);
-            var SaveTo = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + "/images/" + pubLogo;
+            var SaveTo = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Path.DirectorySeparatorChar + OfflineModel.Instance.ApplicationFolder + "/images/" + pubLogo;
             Console.WriteLine("Save to ::" + SaveTo);
             WebClient wc = new WebClient();
             wc.DownloadFileCompleted += DownloadPublisherLogoImageCompleted;

@@ -24,7 +24,7 @@ namespace WinOfflineReader.Commands
         private long siteId;
         private string userId;
         private long lastSyncDate;
-        private String usertype;
+        internal String usertype;
         private String username;
         private String password;
         private long damsId;

@@ -402,9 +402,9 @@ namespace WinOfflineReader.Commands
                                 htb.Add("siteID", OfflineModel.Instance.currentSiteID);
                                 htb.Add("ProductURL", instresponse.Data[i].ProductURL);
                                 // "@" in the bookimage column marks that a cached thumbnail
-                                // already exists under Documents/images as site-user-book.jpg. An
+                                // already exists under Documents/<ApplicationFolder>/images as site-user-book.jpg. An
                                 // empty value leaves the thumbnail to be fetched again.
-                                if (File.Exists(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + System.IO.Path.DirectorySeparatorChar + @"/images/" + htb["siteID"]?.ToString() + "-" + userID + "-" + htb["BID"]?.ToString() + ".jpg"))
+                                if (File.Exists(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + System.IO.Path.DirectorySeparatorChar + OfflineModel.Instance.ApplicationFolder + @"/images/" + htb["siteID"]?.ToString() + "-" + userID + "-" + htb["BID"]?.ToString() + ".jpg"))
                                     htb.Add("ThumbImageURL", "@");
                                 else
                                     htb.Add("ThumbImageURL", "");
@@ -1178,7 +1178,7 @@ namespace WinOfflineReader.Commands
                                     htb.Add("Desc", ConvertToPlainText.StripHTML(Scholar_response.Data.Products[i].Description));
                                     htb.Add("published_date", DateConversion.Instance.convertDate(Scholar_response.Data.Products[i].AvailableAt));
                                     htb.Add("ProductCode", Scholar_response.Data.Products[i].ProductId);
-                                    if (File.Exists(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + System.IO.Path.DirectorySeparatorChar + @"/images/" + htb["siteID"]?.ToString() + "-" + userID + "-" + htb["BID"]?.ToString() + ".jpg"))
+                                    if (File.Exists(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + System.IO.Path.DirectorySeparatorChar + OfflineModel.Instance.ApplicationFolder + @"/images/" + htb["siteID"]?.ToString() + "-" + userID + "-" + htb["BID"]?.ToString() + ".jpg"))
                                         htb.Add("ThumbImageURL", "@");
                                     else
                                         htb.Add("ThumbImageURL", "");
@@ -1312,7 +1312,7 @@ namespace WinOfflineReader.Commands
                                     htb.Add("published_date", DateConversion.Instance.convertDate(response.Data[i].published_date));
                                     htb.Add("ProductCode", response.Data[i].ProductCode);
                                     htb.Add("product_url", response.Data[i].ProductURL);
-                                    if (File.Exists(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + System.IO.Path.DirectorySeparatorChar + @"/images/" + htb["siteID"]?.ToString() + "-" + userID + "-" + htb["BID"]?.ToString() + ".jpg"))
+                                    if (File.Exists(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + System.IO.Path.DirectorySeparatorChar + OfflineModel.Instance.ApplicationFolder + @"/images/" + htb["siteID"]?.ToString() + "-" + userID + "-" + htb["BID"]?.ToString() + ".jpg"))
                                         htb.Add("ThumbImageURL", "@");
                                     else
                                         htb.Add("ThumbImageURL", "");

@@ -808,7 +808,8 @@ namespace WinOfflineReader.Commands
         private void EpubPersonalizationDataHandler(Json.AnnotationRootObject response, int pageCount)
         {
             // The handler detaches before any work, so a second firing of the event does not reach
-            // it. The detach at the end has no further effect.
+            // it. It attaches again only to fetch the next page, and the detach at the end removes
+            // it if that fetch raised nothing.
             RESTService.Instance.EpubPersonalizationEvent -= EpubPersonalizationDataHandler;
             ObservableCollection<Json.SynEpubNoteDetailedParameters> synEpubNoteDetailedParametersPayload = new ObservableCollection<Json.SynEpubNoteDetailedParameters>();
             ObservableCollection<EpubHighlightModel> epubHighlightModels = new ObservableCollection<EpubHighlightModel>();
@@ -927,6 +928,9 @@ namespace WinOfflineReader.Commands
                         {
                             pageCount++;
                             string url = GetURL(pageCount, "annotation");
+                            // The handler detached itself above, so it is attached again for the
+                            // next page's reply.
+                            RESTService.Instance.EpubPersonalizationEvent += EpubPersonalizationDataHandler;
                             RESTService.Instance.FetchAnnotationData(url, pageCount);
                         }
 

@@ -33,10 +33,15 @@ namespace WinOfflineReader.Json
         public AnnotationPagination Pagination { get; set; }
     }
 
+    /// <summary>
+    /// SyncCommand reads PageNumber as the number of pages (it fetches the next page while it is
+    /// larger than the last page fetched), so it takes the reply's "totalPages", as in the
+    /// catalogue's pagination (DataParameters_Pagination).
+    /// </summary>
     [DataContract]
     public class AnnotationPagination
     {
-        [DataMember(Name = "pageNumber")]
+        [DataMember(Name = "totalPages")]
         public int PageNumber { get; set; }
     }
 

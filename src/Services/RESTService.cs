@@ -1957,6 +1957,7 @@ namespace WinOfflineReader.Services
                             });
                         }
                         GetBooksViewModel.Instance.PublisherList.Clear();
+                        GetBooksViewModel.Instance.PlatformList.Clear();
                         for (int i = 0; i < publisherData.Count; i++)
                         {
 
@@ -1992,7 +1993,6 @@ namespace WinOfflineReader.Services
 
                             String supportedPlatform = publisherData[i]["supportedPlateform"] != null ? publisherData[i]["supportedPlateform"].ToString() : "";
 
-                            GetBooksViewModel.Instance.PlatformList.Clear();
                             SupportedPlatformModel supportedPlatformParser = JsonConvert.DeserializeObject<SupportedPlatformModel>(supportedPlatform);
 
                             GetBooksViewModel.Instance.PlatformList.Add(new SupportedPlatformModel()
