@@ -456,11 +456,11 @@ namespace WinOfflineReader
 
             if (OfflineModel.Instance.publisher_branding == ApplicationName.IPCReader.Value)
             {
-                uri = new Uri("pack://application:,,,/" + OfflineModel.Instance.ipc_Icon, UriKind.RelativeOrAbsolute);
+                uri = new Uri(OfflineModel.Instance.ipc_Icon, UriKind.RelativeOrAbsolute);
             }
             else
             {
-                uri = new Uri("pack://application:,,,/" + OfflineModel.Instance.pub_Icon, UriKind.RelativeOrAbsolute);
+                uri = new Uri(OfflineModel.Instance.pub_Icon, UriKind.RelativeOrAbsolute);
             }
 
             key.CreateSubKey("DefaultIcon").SetValue("", uri);

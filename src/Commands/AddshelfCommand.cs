@@ -87,9 +87,9 @@ namespace WinOfflineReader.Commands
         {
             item = shelf;
             addCommand();
-            // Assumes the reloaded collection ends with the shelf just added; throws if it is
-            // empty.
-            return BookShelfViewModel.Instance.AddShelfColl.Last<WinOfflineReader.Model.AddShlefModel>().AddShelfId;
+            // The reloaded collection is sorted by title, so the shelf just added is found by its
+            // title, as in addshelfWithBook; a missing title throws.
+            return BookShelfViewModel.Instance.AddShelfColl.FirstOrDefault(x => x.AddShelfTitle == shelf.AddShelfTitle).AddShelfId;
         }
 
         public void addBooks(WinOfflineReader.Model.AddShlefModel shelf, string damsid, string siteid, string userid)

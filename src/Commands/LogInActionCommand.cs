@@ -134,6 +134,8 @@ namespace WinOfflineReader.Commands
             action.siteID = Convert.ToInt64(site_id);
             action.siteUrl = siteUrl;
             action.firstlogin = true;
+            // The sync writes each book under the model's current site, not its own siteID.
+            OfflineModel.Instance.currentSiteID = site_id;
             // As after a token login, sync and list errors are not reported here: the account is
             // already stored by then.
             action.CompleteEvent += new AbstractCommand.Complete(syncBookshelf_CompleteEvent);

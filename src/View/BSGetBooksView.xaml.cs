@@ -251,14 +251,14 @@ namespace WinOfflineReader.View
         }
 
         /// <summary>
-        /// The status must equal the string "Sucess" exactly, or the list is not rebuilt. A rebuild
+        /// The status must equal the string "Success" exactly, or the list is not rebuilt. A rebuild
         /// refreshes the sign-in ticks.
         /// </summary>
         private void loginScreen_LoginScreenCloseEvent(string msg)
         {
             GetBookPanel.Children.Remove(loginScreen);
 
-            if (msg == "Sucess")
+            if (msg == "Success")
             {
                 UserControl_Loaded(null, null);
             }

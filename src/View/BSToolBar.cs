@@ -456,9 +456,9 @@ namespace WinOfflineReader.View
         {
             if (filterBooks.Count > 0 || !string.IsNullOrEmpty(SearchTextBox.Text))
             {
-                // Take receives booksTo as a count. With booksFrom 40 and booksTo 60 this skips 40
-                // books and passes up to 60 to the view.
-                var pageFilter = filterCollection.Skip(OfflineModel.Instance.booksFrom).Take(OfflineModel.Instance.booksTo);
+                // With booksFrom 40 and booksTo 60 this skips 40 books and passes the next 20 to
+                // the view.
+                var pageFilter = filterCollection.Skip(OfflineModel.Instance.booksFrom).Take(OfflineModel.Instance.booksTo - OfflineModel.Instance.booksFrom);
                 ObservableCollection<BSBookModel> pageLst = new ObservableCollection<BSBookModel>(pageFilter);
                 ViewModel.BooksViewModel.instance.BookArrColl = pageLst;
 
@@ -466,7 +466,7 @@ namespace WinOfflineReader.View
             }
             else
             {
-                var pageFilter = filterCollection.Skip(OfflineModel.Instance.booksFrom).Take(OfflineModel.Instance.booksTo);
+                var pageFilter = filterCollection.Skip(OfflineModel.Instance.booksFrom).Take(OfflineModel.Instance.booksTo - OfflineModel.Instance.booksFrom);
                 ObservableCollection<BSBookModel> pageLst = new ObservableCollection<BSBookModel>(pageFilter);
                 ViewModel.BooksViewModel.instance.BookArrColl = pageLst;
             }

@@ -96,7 +96,9 @@ namespace WinOfflineReader.ViewModel
 
         /// <summary>
         /// With loadBooks, moves the window to CurrentPageIndex and loads that page's books.
-        /// Without, the current page follows the window the shelf has already loaded.
+        /// Without, only the page list is recounted: the shelf views put the window back to the
+        /// first 20 books whenever they rebuild (bookViewCount), so the current page is kept here
+        /// and not read back from booksFrom. The shelf resets it when the count changes.
         /// </summary>
         internal void updatePageView(bool loadBooks)
         {
@@ -105,10 +107,6 @@ namespace WinOfflineReader.ViewModel
                 OfflineModel.Instance.booksFrom = CurrentPageIndex * PageSize;
                 OfflineModel.Instance.booksTo = OfflineModel.Instance.booksFrom + PageSize;
                 loadPage();
-            }
-            else
-            {
-                CurrentPageIndex = OfflineModel.Instance.booksFrom / PageSize;
             }
             countPages();
         }
