@@ -25,11 +25,12 @@ namespace WinOfflineReader.Commands
 
         public override void execute()
         {
-            getRootFiles();           
-
             // The page type is set to single as soon as the work has started, whatever the parse
-            // result turns out to be.
+            // result turns out to be. It comes first because completion, raised before
+            // getRootFiles returns, already loads the reader, which reads it.
             ReaderViewModel.Instance.pageType = PageType.SINGLE.Value;
+
+            getRootFiles();           
         }
 
         private void getRootFiles()
