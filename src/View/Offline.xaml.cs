@@ -1006,6 +1006,7 @@ namespace WinOfflineReader.View
 
         private void ReaderLoaded()
         {
+            progressRing.IsActive = false;
             if (bsView != null)
             {
                 bsView.Visibility = Visibility.Hidden;

@@ -3289,7 +3289,7 @@ namespace WinOfflineReader.View
             Previous.IsEnabled = true;
             Next.IsEnabled = true;
             Previous.Visibility = Visibility.Visible;
-            Previous.Visibility = Visibility.Visible;
+            Next.Visibility = Visibility.Visible;
             if (val.Key == 0)
             {
                 Previous.IsEnabled = false;
