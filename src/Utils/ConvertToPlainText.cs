@@ -171,7 +171,7 @@ namespace WinOfflineReader.Utils
                 result = RepalceChars(result, "&#88;", "X", false);
                 result = RepalceChars(result, "&#89;", "Y", false);
                 result = RepalceChars(result, "&#90;", "Z", false);
-                result = RepalceChars(result, "&#91;", "\\", false);
+                result = RepalceChars(result, "&#91;", "[", false);
                 result = RepalceChars(result, "&#92;", "\\", false);
                 result = RepalceChars(result, "&#93;", "]", false);
                 result = RepalceChars(result, "&#94;", "^", false);
@@ -206,7 +206,7 @@ namespace WinOfflineReader.Utils
                 result = RepalceChars(result, "&#123;", "{", false);
                 result = RepalceChars(result, "&#124;", "|", false);
                 result = RepalceChars(result, "&#125;", "}", false);
-                result = RepalceChars(result, "&#126;", "¡", false);
+                result = RepalceChars(result, "&#126;", "~", false);
                 result = RepalceChars(result, "&#161;", "¡", false);
                 result = RepalceChars(result, "&#162;", "¢", false);
                 result = RepalceChars(result, "&#163;", "£", false);
@@ -300,8 +300,8 @@ namespace WinOfflineReader.Utils
                 result = RepalceChars(result, "&#251;", "û", false);
                 result = RepalceChars(result, "&#252;", "ü", false);
                 result = RepalceChars(result, "&#253;", "ý", false);
-                result = RepalceChars(result, "&#254;", "?", false);
-                result = RepalceChars(result, "&#255;", "?", false);
+                result = RepalceChars(result, "&#254;", "þ", false);
+                result = RepalceChars(result, "&#255;", "ÿ", false);
                 result = RepalceChars(result, "&#338;", "?", false);
                 result = RepalceChars(result, "&#339;", "?", false);
                 result = RepalceChars(result, "&#352;", "?", false);

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
 using Gecko.DOM;
 
@@ -158,8 +157,6 @@ namespace Gecko
 
         public void SetAttributeNode(GeckoAttribute attribute) => SetAttribute(attribute.Name, attribute.Value);
 
-        internal IEnumerable<KeyValuePair<string, string>> Attributes => attributes;
-
         private int IndexOf(string name) => attributes.FindIndex(a => string.Equals(a.Key, name, StringComparison.OrdinalIgnoreCase));
     }
 
@@ -194,15 +191,9 @@ namespace Gecko
 
         public nsISupports DOMHtmlElement => this;
 
+        /// <summary>Replaces the element's content with the nodes read from the HTML.</summary>
         public string InnerHtml
         {
-            get
-            {
-                var html = new StringBuilder();
-                foreach (GeckoNode child in children)
-                    HtmlReader.Write(child, html);
-                return html.ToString();
-            }
             set
             {
                 foreach (GeckoNode child in children.ToList())
@@ -377,7 +368,7 @@ namespace Gecko
         }
     }
 
-    /// <summary>Reads HTML into nodes tag by tag (enough to look elements up) and writes nodes back as HTML.</summary>
+    /// <summary>Reads HTML into nodes tag by tag, enough to look elements up.</summary>
     internal static class HtmlReader
     {
         private static readonly Regex Tag = new Regex(@"<!--.*?-->|<[!?][^>]*>|<(/?)([A-Za-z][\w:.-]*)((?:[^>""']|""[^""]*""|'[^']*')*?)(/?)>", RegexOptions.Singleline);
@@ -470,25 +461,6 @@ namespace Gecko
             if (head == null)
                 html.InsertFirst(NewElement(document, "head"));
         }
-
-        internal static void Write(GeckoNode node, StringBuilder html)
-        {
-            if (!(node is GeckoElement element))
-            {
-                html.Append(node.NodeName == "#text" && !(node.ParentNode is GeckoElement p && (p.NodeName == "script" || p.NodeName == "style"))
-                    ? WebUtility.HtmlEncode(node.TextContent) : node.TextContent);
-                return;
-            }
-            html.Append('<').Append(element.NodeName);
-            foreach (KeyValuePair<string, string> attribute in element.Attributes)
-                html.Append(' ').Append(attribute.Key).Append("=\"").Append(WebUtility.HtmlEncode(attribute.Value)).Append('"');
-            html.Append('>');
-            if (VoidTags.Contains(element.NodeName))
-                return;
-            foreach (GeckoNode child in element.children)
-                Write(child, html);
-            html.Append("</").Append(element.NodeName).Append('>');
-        }
     }
 }
 
@@ -523,7 +495,6 @@ namespace Gecko.DOM
 
         public string Src
         {
-            get => GetAttribute("src") ?? string.Empty;
             set => SetAttribute("src", value);
         }
     }
@@ -553,10 +524,6 @@ namespace Gecko.DOM
         {
         }
 
-        public string Value
-        {
-            get => TextContent;
-            set => TextContent = value;
-        }
+        public string Value => TextContent;
     }
 }

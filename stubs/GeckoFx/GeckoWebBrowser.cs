@@ -153,17 +153,14 @@ namespace Gecko
         public GeckoNode CloneContents() => new GeckoNode(null, "#document-fragment");
     }
 
-    /// <summary>The engine's preferences (GeckoPreferences.User[name] = value); kept, not acted on.</summary>
+    /// <summary>The engine's preferences (GeckoPreferences.User[name] = value); there is no engine to act on them.</summary>
     public class GeckoPreferences
     {
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
         public static GeckoPreferences User { get; } = new GeckoPreferences();
 
         public object this[string name]
         {
-            get => values.TryGetValue(name, out object value) ? value : null;
-            set => values[name] = value;
+            set { }
         }
     }
 }

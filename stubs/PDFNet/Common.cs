@@ -5,7 +5,7 @@ namespace pdftron.Common
 {
     public class PDFNetException : Exception
     {
-        public PDFNetException(string message)
+        internal PDFNetException(string message)
             : base(message)
         {
         }

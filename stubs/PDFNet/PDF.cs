@@ -216,12 +216,13 @@ namespace pdftron.PDF
     /// </summary>
     public class Page
     {
+        /// <summary>
+        /// Quarter turns clockwise, 0 to 3; only the ones the callers name are listed.
+        /// </summary>
         public enum Rotate
         {
-            e_0,
-            e_90,
-            e_180,
-            e_270
+            e_0 = 0,
+            e_270 = 3
         }
 
         private readonly PDFDoc doc;

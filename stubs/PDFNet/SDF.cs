@@ -95,9 +95,9 @@ namespace pdftron.SDF
             e_extract_content
         }
 
-        protected readonly Dictionary<Permission, bool> permissions = new Dictionary<Permission, bool>();
+        private protected readonly Dictionary<Permission, bool> permissions = new Dictionary<Permission, bool>();
 
-        public SecurityHandler()
+        protected SecurityHandler()
         {
         }
 
@@ -133,10 +133,10 @@ namespace pdftron.SDF
     /// </summary>
     public class StdSecurityHandler : SecurityHandler
     {
-        protected int key_len;
-        protected int enc_code;
-        protected string password = "";
-        protected string user_password = "";
+        private readonly int key_len;
+        private readonly int enc_code;
+        private string password = "";
+        private string user_password = "";
 
         public StdSecurityHandler()
         {
@@ -171,23 +171,19 @@ namespace pdftron.SDF
         {
             permissions[p] = value;
         }
-
-        public override SecurityHandler Clone()
-        {
-            return new StdSecurityHandler(this);
-        }
     }
 
     public delegate SecurityHandler CreateDelegate(string name, int key_len, int enc_code);
 
+    /// <summary>
+    /// Makes a security handler when a document needs one; PDFDoc.InitSecurityHandler calls Create.
+    /// </summary>
     public class SecurityDescriptor
     {
-        public string Name { get; private set; }
-        public CreateDelegate Create { get; private set; }
+        internal CreateDelegate Create { get; }
 
         public SecurityDescriptor(string name, CreateDelegate create)
         {
-            Name = name;
             Create = create;
         }
     }

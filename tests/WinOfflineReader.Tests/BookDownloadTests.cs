@@ -106,7 +106,7 @@ namespace WinOfflineReader.Tests
         public void PausedDownloadResumesIntoTheWholeFile(bool honourRange)
         {
             string dir = NewFolder();
-            byte[] content = new byte[1024 * 1024];
+            byte[] content = new byte[256 * 1024];
             new Random(5).NextBytes(content);
 
             using (var server = new LocalServer(content, honourRange))

@@ -13,6 +13,7 @@ namespace WinOfflineReader.Tests
     // SyncBookshelfCommand and the DB writes under it do not load here (WPF types, OfflineModel);
     // the replies are parsed with JsonConvert as RESTService does, and the rules the workers apply
     // to them (DateConversion, AccountType, BookType) are called as the workers call them.
+    [Collection("Reader state")]
     public class BookshelfSyncTests
     {
         const string ShelfReply = @"{""s"":""1"",""e"":"""",""timeStamp"":""1700000000"",""totalRecords"":""2"",

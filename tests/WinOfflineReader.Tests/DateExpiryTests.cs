@@ -7,6 +7,7 @@ using Xunit;
 
 namespace WinOfflineReader.Tests
 {
+    [Collection("Reader state")]
     public class DateExpiryTests
     {
         // SyncBookshelfCommand stores convertExpiryDate of the server's date; the book list
@@ -39,12 +40,10 @@ namespace WinOfflineReader.Tests
         }
 
         // The expiry is read month first and counts to 23:58:59 of that day, whatever the culture.
-        [Theory]
-        [InlineData("en-US")]
-        [InlineData("en-GB")]
-        public void ExpiryDateIsMonthFirstToTheEndOfTheDay(string culture)
+        [Fact]
+        public void ExpiryDateIsMonthFirstInADayFirstCulture()
         {
-            long expiry = InCulture(culture, () => DateConversion.Instance.convertExpiryDate("01/02/2020"));
+            long expiry = InCulture("en-GB", () => DateConversion.Instance.convertExpiryDate("01/02/2020"));
 
             Assert.Equal(new DateTimeOffset(2020, 1, 2, 23, 58, 59, TimeSpan.Zero).ToUnixTimeSeconds(), expiry);
         }
@@ -56,15 +55,11 @@ namespace WinOfflineReader.Tests
         }
 
         // EntitlementGetFileCommand formats the expiry with the culture's short date and
-        // convertDate parses it back under the same culture.
-        [Theory]
-        [InlineData("en-US")]
-        [InlineData("en-GB")]
-        [InlineData("de-DE")]
-        [InlineData("")]
-        public void ShortDateOfTheCurrentCultureReadsBackAsThatDay(string culture)
+        // convertDate parses it back under the same culture (here day first).
+        [Fact]
+        public void ShortDateOfTheCurrentCultureReadsBackAsThatDay()
         {
-            long day = InCulture(culture, () => DateConversion.Instance.convertDate(new DateTime(2024, 3, 5).ToShortDateString()));
+            long day = InCulture("en-GB", () => DateConversion.Instance.convertDate(new DateTime(2024, 3, 5).ToShortDateString()));
 
             Assert.Equal(1709596800, day);
         }

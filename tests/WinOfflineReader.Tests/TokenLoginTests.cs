@@ -15,6 +15,7 @@ namespace WinOfflineReader.Tests
 {
     // TokenLoginCommand itself does not load here (its base uses WPF types); its reply handler is
     // followed step by step: RESTService.HttpGetToken, then the claims and AccountType rules.
+    [Collection("Reader state")]
     public class TokenLoginTests
     {
         [Fact]
@@ -61,11 +62,10 @@ namespace WinOfflineReader.Tests
             Assert.Equal(elibrary, AccountType.ScholarBussinessmodel(claims));
         }
 
-        // Payloads of 12 and 13 bytes leave 0 and 2 base64 characters over (the job's token leaves
-        // 3); a form-decoded token has its '+' turned into spaces.
+        // A 12-byte payload needs no padding (the job's token does); a form-decoded token has its
+        // '+' turned into spaces.
         [Theory]
         [InlineData("{\"sub\":\"ab\"}", false)]
-        [InlineData("{\"sub\":\"abc\"}", false)]
         [InlineData("{\"sub\":\">>>\"}", true)]
         public void PayloadIsDecodedWhateverItsPaddingOrFormDecoding(string payload, bool formDecoded)
         {

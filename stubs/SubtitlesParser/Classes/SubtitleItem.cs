@@ -6,11 +6,11 @@ namespace SubtitlesParser.Classes
 {
     public class SubtitleItem
     {
-        public int StartTime { get; set; }
-        public int EndTime { get; set; }
-        public List<string> Lines { get; set; }
+        public int StartTime { get; internal set; }
+        public int EndTime { get; internal set; }
+        public List<string> Lines { get; }
 
-        public SubtitleItem()
+        internal SubtitleItem()
         {
             Lines = new List<string>();
         }

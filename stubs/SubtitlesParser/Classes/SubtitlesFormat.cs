@@ -5,13 +5,13 @@ namespace SubtitlesParser.Classes
 {
     public class SubtitlesFormat
     {
-        public string Extension { get; private set; }
+        internal string Extension { get; private set; }
 
         private SubtitlesFormat(string extension)
         {
             Extension = extension;
         }
 
-        public static readonly SubtitlesFormat SubRipFormat = new SubtitlesFormat(".srt");
+        internal static readonly SubtitlesFormat SubRipFormat = new SubtitlesFormat(".srt");
     }
 }
