@@ -555,6 +555,7 @@ namespace WinOfflineReader.Managers
                             privacy = privacy,
                             underline = underline,
                             note_description = description,
+                            Origin = note_origin,
                             x1 = X1,
                             x2 = X2,
                             y1 = Y1,

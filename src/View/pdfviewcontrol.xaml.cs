@@ -2583,7 +2583,7 @@ namespace WinOfflineReader.View
         private void chapter_horizontal_slider_Loaded(object sender, RoutedEventArgs e)
         {
             Slider slider = sender as Slider;
-            Thumb myThumb = null;
+            Thumb myThumb = (slider.Template.FindName("PART_Track", slider) as Track)?.Thumb;
             if (myThumb != null)
             {
                 myThumb.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(thumb_mouseleftbuttonDown);
@@ -2711,7 +2711,7 @@ namespace WinOfflineReader.View
         private void hor_sliderLoaded(object sender, RoutedEventArgs e)
         {
             Slider slider = sender as Slider;
-            Thumb myThumb = null;
+            Thumb myThumb = (slider.Template.FindName("PART_Track", slider) as Track)?.Thumb;
             if (myThumb != null)
             {
                 myThumb.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(thumb_mouseleftbuttonDown);
