@@ -80,10 +80,10 @@ namespace WinOfflineReader.Commands
 
         private void userInfo_CompleteEvent(object sender, EventArgs e)
         {
-            UserInfoResponseJParser info = sender as UserInfoResponseJParser;
-            if (info == null || info.S != "1")
+            UserInfoResponseJParser info = (UserInfoResponseJParser)sender;
+            if (info.S != "1")
             {
-                notifyError(info == null ? "" : info.E);
+                notifyError(info.E);
                 return;
             }
 
@@ -99,11 +99,8 @@ namespace WinOfflineReader.Commands
             data.Add("institutionId", 0);
             data.Add("last_sync_time", "0");
             data.Add("username", username);
-            if (info.Data != null && info.Data.Length > 0)
-            {
-                data.Add("firstname", info.Data[0].firstName);
-                data.Add("lastname", info.Data[0].lastName);
-            }
+            data.Add("firstname", info.Data[0].firstName);
+            data.Add("lastname", info.Data[0].lastName);
             data.Add("CoverType", "");
 
             DBQueryManager.Instance.accAddUserAccounts(data);

@@ -69,8 +69,6 @@ namespace WinOfflineReader.Commands
         private void resultHandler(AuthResponseJParser response)
         {
             RESTService.Instance.AuthCompletedEvent -= resultHandler;
-            if (response != null && response.S != "1")
-                Console.WriteLine("Logout :: deregisterdevice :: " + response.E);
             logoutCompleted();
         }
 

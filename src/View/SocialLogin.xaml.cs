@@ -64,15 +64,7 @@ namespace WinOfflineReader
             if (IsLogOut || IsGotUserId)
                 return;
 
-            JSONUserInfo user = null;
-            try
-            {
-                user = JsonConvert.DeserializeObject<JSONUserInfo>(e.WebMessageAsJson);
-            }
-            catch (JsonException ex)
-            {
-                Console.WriteLine("SocialLogin :: " + ex.Message);
-            }
+            JSONUserInfo user = JsonConvert.DeserializeObject<JSONUserInfo>(e.WebMessageAsJson);
             if (user == null || string.IsNullOrEmpty(user.uid))
                 return;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Windows.Input;
 using WinOfflineReader.BaseViewModel;
 using WinOfflineReader.Commands;
@@ -30,19 +29,16 @@ namespace WinOfflineReader.ViewModel
         private int itemCount;
         private int currentPageIndex;
         private int totalPages;
-        private IEnumerable<int> pages = new List<int>();
 
         public BSPaginationViewModel()
         {
             NextPage = new NextPageCommand(this);
             PreviousPage = new PreviousPageCommand(this);
-            ListPageChanged = new ListPageChangedCommand(this);
             ItemCount = itemcount;
         }
 
         public ICommand NextPage { get; private set; }
         public ICommand PreviousPage { get; private set; }
-        public ICommand ListPageChanged { get; private set; }
 
         /// <summary>
         /// The setter recounts the pages; it leaves the current page and the window alone.
@@ -82,21 +78,8 @@ namespace WinOfflineReader.ViewModel
         }
 
         /// <summary>
-        /// One-based page numbers around the current page, for the page list.
-        /// </summary>
-        public IEnumerable<int> Pages
-        {
-            get { return pages; }
-            private set
-            {
-                pages = value;
-                RaisePropertyChangedEvent("Pages");
-            }
-        }
-
-        /// <summary>
         /// With loadBooks, moves the window to CurrentPageIndex and loads that page's books.
-        /// Without, only the page list is recounted: the shelf views put the window back to the
+        /// Without, only the pages are recounted: the shelf views put the window back to the
         /// first 20 books whenever they rebuild (bookViewCount), so the current page is kept here
         /// and not read back from booksFrom. The shelf resets it when the count changes.
         /// </summary>
@@ -135,15 +118,6 @@ namespace WinOfflineReader.ViewModel
         private void countPages()
         {
             TotalPages = pagination.getTotalPageCount(PageSize, ItemCount);
-            if (TotalPages > 0)
-            {
-                pagination.Pager(ItemCount, CurrentPageIndex + 1, PageSize);
-                Pages = pagination.Pages;
-            }
-            else
-            {
-                Pages = new List<int>();
-            }
         }
 
         /// <summary>

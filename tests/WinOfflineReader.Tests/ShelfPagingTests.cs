@@ -1,4 +1,4 @@
-// Paging through the bookshelf: the page count and page-number window BSPaginationViewModel takes from BookshelfPagination.
+// Paging through the bookshelf: BookshelfPagination's page count, which BSPaginationViewModel takes, and its page window.
 using System.Linq;
 using WinOfflineReader.Utils;
 using Xunit;
