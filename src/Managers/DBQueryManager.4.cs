@@ -543,7 +543,7 @@ namespace WinOfflineReader.Managers
                         command.CommandText = "UPDATE ioffline_epub_highlight SET highlight_color=@highlight_color, note_text=@note_text, modifieddate=@modifieddate, dataStatus='" + SyncdataStatus.UPDATE.Value + "'  WHERE highlightid =" + item.highlightId.ToString();
                     else
                         command.CommandText = "UPDATE ioffline_epub_highlight SET type=@type,  highlight_color=@highlight_color, note_text=@note_text, modifieddate=@modifieddate, dataStatus='" + SyncdataStatus.OFF.Value + "'  WHERE highlightid =" + item.highlightId.ToString();
-                    command.Parameters.AddWithValue("@modifieddate", item.createddate);
+                    command.Parameters.AddWithValue("@modifieddate", item.modifieddate);
                     command.Parameters.AddWithValue("@type", item.type ?? "");
                     command.Parameters.AddWithValue("@highlight_color", item.highlight_color ?? "");
                     command.Parameters.AddWithValue("@note_text", item.noteDescription ?? "");

@@ -348,7 +348,7 @@ namespace WinOfflineReader.View
         /// <summary>
         /// Each colour image handler shows the "Sel" image for the clicked colour and the "Nor"
         /// image for the other six, then stores that image's Tag as the colour filter. The Tags are
-        /// set in XAML: "nocolor" for N0 and a hex colour for N1 to N6.
+        /// set in XAML: "nocolor" for N0 and the stored highlight_color for N1 to N6.
         /// </summary>
         private void N0_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
@@ -360,7 +360,7 @@ namespace WinOfflineReader.View
             N5.Source = new BitmapImage(new Uri(@"pack://application:,,,/Images/imgHighlightNor104.png"));
             N6.Source = new BitmapImage(new Uri(@"pack://application:,,,/Images/imgHighlightNor105.png"));
             // The Tag is compared case-insensitively with each note's highlight_color, so
-            // "#ffff00" matches "#FFFF00".
+            // "#ffff55" matches "#FFFF55".
             color_code = N0.Tag.ToString();
             NoteSearch();
         }
