@@ -8,7 +8,7 @@ namespace WinOfflineReader.Enum
         public static readonly ContextMenuEvents LastPage = new ContextMenuEvents("LastPage");
         public static readonly ContextMenuEvents CoverPage = new ContextMenuEvents("CoverPage");
         public static readonly ContextMenuEvents ContentPage = new ContextMenuEvents("ContentPage");
-        public static readonly ContextMenuEvents Begenning = new ContextMenuEvents("Beginning");
+        public static readonly ContextMenuEvents Begenning = new ContextMenuEvents("Begenning");
         public static readonly ContextMenuEvents GoToPage = new ContextMenuEvents("GoToPage");
 
         private ContextMenuEvents(string value)

@@ -305,6 +305,7 @@ namespace WinOfflineReader.Managers
         public void startDownload(ePubMediaModel item)
         {
             percentage = 0;
+            mediaPercentage = 0;
             currentItem = null;
             currentItem = item;
 
@@ -424,6 +425,7 @@ namespace WinOfflineReader.Managers
                 // The total so far is kept as the base, so the next part's share is added on top
                 // of it.
                 mediaPercentage = currentItem.downloadPer;
+                percentage = 0;
                 string filename = currentItem.id + "_" + currentIndex.ToString() + Path.GetExtension(currentItem.media[currentIndex - 1].downloadUrl);
                 downloader.LocalDirectory = Directory.GetParent(Path.GetDirectoryName(currentItem.thumbnail)).FullName + "/Video";
                 if (!Directory.Exists(downloader.LocalDirectory)) Directory.CreateDirectory(downloader.LocalDirectory);

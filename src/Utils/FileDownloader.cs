@@ -8,7 +8,9 @@ namespace WinOfflineReader.Utils
 {
     /// <summary>
     /// Downloads the entries of Files over HTTP, one after another, into LocalDirectory on a
-    /// background thread. Every event is raised on that thread.
+    /// background thread. Every event is raised on the thread that created the downloader (through
+    /// its SynchronizationContext, as the views' handlers update controls), or on the background
+    /// thread when that thread had none.
     /// Start fetches each file from its first byte. Pause ends the transfer and keeps the part
     /// already written; Resume asks for the rest with a Range header and appends it (a server
     /// that answers 200 instead of 206 sends the whole file again, which overwrites the part).
@@ -60,6 +62,7 @@ namespace WinOfflineReader.Utils
         private const int ERROR_DISK_FULL = 0x70;
 
         private readonly object sync = new object();
+        private readonly SynchronizationContext context = SynchronizationContext.Current;
         private Transfer current;
         private bool disposed;
 
@@ -123,7 +126,7 @@ namespace WinOfflineReader.Utils
                 IsPaused = true;
                 Abort(current);
             }
-            StateChanged?.Invoke(this, EventArgs.Empty);
+            Raise(() => StateChanged?.Invoke(this, EventArgs.Empty));
         }
 
         public void Resume()
@@ -139,7 +142,7 @@ namespace WinOfflineReader.Utils
                 current = new Transfer { files = previous.files, directory = previous.directory, index = previous.index, resume = true };
                 Launch(current, previous);
             }
-            StateChanged?.Invoke(this, EventArgs.Empty);
+            Raise(() => StateChanged?.Invoke(this, EventArgs.Empty));
         }
 
         public void Stop()
@@ -152,7 +155,7 @@ namespace WinOfflineReader.Utils
                 }
                 IsPaused = false;
             }
-            StateChanged?.Invoke(this, EventArgs.Empty);
+            Raise(() => StateChanged?.Invoke(this, EventArgs.Empty));
         }
 
         /// <summary>
@@ -223,7 +226,7 @@ namespace WinOfflineReader.Utils
                 }
                 if (IsDiskFull(ex))
                 {
-                    FileDownloadNotEnoughSpace?.Invoke(this, EventArgs.Empty);
+                    Raise(() => FileDownloadNotEnoughSpace?.Invoke(this, EventArgs.Empty));
                     if (transfer.cancelled)
                     {
                         return;
@@ -242,11 +245,27 @@ namespace WinOfflineReader.Utils
             }
             if (error != null)
             {
-                FileDownloadFailed?.Invoke(this, error);
+                Raise(() => FileDownloadFailed?.Invoke(this, error));
             }
             if (!transfer.cancelled)
             {
-                Completed?.Invoke(this, EventArgs.Empty);
+                Raise(() => Completed?.Invoke(this, EventArgs.Empty));
+            }
+        }
+
+        /// <summary>
+        /// Sent, not posted, so the worker goes on only after the handler has returned (a handler
+        /// may pause or stop the transfer).
+        /// </summary>
+        private void Raise(Action raise)
+        {
+            if (context != null)
+            {
+                context.Send(_ => raise(), null);
+            }
+            else
+            {
+                raise();
             }
         }
 
@@ -291,7 +310,7 @@ namespace WinOfflineReader.Utils
                     throw new IOException("There is not enough space on the disk.", unchecked((int)0x80070000) | ERROR_DISK_FULL);
                 }
 
-                FileDownloadStarted?.Invoke(this, EventArgs.Empty);
+                Raise(() => FileDownloadStarted?.Invoke(this, EventArgs.Empty));
 
                 using (Stream input = response.GetResponseStream())
                 using (FileStream output = new FileStream(path, offset > 0 ? FileMode.Append : FileMode.Create, FileAccess.Write))
@@ -302,7 +321,7 @@ namespace WinOfflineReader.Utils
                     {
                         output.Write(buffer, 0, read);
                         CurrentFileProgress += read;
-                        ProgressChanged?.Invoke(this, EventArgs.Empty);
+                        Raise(() => ProgressChanged?.Invoke(this, EventArgs.Empty));
                         if (transfer.cancelled)
                         {
                             return false;

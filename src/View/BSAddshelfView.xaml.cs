@@ -81,6 +81,10 @@ namespace WinOfflineReader.View
                     }
                     else if (action == Enum.AddshelfEvent.ADDSHELFWITHBOOK.Value)
                     {
+                        // A single book's menu hands its dams_id, site_id and user_id instead of
+                        // SelectedBooks.
+                        if (dams_id != null)
+                            SelectedBooks.Add(new BSBookModel() { dams_id = dams_id, site_id = Convert.ToInt64(site_id), user_id = user_id });
                         ViewModel.BookShelfViewModel.Instance.Books = SelectedBooks;
                         item.AddShelfTitle = shelfName.Text.Trim();
                         ViewModel.BookShelfViewModel.Instance.addShelf(Enum.AddshelfEvent.ADDSHELFWITHBOOK.Value, item);

@@ -38,6 +38,7 @@ namespace WinOfflineReader.View
         public BSBookThumbView()
         {
             InitializeComponent();
+            ((System.Collections.Specialized.INotifyCollectionChanged)BookThumbPanel.Items).CollectionChanged += BookThumbPanel_CollectionChanged;
         }
 
         /// <summary>
@@ -53,15 +54,17 @@ namespace WinOfflineReader.View
         }
 
         /// <summary>
-        /// Rows of the list layout were added or removed: as when the sort box loads, an empty
-        /// shelf shows its note and disables sorting.
+        /// Tiles of the panel, or rows of the list layout, were added or removed: as when the sort
+        /// box loads, an empty shelf shows its note and disables sorting. In the list layout the
+        /// panel's one item is the list control, so its rows are counted.
         /// </summary>
         private void BookThumbPanel_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             ItemCollection rows = sender as ItemCollection;
             if (rows == null)
                 return;
-            if (rows.Count > 0)
+            BSBookListView list = rows.Count > 0 ? rows[0] as BSBookListView : null;
+            if ((list != null ? list.InnerListView.Items.Count : rows.Count) > 0)
             {
                 EmptyShelf.Visibility = Visibility.Hidden;
                 allBooks.IsEnabled = true;

@@ -254,7 +254,7 @@ namespace WinOfflineReader.View
         {
             GeckoWebBrowser web = sender as GeckoWebBrowser;
             string clickedLnk = web.StatusText;
-            string link = "";
+            string link = null;
             if (web.StatusText != null)
             {
                 string httpLinkUrl = @"http://";

@@ -449,7 +449,7 @@ namespace WinOfflineReader.View
 
             publishers = new ObservableCollection<publisherListwithCategory>();
             // A remembered category rebuilds only that one group. The combo box then holds that
-            // group and "All", and SelectedIndex is not reset.
+            // group and "All", and the group is selected again, which fills PublisherList.
             if (OfflineModel.Instance.currentCategory != null)
             {
                 category = OfflineModel.Instance.currentCategory;
@@ -531,6 +531,7 @@ namespace WinOfflineReader.View
 
                 categories.ItemsSource = null;
                 categories.ItemsSource = (from a in publisher orderby a.category_order ascending select a);
+                categories.SelectedIndex = 1;
             }
             else
             {

@@ -973,6 +973,7 @@ namespace WinOfflineReader.View
                    media.BookShelfRef = bsView;
                    media.loadBrowser();
                    ViewGrid.Children.Add(media);
+                   progressRing.IsActive = false;
                    this.UpdateLayout();
                        }));
                    

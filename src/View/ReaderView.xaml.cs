@@ -531,6 +531,9 @@ namespace WinOfflineReader.View
                     BP.highlightView.modeChange();
                 }
             }
+            // The popped-out panel, when there is one, follows the new mode too.
+            if (pop != null)
+                pop.UpdateOnModeChange();
             if (rbottombar.pageSlider != null)
                 rbottombar.pageSlider.Style = (Style)res["Horizontal_Slider"];
             rbottombar.Resources.MergedDictionaries.Clear();

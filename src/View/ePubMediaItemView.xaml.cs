@@ -93,11 +93,12 @@ namespace WinOfflineReader.View
         {
             try
             {
-                // Climbs from the owning ListView through seven more Parent links to reach the
-                // ePubMediaView. Any change to that nesting makes a cast throw, and the empty
-                // catch then turns this handler into a no-op.
+                // Climbs from the owning ListView through five more Parent links (Listgrid,
+                // ListgridBorder, readerGrid, the root grid, then the ePubMediaView itself). Any
+                // change to that nesting makes a cast throw, and the empty catch then turns this
+                // handler into a no-op.
                 DependencyObject parent = (ListView)this.Parent;
-                for (int level = 0; level < 7; level++)
+                for (int level = 0; level < 5; level++)
                 {
                     parent = ((FrameworkElement)parent).Parent;
                 }

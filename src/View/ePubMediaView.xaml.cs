@@ -666,6 +666,7 @@ namespace WinOfflineReader.View
             if (webBrowserVideo == null)
             {
                 webBrowserVideo = new GeckoWebBrowser();
+                webBrowserVideo.ShowContextMenu += webBrowser1_ShowContextMenu;
                 GeckoPreferences.User["full-screen-api.enabled"] = true;
             }
 
@@ -678,6 +679,7 @@ namespace WinOfflineReader.View
 
             HTMLPlayerGrid.Children.Clear();
             HTMLPlayerGrid.Children.Add(html5Host);
+            webBrowserVideo.Navigate(turl);
 
             HTMLPlayerGrid.Focusable = false;
 
