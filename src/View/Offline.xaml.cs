@@ -710,6 +710,7 @@ namespace WinOfflineReader.View
 
                             ViewGrid.Children.Clear();
                             ViewGrid.Children.Add(pview);
+                            progressRing.IsActive = false;
                             this.Title = ReaderViewModel.Instance.Book.title;
                             }));
 
