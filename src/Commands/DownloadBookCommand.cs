@@ -556,9 +556,9 @@ namespace WinOfflineReader.Commands
         }
 
         /// <summary>
-        /// Text and audio files are encrypted into a copy with "i" appended to the name, and only
-        /// for licensed or scholar books. Images are encrypted in place, except for
-        /// assets\css\logo.png.
+        /// Text and audio files are encrypted through a copy with "i" appended to the name, which
+        /// then replaces the file, and only for licensed or scholar books. Images are encrypted in
+        /// place, except for assets\css\logo.png.
         /// </summary>
         private void encryptEpubContent(string path)
         {

@@ -63,7 +63,7 @@ namespace WinOfflineReader.Commands
 
 
             // For this reader build the request carries four extra values after SiteID: user name,
-            // institution info, OS version and OS name. It also uses a different request template.
+            // institution info, OS name and OS version. It also uses a different request template.
             if (OfflineModel.Instance.pub_Name == Resources.zalleNor_Reader)
             {
                 String[] argsArray1 = {
@@ -78,8 +78,8 @@ namespace WinOfflineReader.Commands
 			                        EntitlementModel.Instance.SiteID, //SiteId
                                     EntitlementModel.Instance.userName,
                                     EntitlementModel.Instance.InstitutionInfo,
-                                    OfflineModel.Instance.osVersion,
-            					    OfflineModel.Instance.systemOs
+                                    OfflineModel.Instance.systemOs,
+            					    OfflineModel.Instance.osVersion
 			                  };
 
                 Console.WriteLine("EntitlementGetFileCommand() :: GetEntitlementFile :: " + apiUrl + " :: " + argsArray);

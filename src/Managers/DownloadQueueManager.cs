@@ -209,6 +209,9 @@ namespace WinOfflineReader.Managers
                     bSBookModel.foreground = Brushes.Red;
                 }
                 bSBookModel.download_date = sender.download_date;
+                // The key the download has just stored (for cp books "bk|||biv"), which the read
+                // button hands to the reader.
+                bSBookModel.decryption_key = DBQueryManager.Instance.bsGetBookKey(sender.dams_id, sender.site_id.ToString(), bSBookModel.user_id);
                 BSBookModel bSBookModel2 = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel x) => x.site_id == sender.site_id && x.dams_id == sender.dams_id.ToString());
                 if (bSBookModel2 != null)
                 {

@@ -10,8 +10,9 @@ namespace WinOfflineReader.Utils
     /// SymetricDEncrypt: the UTF-8 bytes of the text are copied into 16 zero-filled bytes, and
     /// when no IV is given the key bytes serve as the IV. Cipher text is Base64.
     /// The flag chooses the padding: true is PKCS7, false is zero padding (as the cp files
-    /// that SymetricDEncrypt.DecryptFile reads). Decrypting PKCS7 text that is not PKCS7-padded
-    /// throws, which is what the callers' retry with the other flag catches.
+    /// that SymetricDEncrypt.DecryptFile reads). DecryptCp throws on text that does not decrypt
+    /// (PKCS7 text that is not PKCS7-padded, for one), which EntitlementGetFileCommand's retry
+    /// with the other flag catches; Decrypt returns null instead, which its callers test for.
     /// </summary>
     public class AESEncryption
     {
@@ -44,7 +45,14 @@ namespace WinOfflineReader.Utils
 
         public string Decrypt(string text, string key, string mode, bool pkcs7Padding)
         {
-            return DecryptCp(text, key, "", mode, pkcs7Padding);
+            try
+            {
+                return DecryptCp(text, key, "", mode, pkcs7Padding);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>
