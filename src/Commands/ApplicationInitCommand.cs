@@ -66,7 +66,6 @@ namespace WinOfflineReader.Commands
             {
                 SetServerTimeCommand serverTimeCom = new SetServerTimeCommand();
                 serverTimeCom.CompleteEvent += new Complete(serverTimeCom_CompleteEvent);
-                serverTimeCom.execute();
 
                 syncBookshelfCommand = new SyncBookshelfCommand();
                 syncBookshelfCommand.CompleteEvent += new Complete(syncBookshelfCommand_CompleteEvent);

@@ -194,7 +194,9 @@ namespace WinOfflineReader.Commands
                     }
                     else if (results.ErrorCode == "REN3039" || results.Message == "titles are not subscribe for Institution")
                     {
-                        syncCompleted();
+                        // This reply arrives on a network thread, and syncCompleted touches the
+                        // main window, so it runs on the UI thread as the worker hand-off does.
+                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(syncCompleted));
                     }
                     else
                     {
@@ -812,7 +814,9 @@ namespace WinOfflineReader.Commands
                         }
                         else
                         {
-                            syncCompleted();
+                            // execute may run this on a pool thread, and syncCompleted touches the
+                            // main window, so it runs on the UI thread.
+                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(syncCompleted));
                         }
                     }
                 }
