@@ -535,7 +535,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex)
                 {
                     System.Console.WriteLine("Message :-40-: " + ex.ToString());
-                    if (OfflineModel.Instance.publisher_branding == Resources.BRIVILIO)
+                    if (OfflineModel.Instance.publisher_branding == Resources.BRIVILIO && OfflineModel.Instance.Login)
                     {
                         if (null != AuthCompletedEvent_BRIVILIO) AuthCompletedEvent_BRIVILIO(null);
                     }
@@ -2844,6 +2844,7 @@ namespace WinOfflineReader.Services
                     {
                         requestStream.Write(bytePost, 0, bytePost.Length);
                     }
+                    request.GetResponse().Close();
 
                 }
 
@@ -2927,6 +2928,7 @@ namespace WinOfflineReader.Services
                 {
                     requestStream.Write(bytePost, 0, bytePost.Length);
                 }
+                request.GetResponse().Close();
 
             }
 
@@ -3027,6 +3029,7 @@ namespace WinOfflineReader.Services
                     {
                         requestStream.Write(bytePost, 0, bytePost.Length);
                     }
+                    request.GetResponse().Close();
 
                 }
 

@@ -826,6 +826,9 @@ namespace WinOfflineReader.View
             // Removing a new delegate works because delegates compare equal by target and method.
             RESTService.Instance.ResetPasswordCompletedEvent_BRIVILIO -= new RESTService.BRIVILIO_ResetPasswordCompletedEvent(resultHandler);
 
+            // The reply arrives on a network thread; the form is changed on the UI thread.
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            {
             if (response != null)
             {
                 // Only the exact status "Success" counts as sent. Any other non-null response puts
@@ -863,7 +866,7 @@ namespace WinOfflineReader.View
                 System.Console.WriteLine("Error Message Of forget password.");
 
             }
-
+            }));
         }
 
         /// <summary>
