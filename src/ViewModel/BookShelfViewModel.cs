@@ -133,13 +133,7 @@ namespace WinOfflineReader.ViewModel
         /// </summary>
         internal void addBooks(string dams_id, string user_id, string site_id, AddShlefModel item)
         {
-            AddshelfCommand addshelfCommand = new AddshelfCommand();
-            addshelfCommand.action = AddshelfEvent.ADDBOOK.Value;
-            addshelfCommand.item = item;
-            addshelfCommand.dams_id = dams_id;
-            addshelfCommand.user_id = user_id;
-            addshelfCommand.site_id = site_id;
-            execute(addshelfCommand);
+            shelfBook(AddshelfEvent.ADDBOOK.Value, dams_id, user_id, site_id, item);
         }
 
         /// <summary>
@@ -147,8 +141,13 @@ namespace WinOfflineReader.ViewModel
         /// </summary>
         internal void deleteShelfBokk(string dams_id, string user_id, string site_id, AddShlefModel item)
         {
+            shelfBook(AddshelfEvent.DELETESHELFBOOK.Value, dams_id, user_id, site_id, item);
+        }
+
+        private void shelfBook(string action, string dams_id, string user_id, string site_id, AddShlefModel item)
+        {
             AddshelfCommand addshelfCommand = new AddshelfCommand();
-            addshelfCommand.action = AddshelfEvent.DELETESHELFBOOK.Value;
+            addshelfCommand.action = action;
             addshelfCommand.item = item;
             addshelfCommand.dams_id = dams_id;
             addshelfCommand.user_id = user_id;
