@@ -289,14 +289,12 @@ namespace WinOfflineReader.Commands
                     sync.site_id = BookShelfViewModel.Instance.Accounts[i].site_id.ToString();
                     sync.CompleteEvent += new WinOfflineReader.Commands.AbstractCommand.Complete(this.PDFBookmarkSyncCompleted);
                     Console.WriteLine(i.ToString()+ " uid :: "+ sync.uid + " site_id :: "+ sync.site_id);
-                    // Each account's bookmark sync runs on its own pool thread. The thread name
-                    // includes uid and site_id to tell them apart, and exceptions are only written
-                    // to the console.
+                    // Each account's bookmark sync runs on its own pool thread, and exceptions are
+                    // only written to the console.
                     System.Threading.ThreadPool.QueueUserWorkItem(_ =>
                     {
                         try
                         {
-                            System.Threading.Thread.CurrentThread.Name = "SYNC " + sync.uid + " " + sync.site_id;
                             sync.execute();
                         }
                         catch (Exception ex)

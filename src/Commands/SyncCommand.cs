@@ -25,7 +25,6 @@ namespace WinOfflineReader.Commands
         public string site_id;
         public Hashtable data;
         public string action;
-        private string[] SyncThreadName;
 
         public string personalizationBaseUrl;
         public string bookmarkBaseUrl;
@@ -1160,18 +1159,9 @@ namespace WinOfflineReader.Commands
                                 synNoteParameters.Add(response.Data.insertRecord[i]);
                         }
 
-                        // DB writes need the uid and site id taken from the current thread name,
-                        // which is split on spaces and read at indexes 1 and 2. An unnamed thread
-                        // skips the write without an error. A name with fewer than three parts
-                        // throws and is caught below.
-                        if (Thread.CurrentThread.Name != null)
-                        {
-                            SyncThreadName = splitSyncThreadName(Thread.CurrentThread.Name);
-                            Console.WriteLine("epubAddNoteSync :: " + SyncThreadName[1] + " // " + SyncThreadName[2]);
-                            Console.WriteLine("epubAddNoteSync :: " + uid + " // " + site_id);
-                            if (synNoteParameters.Count > 0)
-                                DBQueryManager.Instance.epubAddNoteSync(SyncThreadName[1], SyncThreadName[2], synNoteParameters, response.TimeStamp);
-                        }
+                        Console.WriteLine("epubAddNoteSync :: " + uid + " // " + site_id);
+                        if (synNoteParameters.Count > 0)
+                            DBQueryManager.Instance.epubAddNoteSync(uid, site_id, synNoteParameters, response.TimeStamp);
                     }
                     catch (Exception ex)
                     {
@@ -1267,15 +1257,10 @@ namespace WinOfflineReader.Commands
                                     }
                                 }
                             }
-                            if (Thread.CurrentThread.Name != null)
-                            {
-                                SyncThreadName = splitSyncThreadName(Thread.CurrentThread.Name);
-                                Console.WriteLine("epubUpdateBookmarkSync :: " + SyncThreadName[1] + " // " + SyncThreadName[2]);
-                                Console.WriteLine("epubUpdateBookmarkSync :: " + uid + " // " + site_id);
-                                // Unlike the note insert path, this runs even when the list is
-                                // empty, with the response TimeStamp passed along.
-                                DBQueryManager.Instance.epubUpdateBookmarkSync(SyncThreadName[1], SyncThreadName[2], syncPDFBookmarkParameters, results.TimeStamp);
-                            }
+                            Console.WriteLine("epubUpdateBookmarkSync :: " + uid + " // " + site_id);
+                            // Unlike the note insert path, this runs even when the list is
+                            // empty, with the response TimeStamp passed along.
+                            DBQueryManager.Instance.epubUpdateBookmarkSync(uid, site_id, syncPDFBookmarkParameters, results.TimeStamp);
                             
                         }
                         catch (Exception ex)
@@ -1363,14 +1348,9 @@ namespace WinOfflineReader.Commands
                             if (response.Data.insertRecord[i].serverId != "")
                                 synBookmarkParameters.Add(response.Data.insertRecord[i]);
                         }
-                        if (Thread.CurrentThread.Name != null)
-                        {
-                            SyncThreadName = splitSyncThreadName(Thread.CurrentThread.Name);
-                            Console.WriteLine("epubAddBookmarkSync :: " + SyncThreadName[1] + " // " + SyncThreadName[2]);
-                            Console.WriteLine("epubAddBookmarkSync :: " + uid + " // " + site_id);
-                            if (synBookmarkParameters.Count > 0)
-                                DBQueryManager.Instance.epubAddBookmarkSync(SyncThreadName[1], SyncThreadName[2], synBookmarkParameters, response.TimeStamp);
-                        }
+                        Console.WriteLine("epubAddBookmarkSync :: " + uid + " // " + site_id);
+                        if (synBookmarkParameters.Count > 0)
+                            DBQueryManager.Instance.epubAddBookmarkSync(uid, site_id, synBookmarkParameters, response.TimeStamp);
                         
                     }
                     catch (Exception ex)
@@ -1517,13 +1497,8 @@ namespace WinOfflineReader.Commands
 
 
                         }
-                        if (Thread.CurrentThread.Name != null)
-                        {
-                            SyncThreadName = splitSyncThreadName(Thread.CurrentThread.Name);
-                            Console.WriteLine("pdfAddNotesSync :: " + SyncThreadName[1] + " // " + SyncThreadName[2]);
-                            Console.WriteLine("pdfAddNotesSync :: " + uid + " // " + site_id);
-                            DBQueryManager.Instance.pdfAddNotesSync(SyncThreadName[1], SyncThreadName[2], SyncPDFNoteDetailedParametersPayload, response.TimeStamp);
-                        }
+                        Console.WriteLine("pdfAddNotesSync :: " + uid + " // " + site_id);
+                        DBQueryManager.Instance.pdfAddNotesSync(uid, site_id, SyncPDFNoteDetailedParametersPayload, response.TimeStamp);
                         
                     }
                     catch (Exception ex)
@@ -1586,13 +1561,8 @@ namespace WinOfflineReader.Commands
                             }
                             
                         }
-                        if (Thread.CurrentThread.Name != null)
-                        {
-                            SyncThreadName = splitSyncThreadName(Thread.CurrentThread.Name);
-                            Console.WriteLine("pdfUpdateNotesSync :: " + SyncThreadName[1] + " // " + SyncThreadName[2]);
-                            Console.WriteLine("pdfUpdateNotesSync :: " + uid + " // " + site_id);
-                            DBQueryManager.Instance.pdfUpdateNotesSync(SyncThreadName[1], SyncThreadName[2], SyncPDFNoteDetailedParametersPayload, response.TimeStamp);
-                        }
+                        Console.WriteLine("pdfUpdateNotesSync :: " + uid + " // " + site_id);
+                        DBQueryManager.Instance.pdfUpdateNotesSync(uid, site_id, SyncPDFNoteDetailedParametersPayload, response.TimeStamp);
                     }
                     catch (Exception ex)
                     {
@@ -1775,13 +1745,8 @@ namespace WinOfflineReader.Commands
                                     }
                                 }
                             }
-                            if (Thread.CurrentThread.Name != null)
-                            {
-                                SyncThreadName = splitSyncThreadName(Thread.CurrentThread.Name);
-                                Console.WriteLine("pdfAddNotesSync :: " + SyncThreadName[1] + " // " + SyncThreadName[2]);
-                                Console.WriteLine("pdfAddNotesSync :: " + uid + " // " + site_id);
-                                DBQueryManager.Instance.pdfAddNotesSync(SyncThreadName[1], SyncThreadName[2], synNoteParameters, response.TimeStamp);
-                            }
+                            Console.WriteLine("pdfAddNotesSync :: " + uid + " // " + site_id);
+                            DBQueryManager.Instance.pdfAddNotesSync(uid, site_id, synNoteParameters, response.TimeStamp);
                           
                         }
                         catch (Exception ex)
@@ -1853,13 +1818,8 @@ namespace WinOfflineReader.Commands
                                     }
                                 }
                             }
-                            if (Thread.CurrentThread.Name != null)
-                            {
-                                SyncThreadName = splitSyncThreadName(Thread.CurrentThread.Name);
-                                Console.WriteLine("pdfAddNotesSync :: " + SyncThreadName[1] + " // " + SyncThreadName[2]);
-                                Console.WriteLine("pdfAddNotesSync :: " + uid + " // " + site_id);
-                                DBQueryManager.Instance.pdfUpdateNotesSync(SyncThreadName[1], SyncThreadName[2], synNoteParameters, response.TimeStamp);
-                            }
+                            Console.WriteLine("pdfAddNotesSync :: " + uid + " // " + site_id);
+                            DBQueryManager.Instance.pdfUpdateNotesSync(uid, site_id, synNoteParameters, response.TimeStamp);
 
                         }
                         catch (Exception ex)
@@ -1992,14 +1952,9 @@ namespace WinOfflineReader.Commands
                             if (response.Data.insertRecord[i].ToString() != "" && dupItems.Count()==0)
                                 synBookmarkParameters.Add(response.Data.insertRecord[i]);
                         }
-                        if (Thread.CurrentThread.Name != null)
-                        {
-                            SyncThreadName = splitSyncThreadName(Thread.CurrentThread.Name);
-                            Console.WriteLine("pdfAddBookmarkSync :: " + SyncThreadName[1] + " // " + SyncThreadName[2]);
-                            Console.WriteLine("pdfAddBookmarkSync :: " + uid + " // " + site_id);
-                            if (synBookmarkParameters.Count > 0)
-                                DBQueryManager.Instance.pdfAddBookmarkSync(SyncThreadName[1], SyncThreadName[2], synBookmarkParameters, response.TimeStamp);
-                        }
+                        Console.WriteLine("pdfAddBookmarkSync :: " + uid + " // " + site_id);
+                        if (synBookmarkParameters.Count > 0)
+                            DBQueryManager.Instance.pdfAddBookmarkSync(uid, site_id, synBookmarkParameters, response.TimeStamp);
 
                     }
                     catch (Exception ex)
@@ -2044,14 +1999,6 @@ namespace WinOfflineReader.Commands
         }
         #endregion Responce Handlers for (Scholar)
         #region Common methods
-        /// <summary>
-        /// The thread name is expected to be space-separated, with uid and site id at positions 1
-        /// and 2. For example, "Sync 42 7" gives uid "42" and site "7".
-        /// </summary>
-        private string[] splitSyncThreadName(string p)
-        {
-            return p.Split(' ');
-        }
 
 
         #endregion Common methods

@@ -162,7 +162,6 @@ namespace WinOfflineReader.Managers
                         // Institutional accounts get no sync here. Every other user type does.
                         if (data["userType"].ToString() != AccountType.INSTITUTIONAL.Value) // For normal user
                         {
-                            Thread.CurrentThread.Name = "SYNC " + sync.uid + " " + sync.site_id;
                             sync.execute();
                         }
                     }

@@ -267,9 +267,6 @@ namespace WinOfflineReader.View
                 c.uid = uid;
                 c.site_id = siteid;
                 c.action = "";
-                // The thread is named after the account so that the background sync can be
-                // identified while it runs.
-                Thread.CurrentThread.Name = "SYNC " + c.uid + " " + c.site_id;
                 c.execute();
             });
             // Get Thumbnail DamsID.

@@ -497,8 +497,7 @@ namespace WinOfflineReader.View
                 siteid = BookShelfViewModel.Instance.AccountsNor[indx].site_id.ToString();
             }
 
-            // The final sync runs on its own pool thread. The thread name carries the user and
-            // site ids so the sync thread can be told apart.
+            // The final sync runs on its own pool thread.
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 SyncCommand sync = new SyncCommand();
@@ -506,7 +505,6 @@ namespace WinOfflineReader.View
                 sync.uid = uid;
                 sync.site_id = siteid;
                 sync.action = "";
-                Thread.CurrentThread.Name = "SYNC " + sync.uid + " " + sync.site_id;
                 sync.execute();
             });
 
