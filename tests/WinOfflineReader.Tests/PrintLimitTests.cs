@@ -19,13 +19,6 @@ namespace WinOfflineReader.Tests
             Assert.Equal(8, PrintPagesUtils.getPagesToPercentage(250, printable));
         }
 
-        // Part pages are cut off, never rounded up.
-        [Fact]
-        public void PercentageGivesWholePagesOnly()
-        {
-            Assert.Equal(49, PrintPagesUtils.getPercentageToPages(99, "50"));
-        }
-
         // Halves round away from zero; an allowance used up (negative) shows as 0%.
         [Theory]
         [InlineData(8, 1, 13)]

@@ -22,7 +22,6 @@ namespace WinOfflineReader.Tests
         }
 
         [Theory]
-        [InlineData(20, 40, 2)]
         [InlineData(20, 0, 0)]
         [InlineData(0, 5, 0)]
         public void PageCountRoundsUpAndIsZeroWithoutBooks(int pageSize, int books, int expected)

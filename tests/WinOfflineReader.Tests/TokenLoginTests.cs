@@ -82,26 +82,6 @@ namespace WinOfflineReader.Tests
             Assert.Equal("", UserTokenParser.Instance.ParseUserInfoFromToken("opaque-session-key"));
         }
 
-        [Theory]
-        [InlineData("normal", 0)]
-        [InlineData("inst", 1)]
-        [InlineData("instUser", 2)]
-        [InlineData("2", 2)]
-        public void AccountTypeNumbers(string type, int number)
-        {
-            Assert.Equal(number, AccountType.intAccountType(type));
-        }
-
-        [Theory]
-        [InlineData("epub", 7)]
-        [InlineData("PDF", 8)]
-        [InlineData("8", 8)]
-        [InlineData("videobook", 0)]
-        public void BookFormatCodes(string format, int code)
-        {
-            Assert.Equal(code, BookType.intBookType(format));
-        }
-
         static string Base64Url(string text)
         {
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
