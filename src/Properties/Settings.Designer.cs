@@ -27,7 +27,7 @@ namespace WinOfflineReader.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.DefaultSettingValueAttribute("{}")]
         public string printUserInfo {
             get {
                 return ((string)(this["printUserInfo"]));

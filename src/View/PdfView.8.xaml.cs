@@ -801,5 +801,16 @@ namespace WinOfflineReader.View
             TextBlock tb = sender as TextBlock;
             FormatText(ref tb, SearchText.Text.Trim(), FontWeights.Normal);
         }
+
+        private void baseList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            PDFSearchModel result = baseList.SelectedItem as PDFSearchModel;
+            if (result != null)
+            {
+                var child = (PDFViewControl)PDFGrid.Children[0];
+                child.Current_View.SetCurrentPage((int)result.PageNo);
+                child.Current_View.Select(result.highlights);
+            }
+        }
     }
 }

@@ -382,6 +382,16 @@ namespace pdftron.PDF
             return true;
         }
 
+        /// <summary>
+        /// Selects the places a search match covers. The stand-in's search finds nothing, so
+        /// Highlights hold no places: the selection is cleared and false returned.
+        /// </summary>
+        public bool Select(Highlights highlights)
+        {
+            ClearSelection();
+            return false;
+        }
+
         public bool HasSelectionOnPage(int page_num)
         {
             return selection_begin != -1 && page_num >= selection_begin && page_num <= selection_end;
