@@ -123,7 +123,7 @@ namespace WinOfflineReader.View
             }
             get
             {
-                return "0";
+                return gotoPage.Text;
             }
         }
 

@@ -3232,6 +3232,8 @@ namespace WinOfflineReader.View
         internal void loadReader()
         {
             bookmarklistloaded = false;  // Set to true when ReadInitCommand completes..
+            // The shelf search shares this field; the book opens with no search term.
+            OfflineModel.Instance.currentSearch = "";
             doc.loadReaderView();
             // A single-chapter book hides the bottom bar entirely.
             if (ReaderViewModel.Instance.totalChapter() > 1)

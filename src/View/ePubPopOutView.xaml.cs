@@ -273,7 +273,11 @@ namespace WinOfflineReader.View
         {
             bk.loadToc();
             bk.ModeChange(null);
+            // Armed around the code's own selection, so tocClickedEvent consumes it without
+            // navigating.
+            bk.tocView.TOCinitialized = true;
             bk.tocView.setSelectNode();
+            bk.tocView.TOCinitialized = false;
             UpdateBsMediaViewBackground();
         }
         /// <summary>
