@@ -61,6 +61,9 @@ namespace WinOfflineReader.Commands
                 long currentTimeStamp = DateConversion.Instance.convertDateGMT(null);
                 DateCheckOffline.Instance.updateLocalTime(currentTimeStamp);
                 getBooksDetails();
+                // No sync runs to stop the busy ring that App.Application_Startup starts after
+                // this chain; it stops once the start has finished.
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => ((Offline)Application.Current.MainWindow).progressRing.IsActive = false));
             }
             else
             {
@@ -263,6 +266,12 @@ namespace WinOfflineReader.Commands
 
         private void updatedbooksDetails_CompleteEvent(object sender, EventArgs e)
         {
+            // The shelf on show is reloaded and drawn with what the sync stored.
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (OfflineModel.Instance.currentPage == Screen.BOOKSHELF.Value)
+                    BSShelvesBookPanelView.Instance.loadPaginationView(true);
+            }));
             getBooksDetails();
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Data.SQLite;
+using System.Linq;
 using System.Windows.Media;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
@@ -66,13 +67,32 @@ namespace WinOfflineReader.Managers
         }
 
         /// <summary>
-        /// Builds a BSBookModel for each row of a shelf query and puts the list into
-        /// BooksViewModel.BookArrColl. Status, cover and expiry are worked out as in
+        /// The stored book with this dams_id, whatever page of the shelf is shown; null when none
+        /// is stored.
+        /// </summary>
+        public BSBookModel bsGetBook(string damsId)
+        {
+            DataTable dt = QueryTable("SELECT " + bsBookColumns + " " + bsBookJoin + " AND b.dams_id=@damsId;", new SQLiteParameter("@damsId", damsId));
+            BSBookModel book = bsReadBooks(dt, "bsGetBook").FirstOrDefault();
+            dt.Dispose();
+            return book;
+        }
+
+        /// <summary>
+        /// Puts the books of a shelf query into BooksViewModel.BookArrColl.
+        /// </summary>
+        public void bsUpdateData(DataTable dt, string caller)
+        {
+            BooksViewModel.Instance.BookArrColl = bsReadBooks(dt, caller);
+        }
+
+        /// <summary>
+        /// Builds a BSBookModel for each row. Status, cover and expiry are worked out as in
         /// bsGetSearchAllBooks: a row whose subscription has ended is marked expired (removed when
         /// CP is set) in the database too, except for the three named readers. caller only goes
         /// to the log.
         /// </summary>
-        public void bsUpdateData(DataTable dt, string caller)
+        private ObservableCollection<BSBookModel> bsReadBooks(DataTable dt, string caller)
         {
             Console.WriteLine("bsUpdateData <= " + caller);
             // The reference "now" is the recorded clock time, never earlier than today.
@@ -268,7 +288,7 @@ namespace WinOfflineReader.Managers
                     insightTenantId = col("insightTenant_id"),
                 });
             }
-            BooksViewModel.Instance.BookArrColl = model;
+            return model;
         }
 
         /// <summary>

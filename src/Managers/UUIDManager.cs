@@ -1,11 +1,11 @@
 using System;
 using System.Collections;
-using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
+using WinOfflineReader.View;
 using WinOfflineReader.ViewModel;
 
 namespace WinOfflineReader.Managers
@@ -88,20 +88,22 @@ namespace WinOfflineReader.Managers
 
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
             {
-                // A book from a .ipef file that is not stored yet is added with its account, and
-                // the shelf is reloaded to show it.
+                // A book from a .ipef file that is not stored yet is added with its account; the
+                // book counts and the shelf on show are reloaded.
                 if (DBQueryManager.Instance.bscheckCPBook(damsId).Rows.Count == 0)
                 {
                     new EntitleSyncBookshelfCommand().execute();
                     DBQueryManager.Instance.bsinsertBookToTable(book);
                     DBQueryManager.Instance.bsinsertuserBooks(book);
-                    BooksViewModel.Instance.GetAllBooks();
+                    BooksViewModel.Instance.GetBooks(ShelvesEvent.ALLBOOKS.Value, null);
+                    if (OfflineModel.Instance.currentPage == Screen.BOOKSHELF.Value)
+                        BSShelvesBookPanelView.Instance.loadPaginationView(true);
                 }
                 else
                 {
                     DBQueryManager.Instance.bsUpdateUserBooks(book);
                 }
-                BSBookModel model = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == damsId);
+                BSBookModel model = DBQueryManager.Instance.bsGetBook(damsId);
                 if (model != null)
                 {
                     model.filepath = entitlement.resourceZipPath;

@@ -4,6 +4,7 @@ using WinOfflineReader.BaseViewModel;
 using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
+using WinOfflineReader.View;
 
 namespace WinOfflineReader.ViewModel
 {
@@ -17,6 +18,7 @@ namespace WinOfflineReader.ViewModel
         private ObservableCollection<AccountModel> accountsNor = new ObservableCollection<AccountModel>();
         private ObservableCollection<AddShlefModel> addShelfColl = new ObservableCollection<AddShlefModel>();
         private ObservableCollection<BSBookModel> books = new ObservableCollection<BSBookModel>();
+        private bool shelfOnShowDeleted;
 
         /// <summary>
         /// Every account of every type; Accounts reads and replaces this same collection.
@@ -124,6 +126,9 @@ namespace WinOfflineReader.ViewModel
             {
                 addshelfCommand.SelectedBooks = Books;
             }
+            // Read before the command runs: the shelves' rebuild that follows a delete reselects
+            // another shelf.
+            shelfOnShowDeleted = action == AddshelfEvent.DELETESHELF.Value && OfflineModel.Instance.ShelvesEvent == ShelvesEvent.GETSHELFBOOKS.Value && OfflineModel.Instance.currentShelfID == item.AddShelfId;
             execute(addshelfCommand);
         }
 
@@ -162,9 +167,14 @@ namespace WinOfflineReader.ViewModel
             addshelfCommand.execute();
         }
 
+        /// <summary>
+        /// Raised for DELETESHELF alone: once the shelf on show is deleted, the shelf view goes
+        /// back to Books.
+        /// </summary>
         private void addshelfCommand_CompleteEvent(object sender, EventArgs e)
         {
-
+            if (shelfOnShowDeleted)
+                ShelvesView.Instance.shelvesList.SelectedIndex = 0;
         }
 
         private void addshelfCommand_ErrorEvent(string msg)

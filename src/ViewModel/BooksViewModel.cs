@@ -1,9 +1,11 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Windows;
 using WinOfflineReader.BaseViewModel;
 using WinOfflineReader.Commands;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
+using WinOfflineReader.View;
 
 namespace WinOfflineReader.ViewModel
 {
@@ -23,6 +25,7 @@ namespace WinOfflineReader.ViewModel
         private int videoBookCount;
         private int readingNowCount;
         private int searchBookCount;
+        private bool drawQueued;
 
         /// <summary>
         /// Created on first access and shared afterwards.
@@ -123,22 +126,31 @@ namespace WinOfflineReader.ViewModel
             }
         }
 
+        /// <summary>
+        /// Loads the books of a shelf picked in the shelf list and draws them once loaded.
+        /// </summary>
         internal void GetBooks(string shelvesEvent)
         {
-            GetBooks(shelvesEvent, null);
+            GetBooks(shelvesEvent, null, true);
         }
 
         /// <summary>
-        /// Loads the books of the shelf event. Only PUBLISHERBOOKS reads the account, and needs
-        /// one; the other events take null. An event no branch of BooksDetailsCommand knows loads
-        /// nothing.
+        /// Loads the books of the shelf event; its callers draw them. Only PUBLISHERBOOKS reads
+        /// the account, and needs one; the other events take null. An event no branch of
+        /// BooksDetailsCommand knows loads nothing.
         /// </summary>
         internal void GetBooks(string shelvesEvent, AccountModel account)
+        {
+            GetBooks(shelvesEvent, account, false);
+        }
+
+        private void GetBooks(string shelvesEvent, AccountModel account, bool draw)
         {
             BooksDetailsCommand booksDetailsCommand = new BooksDetailsCommand();
             booksDetailsCommand.action = shelvesEvent;
             booksDetailsCommand.obj = account;
-            booksDetailsCommand.CompleteEvent += booksDetailsCommand_CompleteEvent;
+            if (draw)
+                booksDetailsCommand.CompleteEvent += booksDetailsCommand_CompleteEvent;
             booksDetailsCommand.ErrorEvent += booksDetailsCommand_ErrorEvent;
             booksDetailsCommand.execute();
         }
@@ -164,9 +176,20 @@ namespace WinOfflineReader.ViewModel
             GetBooks(shelvesEvent);
         }
 
+        /// <summary>
+        /// The draw is queued once, so a pick that loads twice (a custom shelf loads all books,
+        /// then its own) draws once, from the books then in BookArrColl.
+        /// </summary>
         private void booksDetailsCommand_CompleteEvent(object sender, EventArgs e)
         {
-
+            if (drawQueued)
+                return;
+            drawQueued = true;
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                drawQueued = false;
+                BSShelvesBookPanelView.Instance.BooksViews(OfflineModel.Instance.BookView);
+            }));
         }
 
         private void booksDetailsCommand_ErrorEvent(string msg)
