@@ -9,7 +9,6 @@ using WinOfflineReader.Managers;
 using WinOfflineReader.Model;
 using WinOfflineReader.Services;
 using WinOfflineReader.ViewModel;
-using System.Threading;
 using System.Text;
 using Newtonsoft.Json.Linq;
 
