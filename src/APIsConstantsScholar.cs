@@ -45,14 +45,14 @@ public class APIsConstantsScholar
 
     }
     /// <summary>
-    /// The bytes are decoded as ISO-8859-6, not UTF-8. Null input throws ArgumentNullException, and
+    /// The bytes are decoded as UTF-8. Null input throws ArgumentNullException, and
     /// input that isn't valid Base64 throws FormatException.
     /// </summary>
     public string Base64ToUtf8(string data)
     {
         byte[] encodedDataAsBytes = System.Convert.FromBase64String(data);
 
-        System.Text.Encoding target = System.Text.Encoding.GetEncoding("ISO-8859-6");
+        System.Text.Encoding target = System.Text.Encoding.UTF8;
         string returnValue = target.GetString(encodedDataAsBytes);
         return returnValue;
 
