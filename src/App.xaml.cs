@@ -186,7 +186,8 @@ namespace WinOfflineReader
                 ShowWindowAsync(window_handle, SW_SHOWMINIMIZED);
 
                 Current.Shutdown();
-                Application_Activated(null, null);
+                if (e.Args.Length == 0)
+                    Application_Activated(null, null);
             }
             else
             {
@@ -274,7 +275,7 @@ namespace WinOfflineReader
                         wnd.Show();
                     }
                 }
-                if (BookShelfViewModel.Instance.Accounts.Count > 0 && !string.IsNullOrEmpty(OfflineModel.Instance.LoginTokenKey) && OfflineModel.Instance.publisher_branding == WinOfflineReader.Properties.Resources.Ixbetor_eBooks)
+                if (OfflineModel.Instance.socialLogin && BookShelfViewModel.Instance.Accounts.Count > 0 && !string.IsNullOrEmpty(OfflineModel.Instance.LoginTokenKey) && OfflineModel.Instance.publisher_branding == WinOfflineReader.Properties.Resources.Ixbetor_eBooks)
                 {
                     LogoutExistinguser(Convert.ToString(BookShelfViewModel.Instance.Accounts.Select(x => x.site_id).FirstOrDefault()), Convert.ToString(BookShelfViewModel.Instance.Accounts.Select(x => x.user_id).FirstOrDefault()));
                     wnd.Show();
