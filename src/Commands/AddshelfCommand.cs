@@ -68,9 +68,9 @@ namespace WinOfflineReader.Commands
             }
             else if (action == AddshelfEvent.DUPICATECOUNT.Value)
             {
-                // The count action runs the full duplication too; to only count, call
+                // The count action only counts; to get the number back, call
                 // duplicateShelfcount.
-                duplicateShelf();
+                duplicateShelfcount(item.AddShelfTitle);
             }
             else if (action == AddshelfEvent.DUPICATESHELF.Value)
             {
