@@ -51,11 +51,12 @@ namespace WinOfflineReader.Commands
 
         private void epub_ErrorEvent(string msg)
         {
+            Utils.Toast.Show(msg);
         }
 
         /// <summary>
         /// The reader setup chain runs EPUB first, then read-init, then the reader view. A failure
-        /// at any step stops the chain silently, because the error handlers are empty.
+        /// at any step stops the chain, and the error handlers report the message.
         /// </summary>
         private void epub_CompleteEvent(object sender, EventArgs e)
         {
@@ -67,6 +68,7 @@ namespace WinOfflineReader.Commands
 
         private void readInitCommand_ErrorEvent(string msg)
         {
+            Utils.Toast.Show(msg);
         }
 
         private void readInitCommand_CompleteEvent(object sender, EventArgs e)
