@@ -100,10 +100,12 @@ namespace WinOfflineReader.Commands
             dataModel.Event_type = scholarInsightType.Value;
             dataModel.EventTime = DateConversion.Instance.Millis;
 
-            // local_book can be null when the open book is not on the shelf. The dereferences that
-            // follow would then throw.
+            // local_book can be null when the open book is not on the shelf. No event is then
+            // sent.
             BSBookModel local_book = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() &&
                                                x.site_id == ReaderViewModel.Instance.Book.site_id);
+            if (local_book == null)
+                return;
             string isbn = "";
 
             // isbn is always empty at this point, so the ISBN always comes from the shelf copy of
