@@ -28,8 +28,8 @@ namespace WinOfflineReader.Commands
         {
             string dbPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + System.IO.Path.DirectorySeparatorChar + OfflineModel.Instance.ApplicationFolder + "\\content.db";
             Console.WriteLine("DB::" + File.Exists(dbPath));
-            // On first run the tables are created but notifyComplete is never called. Listeners
-            // are only told when the database already existed.
+            // On first run the tables are created. Listeners are told once initialization
+            // finishes in either case.
             if (!File.Exists(dbPath))
             {
 
@@ -38,6 +38,7 @@ namespace WinOfflineReader.Commands
                 // DBQueryManager.
                 SQLiteConnection dbconn = new SQLiteConnection("Data Source=" + dbPath + "; Version=3;");
                 createTables();
+                notifyComplete(this, RoutedEventArgs);
             }
             else
             {
