@@ -446,6 +446,8 @@ namespace WinOfflineReader.Commands
                     catch (Exception result)
                     {
                         Console.WriteLine("Message :-12-: " + result.ToString());
+                        failToDownload(result.Message);
+                        return;
                     }
 
                 }
@@ -544,11 +546,11 @@ namespace WinOfflineReader.Commands
 
                 doc.SetSecurityHandler(sec_handler);	// 	Assign new security handler to modified document.
                 doc.Save(outputPath, default(SDFDoc.SaveOptions));
+                doc.Close();
                 if (File.Exists(outputPath))
                 {
                     File.Copy(outputPath, path, true);
                 }
-                doc.Close();
                 File.Delete(outputPath);
                 pdfEncrypted = true;
             }
