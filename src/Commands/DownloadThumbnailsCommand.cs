@@ -144,6 +144,7 @@ namespace WinOfflineReader.Commands
             catch (Exception ex)
             {
                 Console.WriteLine("Message :-6-: " + ex.ToString());
+                notifyComplete(this, RoutedEventArgs);
             }
         }
 
@@ -151,7 +152,7 @@ namespace WinOfflineReader.Commands
 
         private void DownloadThumbImageCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            if (sender == null || e == null)
+            if (sender == null || e == null || e.Error != null || e.Cancelled)
             {
                 SaveTo = System.AppDomain.CurrentDomain.BaseDirectory + "/Images/large_nocover.jpg";
                 
