@@ -101,7 +101,7 @@ namespace WinOfflineReader.Commands
         /// </summary>
         private void GetEntitlementFileResultHandler(GetEntitlementFileResponse result)
         {
-            if (result.Status == "1")
+            if (result != null && result.Status == "1")
             {
                 // Name, description and cover URL arrive only Base64-encoded; the remaining item
                 // fields are AES-encrypted with the transaction time as the IV.
@@ -196,13 +196,13 @@ namespace WinOfflineReader.Commands
             else
             {
                
-                    Console.WriteLine(result.ErrorCode + " *** " + result.Message);
-                    notifyError(result.ErrorCode);
+                    Console.WriteLine(result == null ? "GetEntitlementFile :: no response" : result.ErrorCode + " *** " + result.Message);
+                    notifyError(result == null ? "" : result.ErrorCode);
                
             }
 
-            // Local time is synced to the server time only until lastServerTime is set. The null
-            // test comes after result.Status has already been read.
+            // Local time is synced to the server time only until lastServerTime is set, and only
+            // when a response was received.
             if (OfflineModel.Instance.lastServerTime == false && result != null)
             {
                 // Convert.ToInt32 throws if the timestamp is above Int32.MaxValue.
