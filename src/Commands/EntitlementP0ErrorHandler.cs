@@ -26,9 +26,8 @@ namespace WinOfflineReader.Commands
         {
 
             DataTable dt = DBQueryManager.Instance.EntitlementP0ErrorHandler();
-            // dt is dereferenced here before the null check below, so a null table throws at this
-            // point.
-            cnt = dt.Rows.Count;
+            // A null table counts as zero rows.
+            cnt = dt != null ? dt.Rows.Count : 0;
 
             cpBooks = new DataTable();
 
