@@ -106,9 +106,9 @@ namespace WinOfflineReader.Commands
                         else
                         {
                             this.response = res;
-                            // TotalRecords is used as the loop bound. If it is larger than
-                            // Data.Count, DoWork throws on an index out of range.
-                            records = Convert.ToInt32(response.TotalRecords);
+                            // TotalRecords is used as the loop bound, capped at the number of
+                            // items returned in Data.
+                            records = Math.Min(Convert.ToInt32(response.TotalRecords), response.Data.Count());
                             BackgroundWorker backgroundworker = new BackgroundWorker();
                             backgroundworker.WorkerReportsProgress = true;
                             backgroundworker.DoWork += worker_DoWork;
