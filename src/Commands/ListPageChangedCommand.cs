@@ -18,8 +18,8 @@ namespace WinOfflineReader.Commands
 
         public bool CanExecute(object parameter)
         {
-            // A null parameter throws here.
-            if (parameter.ToString() == "...") return false;
+            // A null parameter is not a page, so it cannot be executed.
+            if (parameter == null || parameter.ToString() == "...") return false;
             return true;
         }
 
