@@ -34,9 +34,9 @@ namespace WinOfflineReader.Commands
             if (bookId != null)
             {
                 DataTable printstatus_result = DBQueryManager.Instance.pdfPrintstatusUserTableExists(userId);
-                if (printstatus_result != null)
+                if (printstatus_result != null && printstatus_result.Rows.Count > 0)
                 {
-                    // Rows[Count - 1] throws if the table is returned with no rows.
+                    // Rows[Count - 1] is only read when the table has at least one row.
                     if (printstatus_result.Rows[printstatus_result.Rows.Count - 1]["print_enabled"] != System.DBNull.Value)
                     {
                         userPrintEnable = Convert.ToBoolean(printstatus_result.Rows[printstatus_result.Rows.Count - 1]["print_enabled"].ToString());
@@ -152,9 +152,11 @@ namespace WinOfflineReader.Commands
             }
             else
             {
-                // With no network and a null bookId, no completion event is raised.
+                // With no network and a null bookId, completion is raised without a refresh.
                 if (bookId != null)
                     getOfflinePrintmodel(bookId);
+                else
+                    notifyComplete(this, RoutedEventArgs);
             }
         }
         /// <summary>
