@@ -123,7 +123,7 @@ namespace WinOfflineReader.Commands
                                 // The RANGE format is a comma list of single pages and "a-b"
                                 // spans. For example, "1,3-5,9" fills dict with 1→1, 2→3, 3→4,
                                 // 4→5, 5→9. A value with a dash but no comma is treated as one
-                                // span. A value with neither adds no entry.
+                                // span. A value with neither is treated as one page.
                                 if (printModel.pageRange.Contains(','))
                                 {
                                     string[] arr = printModel.pageRange.Split(',');
@@ -141,6 +141,11 @@ namespace WinOfflineReader.Commands
                                 else if (printModel.pageRange.Contains('-'))
                                 {
                                     printRangePagesCalculation(printModel.pageRange);
+                                }
+                                else
+                                {
+                                    dict.Add(autoIncreament.ToString(), printModel.pageRange);
+                                    autoIncreament++;
                                 }
                                 // In RANGE mode the dialog cannot pick pages, so the job stays
                                 // limited to the publisher's list.
