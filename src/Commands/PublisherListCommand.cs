@@ -67,8 +67,9 @@ namespace WinOfflineReader.Commands
             }
             catch (Exception ex)
             {
-                // On failure no completion or error event is raised.
+                // On failure the completion event is still raised so the caller does not wait.
                 Console.WriteLine("Error Loading XML file" + ex.Message);
+                notifyComplete(this, RoutedEventArgs);
             }
 
         }
