@@ -110,11 +110,11 @@ namespace WinOfflineReader.Commands
         public void gotoLastPage()
         {
             Console.WriteLine(currChapter+" gotoLastPage "+(ReaderViewModel.Instance.totalChapter()-1));
-            // The target here is totalChapter - 1, one less than the limit used by
+            // The target here is totalChapter, the same limit used by
             // updateIndexPlus.
-            if (currChapter >= ReaderViewModel.Instance.totalChapter() - 1)
+            if (currChapter >= ReaderViewModel.Instance.totalChapter())
                 return;
-            currChapter = ReaderViewModel.Instance.totalChapter() - 1;
+            currChapter = ReaderViewModel.Instance.totalChapter();
                 OfflineModel.Instance.curEPubChapter = currChapter;
         }
 
