@@ -28,14 +28,14 @@ namespace WinOfflineReader.Commands
             
             string[] apiPara = { OfflineModel.Instance.Token, OfflineModel.Instance.RefreshToken };
 
-            // The handler is added on every execute and never removed, so repeated runs make each
-            // later response trigger several handlers.
+            // The handler is added on every execute and removed again when its response arrives.
             RESTService.Instance.TokenResponseEvent += resultHandler;
             RESTService.Instance.HttpTokenAPI(sb.ToString(), APIsConstantsScholar.APIsRefreshTokenParaName, apiPara);
         }
 
         private void resultHandler(TokenParser results)
         {
+            RESTService.Instance.TokenResponseEvent -= resultHandler;
             // Status is compared as the string "200".
             if (results.Status == "200")
             {
