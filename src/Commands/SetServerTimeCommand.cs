@@ -68,7 +68,7 @@ namespace WinOfflineReader.Commands
                 }
                 catch
                 {
-
+                    notifyComplete(this, RoutedEventArgs);
                 }
             }
             else
@@ -92,6 +92,8 @@ namespace WinOfflineReader.Commands
             else
             {
                 OfflineModel.Instance.lastServerTime = false;
+                if (!resReceive)
+                    notifyComplete(this, RoutedEventArgs);
             }
         }
     }
