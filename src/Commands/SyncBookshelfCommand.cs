@@ -178,9 +178,10 @@ namespace WinOfflineReader.Commands
                         lastSyncTime = Convert.ToInt64(results.TimeStamp);
                         updateSyncDate(results.TimeStamp);
                         insertIndex = 0;
+                        currentCount = 0;
+                        setCount = 500;
                         instresponse = results;
-                        // totalCount and insertIndex are reset per reply. currentCount and
-                        // setCount are not reset, so they carry over from the previous account.
+                        // totalCount, insertIndex, currentCount and setCount are reset per reply.
                         totalCount = results.Data.Count;
 
                         BackgroundWorker worker = new BackgroundWorker();
@@ -296,7 +297,11 @@ namespace WinOfflineReader.Commands
                     InstitutBookData(totalCount);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Message :-89-: " + ex.ToString());
+                updateSyncDate(lastUpdate);
+            }
         }
 
         private void InstitutBookData(int length)
@@ -325,11 +330,11 @@ namespace WinOfflineReader.Commands
                         OfflineModel.Instance.ApplicationFolder + System.IO.Path.DirectorySeparatorChar +
                         OfflineModel.Instance.pub_SiteId);
                 DirectoryInfo[] directories = dir.GetDirectories();
-                // The first sub-folder under the site folder is taken as the previous user's
-                // folder. It is renamed to the current user id so that files downloaded earlier
-                // stay with the account. GetDirectories throws here if the site folder has no
+                // When the site folder holds a single sub-folder, it is taken as the previous
+                // user's folder. It is renamed to the current user id so that files downloaded
+                // earlier stay with the account. GetDirectories throws here if the site folder has no
                 // sub-folders. Directory.Move throws if the target folder already exists.
-                string olduserid = directories[0].ToString();
+                string olduserid = directories.Length > 1 ? userID : directories[0].ToString();
                 string newuserId = userID;
                 if (olduserid != newuserId)
                 {
@@ -365,10 +370,10 @@ namespace WinOfflineReader.Commands
                     else
                     {
                         // A row is skipped when an earlier row in this batch has the same book id,
-                        // format and institution. The match uses string Contains, so a shorter id
-                        // can match inside a longer one. The list is local to one batch, so
+                        // format and institution. The match compares whole values. The list is
+                        // local to one batch, so
                         // duplicates that fall in different batches are not caught.
-                        var existbook = booksadded.Find(x => x.bookId.Contains(instresponse.Data[i].BID) && x.bookFormat.Contains(instresponse.Data[i].BookFormat) && x.InstituionId.Contains(instresponse.InstituionId));
+                        var existbook = booksadded.Find(x => x.bookId == instresponse.Data[i].BID && x.bookFormat == instresponse.Data[i].BookFormat && x.InstituionId == instresponse.InstituionId);
 
                         if (existbook == null)
                         {
@@ -513,10 +518,9 @@ namespace WinOfflineReader.Commands
                                 }
                                 else
                                 {
-                                    // Convert.ToInt16 only accepts values from -32768 to 32767. A
-                                    // larger institution id throws, and the row is dropped by the
-                                    // catch around it.
-                                    instituionid = Convert.ToInt16(instresponse.InstituionId);
+                                    // The institution id is read as a 32-bit integer, matching the
+                                    // type of instituionid.
+                                    instituionid = Convert.ToInt32(instresponse.InstituionId);
                                 }
 
                                 // The same table is cleared and refilled here so the entitlement
@@ -722,7 +726,7 @@ namespace WinOfflineReader.Commands
                         if (OfflineModel.Instance.Scholar)
                         {
                             url = new StringBuilder();
-                            url.Append(siteUrl).Append("/catalog/v1/advancedSearch?page-number=");
+                            url.Append(siteUrl).Append("/catalog/v1/advancedSearch?page-number=").Append(OfflineModel.Instance.pagenumber).Append("&page-size=100&q=(isSubscribed==true or isUserLibrary==true)&(isActive==true)&entireCatalog=true&order-by=createdTime,asc");
                             RESTService.Instance.SyncCompletedEventScholar += new RESTService.SyncCompletedEventHandlerScholar(resultHandler);
                         }
                         else
@@ -842,11 +846,12 @@ namespace WinOfflineReader.Commands
             if (OfflineModel.Instance.Scholar)
             {
                 // When more pages remain, the whole execute runs again on a background worker for
-                // the next page. The shared account index must still point past the last account
-                // so the page loop continues.
+                // the next page. The shared account index goes back to the first account so the
+                // page loop continues.
                 if (Convert.ToBoolean(Scholar_response.Data._Pagination.IsLast) == false)
                 {
                     OfflineModel.Instance.pagenumber = Convert.ToInt64(Scholar_response.Data._Pagination.PageNumber) + 1;
+                    i = 0;
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.WorkerReportsProgress = true;
                     worker.DoWork += new DoWorkEventHandler(Excutebackground_DoWork);
