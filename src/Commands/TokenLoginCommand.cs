@@ -110,6 +110,7 @@ namespace WinOfflineReader.Commands
         /// </summary>
         private void resulthandler(Scholar_Institution_Data results)
         {
+            RESTService.Instance.GetInstdataCompletedEventScholar -= new RESTService.GetInstdataCompletedEvent_Scholar(resulthandler);
             EntitlementModel.Instance.portalEndPoint = OfflineModel.Instance.pub_SiteURL;
             EntitlementModel.Instance.InstitutionID = results.data.institution.ID;
             OfflineModel.Instance.currentSiteID = results.data.institution.TenantId;
@@ -184,10 +185,11 @@ namespace WinOfflineReader.Commands
         }
 
         /// <summary>
-        /// List-loading errors are dropped, and CompleteEvent does not fire on that path.
+        /// List-loading errors are passed on through ErrorEvent; CompleteEvent does not fire on that path.
         /// </summary>
         private void bookshelf_ErrorEvent(String msg)
         {
+            notifyError(msg);
         }
 
         public RoutedEventArgs RoutedEventArgs { get; set; }
