@@ -68,8 +68,12 @@ namespace WinOfflineReader.Commands
 
         private void doVerifyResultHandler(AppRegisterResponse result)
         {
-            // A null response, or a status other than "1" or "0", raises neither completion nor
-            // error.
+            // A status other than "1" or "0" raises neither completion nor error.
+            if (result == null)
+            {
+                notifyError("No response from server");
+                return;
+            }
             if (result.Status == "1")
             {
                 Hashtable rsHash = new Hashtable();
