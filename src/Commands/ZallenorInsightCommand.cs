@@ -102,6 +102,10 @@ namespace WinOfflineReader.Commands
                     {
                         DBQueryManager.Instance.deleteOfflineInsightRecord(obj.eventTime);
                     }
+                    else
+                    {
+                        notifyComplete(this, RoutedEventArgs);
+                    }
                     Console.WriteLine("Successfully sent record to Kinesis. Sequence number: {0}", responseRecord.SequenceNumber);
                     // A failure to write the log file is caught here so that it cannot be treated
                     // as a send failure and queue the event again.
@@ -118,15 +122,19 @@ namespace WinOfflineReader.Commands
                 {
                     // Only new events are queued on failure. A replayed event stays in the table
                     // with its offline flag and is retried on the next replay.
-                    if (obj.severSynced == ZallenorInsightsType.ONLINE_SYNC.Value)
+                    bool queued = obj.severSynced == ZallenorInsightsType.ONLINE_SYNC.Value;
+                    if (queued)
                     {
                         setOfflineInsight(obj);
                     }
                     Console.WriteLine("Failed to send record  to Kinesis. Exception: {0}", e.Message);
                     File.AppendAllLines(OfflineModel.Instance.LogFile, new[] { "log function= Failed to send record  to Kinesis. AWSInsights ,message=" + e.Message });
-                    // Completion is only reported here on failure. On a successful online send,
-                    // execute does not report completion unless the event was queued at line 79.
-                    notifyComplete(this, RoutedEventArgs);
+                    // On failure, completion is reported here unless the event was queued, which
+                    // already reported it.
+                    if (!queued)
+                    {
+                        notifyComplete(this, RoutedEventArgs);
+                    }
                 }
             }
         }
