@@ -96,6 +96,10 @@ namespace WinOfflineReader.Epub
         /// </summary>
         private void recurseMediaTitles(XmlNode mTitle)
         {
+            if (mTitle == null)
+            {
+                return;
+            }
             XmlNodeList mediaTitles = mTitle.ChildNodes;
 
             for (int j = 0; j < mediaTitles.Count; j++)
