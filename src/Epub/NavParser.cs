@@ -139,6 +139,7 @@ namespace WinOfflineReader.Epub
                     }
                     catch (Exception e)
                     {
+                        EPUBModel.Instance.IsToc = false;
                         Console.WriteLine("Exception :: " + e.Message);
                     }
 
@@ -340,13 +341,14 @@ namespace WinOfflineReader.Epub
                     // The id is the node's position among its parent's child nodes, so it repeats
                     // across different nested lists.
                     id = i.ToString();
+                    source = string.Empty;
                     // The title is the full inner text of the li's first child.
                     navLabel = navPointNode.ChildNodes[0].InnerText;
 
 
                     XmlAttributeCollection contentAttr = navPointNode.ChildNodes[0].Attributes;
                     string anchor = string.Empty;
-                    if (contentAttr != null && contentAttr.Count > 0)
+                    if (contentAttr != null && contentAttr.Count > 0 && contentAttr["href"] != null)
                     {
                         string[] srcValues = contentAttr["href"].Value.Split(new char[] { '#' });
                         if (contentAttr["href"].Value.Contains("#") == false)
