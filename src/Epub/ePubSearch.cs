@@ -37,6 +37,8 @@ namespace WinOfflineReader.Epub
 
         private long chapterNo;
 
+        private bool restartPending;
+
         public event searchCompletely searchCompletelyEvent;
 
         public int CurrentPage { get; private set; }
@@ -69,6 +71,12 @@ namespace WinOfflineReader.Epub
 
         {
 
+            if (restartPending)
+            {
+                restartPending = false;
+                bw.RunWorkerAsync();
+                return;
+            }
             this.searchCompletelyEvent(this.searchList);
 
         }
@@ -76,7 +84,7 @@ namespace WinOfflineReader.Epub
 
 
         /// <summary>
-        /// The result list is cleared here and again on the worker, so subscribers holding it see
+        /// The result list is cleared here when no search is running and again on the worker, so subscribers holding it see
         /// it emptied.
         /// </summary>
         public void execute(string SearchTerm, string htmlContent, long chapterNo)
@@ -88,7 +96,7 @@ namespace WinOfflineReader.Epub
 
             this.chapterNo = chapterNo;
 
-            this.searchList.Clear();
+            if (!bw.IsBusy) this.searchList.Clear();
 
             this.Search();
         }
@@ -99,12 +107,13 @@ namespace WinOfflineReader.Epub
 
         {
 
-            // If a search is already running it is only cancelled and the new one is not started.
-            // StartSearch never checks for cancellation, so the old search runs to the end.
+            // If a search is already running it is cancelled and the new one starts when it completes.
+            // StartSearch checks for cancellation between matches.
             if (bw.IsBusy)
 
             {
 
+                restartPending = true;
                 bw.CancelAsync();
 
             }
@@ -124,6 +133,9 @@ namespace WinOfflineReader.Epub
         {
 
             searchList.Clear();
+
+            // Backslashes and other regex metacharacters are escaped first.
+            string SearchTerm = Regex.Replace(this.SearchTerm, @"[\\.*+?|{}\[\]^]", @"\$0");
 
             // Currency symbols are escaped, e.g. "$5" becomes "\$5", so the term can be used as a
             // regex; each inserted backslash shifts later indices, hence the offset.
@@ -151,7 +163,7 @@ namespace WinOfflineReader.Epub
 
 
 
-            pattern = @"\₹";
+            pattern = @"(?<!\\)₹";
 
             string replacement = @"\₹";
 
@@ -186,12 +198,12 @@ namespace WinOfflineReader.Epub
 
             // Runs of whitespace collapse to their first character so snippets are not padded with
             // blank runs.
-            htmlContent = Regex.Replace(htmlContent, @"(\s)\s+", "$1");
+            string htmlContent = Regex.Replace(this.htmlContent, @"(\s)\s+", "$1");
 
             SearchTerm.ToLower().ToString();
 
-            // The term is used as a regex; other metacharacters such as "." or "[" are not escaped
-            // and may match loosely or throw.
+            // The term is used as a regex; its metacharacters were escaped above so it matches
+            // literally.
             MatchCollection matches = Regex.Matches(htmlContent.ToLower(), SearchTerm.ToLower().ToString(), RegexOptions.IgnoreCase);
 
             int count = matches.Count;
@@ -199,6 +211,11 @@ namespace WinOfflineReader.Epub
             foreach (Match match in matches)
 
             {
+                if (bw.CancellationPending)
+                {
+                    e.Cancel = true;
+                    return;
+                }
 
                 // Rebuilds whitespace positions for every match; cost grows with matches times
                 // text length.
