@@ -330,18 +330,22 @@ namespace WinOfflineReader.Managers
                 DataTable dt1 = DBManager.Instance.returnDataTable(command.CommandText.ToString());
                 if (!(dt1.Columns.Count > 0))
                 {
-                    command.CommandText = "ALTER TABLE ioffline_user ADD ioffline_user" +
-                        " apikey TEXT, institutionName TEXT, entitlementEndPoint TEXT, portalSecEndPoint TEXT, deleteContent TEXT, deleteUserPersonalization TEXT, siteCode TEXT ";
-                    DBManager.Instance.ExecuteQueryCommand(command);
+                    foreach (string column in new[] { "apikey", "institutionName", "entitlementEndPoint", "portalSecEndPoint", "deleteContent", "deleteUserPersonalization", "siteCode" })
+                    {
+                        command.CommandText = "ALTER TABLE ioffline_user ADD " + column + " TEXT";
+                        DBManager.Instance.ExecuteQueryCommand(command);
+                    }
                 }
 
                 command.CommandText = "SELECT insightsSite_id, insightTenant_id from  ioffline_site_user_book ;";
                 DataTable dt2 = DBManager.Instance.returnDataTable(command.CommandText.ToString());
                 if (!(dt2.Columns.Count > 0))
                 {
-                    command.CommandText = "ALTER TABLE ioffline_site_user_book ADD ioffline_site_user_book" +
-                        " insightsSite_id TEXT, insightTenant_id TEXT ";
-                    DBManager.Instance.ExecuteQueryCommand(command);
+                    foreach (string column in new[] { "insightsSite_id", "insightTenant_id" })
+                    {
+                        command.CommandText = "ALTER TABLE ioffline_site_user_book ADD " + column + " TEXT";
+                        DBManager.Instance.ExecuteQueryCommand(command);
+                    }
                 }
 
                 command.Dispose();
