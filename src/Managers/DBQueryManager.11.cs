@@ -227,7 +227,7 @@ namespace WinOfflineReader.Managers
                 }
                 else if (dStatus == BookDownloadStatus.QUEUED.Value)
                 {
-                    if (insti_id != "" || insti_id != "0")
+                    if (insti_id != "" && insti_id != "0")
                     {
                         status = "";
                         dStatus = BookDownloadStatus.READY_TO_DOWNLOAD.Value;
@@ -426,15 +426,16 @@ namespace WinOfflineReader.Managers
         internal string getPublisherBooksCount(string siteId, string userId)
         {
             Console.WriteLine("bsGetPublisherBooks");
-            string sql = "SELECT COUNT(*) FROM ioffline_book as b, ioffline_site_user_book as sub, ioffline_user as u, ioffline_sites_master as sm " +
+            string sql = "SELECT COUNT(DISTINCT b.dams_id) FROM ioffline_book as b, ioffline_site_user_book as sub, ioffline_user as u, ioffline_sites_master as sm " +
             "WHERE b.dams_id = sub.dams_id AND u.site_id = sub.site_id AND u.user_id = sub.user_id AND u.site_id = @siteid AND b.site_id = @siteid AND sub.site_id = @siteid AND sm.site_id = @siteid";
             // siteId is parsed as Int64 before it is substituted into the text. Non-numeric input
             // throws FormatException instead of reaching the query.
             sql = sql.Replace("@siteid", Int64.Parse(siteId).ToString());
+            sql += " AND sub.user_id = @userid";
 
             DataTable dt = new DataTable();
-            dt = DBManager.Instance.returnDataTable(sql);
-            // COUNT(*) always returns one row, so Rows[0] exists. The result is wrapped in
+            dt = QueryTable(sql, new SQLiteParameter("@userid", userId));
+            // COUNT always returns one row, so Rows[0] exists. The result is wrapped in
             // parentheses for display, for example "(12)".
             return "(" + dt.Rows[0][0].ToString() + ")";
 
@@ -496,9 +497,9 @@ namespace WinOfflineReader.Managers
             for (int ind = 0; ind < dt.Rows.Count; ind++)
             {
                 DateTime newDate = new DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
-                // noteid is parsed as Int16, so an id above 32767 throws here, outside the try
-                // block, and stops the whole load.
-                int highlightid = Convert.ToInt16(dt.Rows[ind]["noteid"].ToString());
+                // noteid is parsed as Int32 here, outside the try block, so a value that does
+                // not parse stops the whole load.
+                int highlightid = Convert.ToInt32(dt.Rows[ind]["noteid"].ToString());
                 string damsid = dt.Rows[ind]["damsid"].ToString();
                 string currentpagenumber = dt.Rows[ind]["notepagenumber"].ToString();
                 string nextpagenumber = dt.Rows[ind]["notenextpagenumber"].ToString();
