@@ -243,6 +243,7 @@ namespace WinOfflineReader.Managers
         {
             SQLiteCommand cmd = new SQLiteCommand();
             cmd.Connection = DBManager.Instance.Openconn();
+            string updateKey = "user_id=@p1";
 
             // With either of these two brandings an existing user is found by institution id. With
             // any other branding it is found by user id. The site must match in both cases.
@@ -250,6 +251,7 @@ namespace WinOfflineReader.Managers
             {
                 cmd.CommandText = "SELECT *  FROM ioffline_user WHERE institution_id=@institution_id AND site_id=@site_id";
                 cmd.Parameters.Add(new SQLiteParameter("@institution_id", Convert.ToString(data["institutionId"])));
+                updateKey = "institution_id=@p6";
             }
             else
             {
@@ -266,10 +268,8 @@ namespace WinOfflineReader.Managers
             cmd.Parameters.Clear();
             if (dataTable.Rows.Count > 0)
             {
-                // The update matches on site and institution_id, not on the key used by the
-                // lookup. A row found by user_id is only changed if its institution_id also
-                // matches.
-                cmd.CommandText = "UPDATE ioffline_user set user_id=@p1, usertype =@p2, username =@p3, last_sync_date =@p4 WHERE site_id=@p5 AND institution_id=@p6;";
+                // The update matches on site and on the same key used by the lookup.
+                cmd.CommandText = "UPDATE ioffline_user set user_id=@p1, usertype =@p2, username =@p3, last_sync_date =@p4 WHERE site_id=@p5 AND " + updateKey + ";";
                 cmd.Parameters.Add(new SQLiteParameter("@p1", Convert.ToString(data["userId"])));
                 cmd.Parameters.Add(new SQLiteParameter("@p2", Convert.ToString(data["userType"])));
                 cmd.Parameters.Add(new SQLiteParameter("@p3", Convert.ToString(data["username"])));
@@ -473,7 +473,7 @@ namespace WinOfflineReader.Managers
                 ObservableCollection<Bookmark> _tempBookmarkArr = new ObservableCollection<Bookmark>();
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
-                    int bookmarkid = Convert.ToInt16(dataTable.Rows[i]["bookmarkid"].ToString());
+                    int bookmarkid = Convert.ToInt32(dataTable.Rows[i]["bookmarkid"].ToString());
                     string userd = dataTable.Rows[i]["userid"].ToString();
                     string damid = dataTable.Rows[i]["damsid"].ToString();
                     string bookmarktitle = dataTable.Rows[i]["bookmarktitle"].ToString();
