@@ -78,7 +78,7 @@ namespace WinOfflineReader.Managers
             {
                 try
                 {
-                    int hlId = Convert.ToInt16(EpubHL.Rows[i]["highlightId"].ToString());
+                    int hlId = Convert.ToInt32(EpubHL.Rows[i]["highlightId"].ToString());
                     int serverHLId = Convert.ToInt32(EpubHL.Rows[i]["serverhighlightid"].ToString());
                     int SiteID = Convert.ToInt32(EpubHL.Rows[i]["site_id"]);
                     int hlWordCount = Convert.ToInt32(EpubHL.Rows[i]["highlightwordcount"]);
@@ -189,7 +189,7 @@ namespace WinOfflineReader.Managers
                     {
                         try
                         {
-                            int hlId = Convert.ToInt16(EpubHL.Rows[i]["highlightId"].ToString());
+                            int hlId = Convert.ToInt32(EpubHL.Rows[i]["highlightId"].ToString());
                             int serverHLId = Convert.ToInt32(EpubHL.Rows[i]["serverhighlightid"].ToString());
                             int SiteID = Convert.ToInt32(EpubHL.Rows[i]["site_id"]);
                             int hlWordCount = Convert.ToInt32(EpubHL.Rows[i]["highlightwordcount"]);
@@ -312,7 +312,7 @@ namespace WinOfflineReader.Managers
                         try
                         {
 
-                            int hlId = Convert.ToInt16(retEpubHL.Rows[i]["highlightId"].ToString());
+                            int hlId = Convert.ToInt32(retEpubHL.Rows[i]["highlightId"].ToString());
                             int serverHLId = Convert.ToInt32(retEpubHL.Rows[i]["serverhighlightid"].ToString());
                             int SiteID = Convert.ToInt32(retEpubHL.Rows[i]["site_id"]);
                             int hlWordCount = Convert.ToInt32(retEpubHL.Rows[i]["highlightwordcount"]);
@@ -407,7 +407,7 @@ namespace WinOfflineReader.Managers
             for (int i = 0; i < retEpubHL.Rows.Count; i++)
             {
 
-                highlight.highlightId = Convert.ToInt16(retEpubHL.Rows[i]["highlightId"].ToString());
+                highlight.highlightId = Convert.ToInt32(retEpubHL.Rows[i]["highlightId"].ToString());
                 highlight.serverSaveHighlightId = Convert.ToInt32(retEpubHL.Rows[i]["serverhighlightid"].ToString());
                 highlight.siteid = Convert.ToInt32(retEpubHL.Rows[i]["site_id"]);
                 highlight.highlightWordCount = Convert.ToInt32(retEpubHL.Rows[i]["highlightwordcount"]);
@@ -474,7 +474,7 @@ namespace WinOfflineReader.Managers
             for (int i = 0; i < retEpubHL.Rows.Count; i++)
             {
 
-                highlight.highlightId = Convert.ToInt16(retEpubHL.Rows[i]["highlightId"].ToString());
+                highlight.highlightId = Convert.ToInt32(retEpubHL.Rows[i]["highlightId"].ToString());
                 highlight.serverSaveHighlightId = Convert.ToInt32(retEpubHL.Rows[i]["serverhighlightid"].ToString());
                 highlight.siteid = Convert.ToInt32(retEpubHL.Rows[i]["site_id"]);
                 highlight.highlightWordCount = Convert.ToInt32(retEpubHL.Rows[i]["highlightwordcount"]);
@@ -617,10 +617,10 @@ namespace WinOfflineReader.Managers
         internal void retrieveEpubHighlightColor()
         {
             SQLiteCommand command = new SQLiteCommand();
-            string selHL = "select highlight_color, case when length(MAX(createddate)) > MAX(modifieddate) then createddate else modifieddate end as b from ioffline_epub_highlight";
+            string selHL = "select highlight_color from ioffline_epub_highlight order by max(ifnull(createddate, 0), ifnull(modifieddate, 0)) desc limit 1";
             System.Data.DataTable retEpubHL = new System.Data.DataTable();
             retEpubHL = DBManager.Instance.returnDataTable(selHL);
-            if (retEpubHL != null)
+            if (retEpubHL != null && retEpubHL.Rows.Count > 0)
             {
                 for (int i = 0; i < retEpubHL.Rows.Count; i++)
                 {
