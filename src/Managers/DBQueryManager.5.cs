@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data.SQLite;
 using System.Data;
+using System.Globalization;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Model;
 using WinOfflineReader.Json;
@@ -295,8 +296,8 @@ namespace WinOfflineReader.Managers
                     catch { }
 
                     // The size is sent as a "width,height" text pair. double.ToString uses the
-                    // current culture, so the decimal mark depends on it.
-                    string notePageWidth = width.ToString() + "," + height.ToString();
+                    // invariant culture, so the decimal mark is always a dot.
+                    string notePageWidth = width.ToString(CultureInfo.InvariantCulture) + "," + height.ToString(CultureInfo.InvariantCulture);
 
                     unsyncededNotes.Add(new PDFSyncNoteModel()
                     {
@@ -588,11 +589,12 @@ namespace WinOfflineReader.Managers
                         // Rows are matched on servernoteid alone. The title and description values
                         // (@p1 and @p2) are written both to the note columns and to the server
                         // copy columns.
-                        cmd.CommandText = "UPDATE ioffline_pdf_notes set notetitle=@p1,notedescription=@p2,notenumber=@p3,selectedtext=@p4,notepagenumber=@p5,notexcoordinate=@p6,noteycoordinate=@p7,notex2coordinate=@p8,notey2coordinate=@p9,notepagewidth=@p10,modifieddate=@p11,servernotetitle=@p1,servernotedescription=@p2,type=@p12,dataStatus=@p13,lastsynctime=@p14 WHERE servernoteid=@p15";
-                        cmd.Parameters.Add(new SQLiteParameter("@p1", Data[i].selectionTitle));
-                        cmd.Parameters.Add(new SQLiteParameter("@p2", Data[i].noteDescription));
+                        cmd.CommandText = "UPDATE ioffline_pdf_notes set notetitle=@p1,notedescription=@p2,notenumber=@p3,selectedtext=@p4,notepagenumber=@p5,notexcoordinate=@p6,noteycoordinate=@p7,notex2coordinate=@p8,notey2coordinate=@p9,notepagewidth=@p10,modifieddate=@p11,servernotetitle=@p2,servernotedescription=@p1,type=@p12,dataStatus=@p13,lastsynctime=@p14 WHERE servernoteid=@p15";
+                        cmd.Parameters.Clear();
+                        cmd.Parameters.Add(new SQLiteParameter("@p1", Data[i].noteDescription));
+                        cmd.Parameters.Add(new SQLiteParameter("@p2", Data[i].selectionTitle));
                         cmd.Parameters.Add(new SQLiteParameter("@p3", Data[i].noteNumber));
-                        cmd.Parameters.Add(new SQLiteParameter("@p4", Data[i].selectionTitle));
+                        cmd.Parameters.Add(new SQLiteParameter("@p4", Data[i].noteDescription));
                         // A page number that is not a number throws, and every update made so far
                         // in this batch is rolled back.
                         cmd.Parameters.Add(new SQLiteParameter("@p5", Convert.ToInt64(Data[i].notePageNumber)));
@@ -714,11 +716,11 @@ namespace WinOfflineReader.Managers
                                 else
                                 {
                                     // This reverses the division done on upload, so a server value
-                                    // is multiplied by 100 before it is stored. It converts the
-                                    // whole actBookmark string, not split[0]. Any error for one
+                                    // is multiplied by 100 before it is stored. It converts only
+                                    // split[0], not the whole actBookmark string. Any error for one
                                     // bookmark is caught inside the loop, so that bookmark is
                                     // skipped and the rest of the batch still commits.
-                                    act_bkmark = (Convert.ToDouble(Data[i].actBookmark) * 100).ToString();
+                                    act_bkmark = (Convert.ToDouble(split[0]) * 100).ToString();
 
                                 }
                                 cmd.CommandText = "INSERT INTO ioffline_epub_bookmark(userid,damsid,chapter_number,bookmarktitle,opf_id,dataStatus,site_id,createddate,modifieddate,serverbookmarkid,act_bkmark,serverbookmarktitle,origin)VALUES(@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10,@p11,@p12,@p13)";
