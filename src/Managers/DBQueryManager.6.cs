@@ -211,6 +211,7 @@ namespace WinOfflineReader.Managers
                             if (!Data[i].colorCode.Contains("#"))
                                 Data[i].colorCode = "#" + Data[i].colorCode;
                             sql_cmd.CommandText = "UPDATE ioffline_epub_highlight set highlight_color=@p1,type=@p2,note_text=@p3,dataStatus=@p4 where serverhighlightid=@p5";
+                            sql_cmd.Parameters.Clear();
                             sql_cmd.Parameters.Add(new SQLiteParameter("@p1", Data[i].colorCode));
                             sql_cmd.Parameters.Add(new SQLiteParameter("@p2", Data[i].type));
                             sql_cmd.Parameters.Add(new SQLiteParameter("@p3", Data[i].noteText));
