@@ -30,9 +30,9 @@ namespace WinOfflineReader.Managers
                 // createddate holds seconds since 1970-01-01, read as local time. A stored value
                 // of 86400 becomes 02-01-1970 in the dd-MM-yyyy format below.
                 DateTime currTime = new DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
-                // bookmarkid must fit the Int16 range (-32768..32767), otherwise the conversion
+                // bookmarkid must fit the Int32 range, otherwise the conversion
                 // throws and the whole list fails to load.
-                int bookmarkid = Convert.ToInt16(dtbl.Rows[i]["bookmarkid"].ToString());
+                int bookmarkid = Convert.ToInt32(dtbl.Rows[i]["bookmarkid"].ToString());
                 string bookmarkpagenumber = dtbl.Rows[i]["bookmarkpagenumber"].ToString();
                 string dams_id = dtbl.Rows[i]["damsid"].ToString();
                 string serverbookmarktitle = dtbl.Rows[i]["serverbookmarktitle"].ToString();
