@@ -28,7 +28,7 @@ namespace WinOfflineReader.Managers
             for (int no_data = 0; no_data < results.Rows.Count; no_data++)
             {
                 DateTime date_time = new DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
-                note.highlightid = Convert.ToInt16(results.Rows[no_data]["noteid"].ToString());
+                note.highlightid = Convert.ToInt32(results.Rows[no_data]["noteid"].ToString());
                 note.PageNo = Convert.ToInt64(results.Rows[no_data]["notepagenumber"].ToString());
                 if (string.IsNullOrEmpty(results.Rows[no_data]["notenextpagenumber"].ToString()))
                     note.NextPageNo = note.PageNo;
@@ -80,7 +80,7 @@ namespace WinOfflineReader.Managers
             for (int no_data = 0; no_data < results.Rows.Count; no_data++)
             {
                 DateTime date_time = new DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
-                int highlightid = Convert.ToInt16(results.Rows[no_data]["noteid"].ToString());
+                int highlightid = Convert.ToInt32(results.Rows[no_data]["noteid"].ToString());
                 string PageNo = results.Rows[no_data]["notepagenumber"].ToString();
                 string NextPageNo = results.Rows[no_data]["notenextpagenumber"].ToString();
                 if (NextPageNo == "")
@@ -185,9 +185,11 @@ namespace WinOfflineReader.Managers
             for (int no_data = 0; no_data < results.Rows.Count; no_data++)
             {
                 DateTime date_time = new DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
-                int highlightid = Convert.ToInt16(results.Rows[no_data]["noteid"].ToString());
+                int highlightid = Convert.ToInt32(results.Rows[no_data]["noteid"].ToString());
                 string PageNo = results.Rows[no_data]["notepagenumber"].ToString();
                 string NextPageNo = results.Rows[no_data]["notenextpagenumber"].ToString();
+                if (NextPageNo == "")
+                    NextPageNo = PageNo;
                 string selectedtext = results.Rows[no_data]["selectedtext"].ToString();
                 string serverhighlighttitle = results.Rows[no_data]["servernotetitle"].ToString();
                 string deleteflag = results.Rows[no_data]["deleteflag"].ToString();
