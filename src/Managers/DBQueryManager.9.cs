@@ -171,7 +171,7 @@ namespace WinOfflineReader.Managers
             for (int i = 0; i < UserTable.Rows.Count; i++)
             {
 
-                int brightness = Convert.ToInt16(UserTable.Rows[i]["brightness"].ToString());
+                int brightness = Convert.ToInt32(Convert.ToDouble(UserTable.Rows[i]["brightness"].ToString()));
                 string pdfView = UserTable.Rows[i]["pdfView"].ToString();
                 string coverView = UserTable.Rows[i]["coverView"].ToString();
                 string pageView = UserTable.Rows[i]["pageView"].ToString();
