@@ -59,13 +59,14 @@ namespace WinOfflineReader.Managers
         private void downloader_FileDownloadNotEnoughSpace(object sender, EventArgs e)
         {
             Toast.Show(Properties.Resources.User_Drivce_Enough_Space);
+            var stoppedItem = currentItem;
             stop("");
             ePubMediaViewModel.Instance.VdeoDownloadList.Clear();
             ePubMediaViewModel.Instance.VideoQueueList.Clear();
 
             if (downloadStopedNotEnoughSpaceEvent != null)
             {
-                downloadStopedNotEnoughSpaceEvent(currentItem);
+                downloadStopedNotEnoughSpaceEvent(stoppedItem);
             }
         }
         private void AddressChangedCallback(object sender, EventArgs e)
