@@ -102,9 +102,10 @@ namespace WinOfflineReader.Managers
             dnldbCmd.bookdownloadFailedEvent += new DownloadBookCommand.downloadFailedEventHandler(bookdownloadFailed);
             // Runs the download off the UI thread. Progress, complete and failure handlers
             // therefore run on a pool thread.
+            DownloadBookCommand queuedCmd = dnldbCmd;
             ThreadPool.QueueUserWorkItem(new WaitCallback(x =>
             {
-                dnldbCmd.execute();
+                queuedCmd.execute();
             }));
             // Resets the cursor right after queuing, not when the download finishes.
             Mouse.SetCursor(Cursors.Arrow);
@@ -181,19 +182,21 @@ namespace WinOfflineReader.Managers
                 ZallenorModel.fileFormat = dnldbCmd.fileformat;
                 ZallenorModel.event_type = ZallenorInsightsType.DOWNLOADCOMPLETE.Value;
                 ZallenorModel.eventTime = DateConversion.Instance.Millis;
-                // Assumes the book is still on the shelf; if it is not, _data is null and the ISBN
-                // read throws.
+                // The ISBN, size and insight ids are read only when the book is still on the shelf.
                 BSBookModel _data = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == dnldbCmd.dams_id.ToString() && x.site_id == dnldbCmd.site_id);
-                var isbn = _data.ISBN10.ToString();
-                // An ISBN-10 of "0" or empty falls back to ISBN-13.
-                if (isbn == "0" || String.IsNullOrEmpty(isbn)) isbn = _data.ISBN13.ToString();
-                ZallenorModel.isbn = isbn;
-                if (_data.filesize != null)
+                if (_data != null)
                 {
-                    ZallenorModel.fileSize = _data.filesize;
+                    var isbn = _data.ISBN10.ToString();
+                    // An ISBN-10 of "0" or empty falls back to ISBN-13.
+                    if (isbn == "0" || String.IsNullOrEmpty(isbn)) isbn = _data.ISBN13.ToString();
+                    ZallenorModel.isbn = isbn;
+                    if (_data.filesize != null)
+                    {
+                        ZallenorModel.fileSize = _data.filesize;
+                    }
+                    ZallenorModel.tenantId = _data.insightTenantId;
+                    ZallenorModel.insight_SiteId = _data.insightsSiteId;
                 }
-                ZallenorModel.tenantId = _data.insightTenantId;
-                ZallenorModel.insight_SiteId = _data.insightsSiteId;
                 ZallenorInsightCommand zallenorInsightCmd = new ZallenorInsightCommand();
                 zallenorInsightCmd.DataModel = ZallenorModel;
                 zallenorInsightCmd.CompleteEvent += new AbstractCommand.Complete(zallenorInsightCmd_CompleteEvent);
@@ -215,13 +218,19 @@ namespace WinOfflineReader.Managers
                 ScholarInsightModel.EventTime = DateConversion.Instance.Millis;
                 BSBookModel _data = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == dnldbCmd.dams_id.ToString() && x.site_id == dnldbCmd.site_id);
 
-                var isbn = _data.ISBN10.ToString();
-                if (isbn == "0" || String.IsNullOrEmpty(isbn)) isbn = _data.ISBN13.ToString();
-                ScholarInsightModel.Isbn = isbn;
+                if (_data != null)
+                {
+                    var isbn = _data.ISBN10.ToString();
+                    if (isbn == "0" || String.IsNullOrEmpty(isbn)) isbn = _data.ISBN13.ToString();
+                    ScholarInsightModel.Isbn = isbn;
+                }
                 ScholarInsightModel.TenantId = OfflineModel.Instance.TenantId;
                 ScholarInsightModel.Insight_SiteId = OfflineModel.Instance.pub_SiteId;
-                ScholarInsightModel.PublishDate = _data.published_date_str;
-                ScholarInsightModel.InstitutionId = _data.institution_id;
+                if (_data != null)
+                {
+                    ScholarInsightModel.PublishDate = _data.published_date_str;
+                    ScholarInsightModel.InstitutionId = _data.institution_id;
+                }
                 ScholarInsightModel.UserType = BookShelfViewModel.Instance.Accounts[0].usertype;
                 ScholarInsightModel.ChapterTitle = "";
                 ScholarInsightModel.SectitonTitle = "";
