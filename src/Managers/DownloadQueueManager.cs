@@ -159,7 +159,7 @@ namespace WinOfflineReader.Managers
                 bSBookModel.status = "";
                 DateConversion.Instance.convertDate(DateTime.Now.ToString());
                 bSBookModel.foreground = Brushes.Gray;
-                BSBookModel bSBookModel2 = BooksViewModel.instance.BookArrColl.FirstOrDefault((BSBookModel x) => x.site_id == Data.site_id && x.dams_id == Data.dams_id.ToString());
+                BSBookModel bSBookModel2 = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel x) => x.site_id == Data.site_id && x.dams_id == Data.dams_id.ToString());
                 if (bSBookModel2 != null)
                 {
                     bSBookModel2.download_status = BookDownloadStatus.RETRY.Value;
@@ -290,6 +290,10 @@ namespace WinOfflineReader.Managers
                 // In shelf view, the book is moved to the front of BookArrColl, matched by dams_id
                 // only. Its thumbnail is then moved to index 0, selected and scrolled into view.
                 BSBookModel bSBookModel2 = BooksViewModel.instance.BookArrColl.Where((BSBookModel x) => x.dams_id == bSBookModel.dams_id).FirstOrDefault();
+                if (bSBookModel2 == null)
+                {
+                    return;
+                }
                 BooksViewModel.instance.BookArrColl.Remove(bSBookModel2);
                 bSBookModel2.download_status = p;
                 bSBookModel2.download_date = DateConversion.Instance.convertDate(DateTime.Now.ToString());
