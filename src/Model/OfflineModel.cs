@@ -909,6 +909,7 @@ namespace WinOfflineReader.Model
                     appConfiguration.Add("KinesisStreamName", "");
                     Constants.version = "7.4.7";
                     appConfiguration.Add("Scholar", true);
+                    appConfiguration.Add("TenantId", "");
                     appConfiguration.Add("SecretKey", "");
                     appConfiguration.Add("ZipKey", "<ZIP_KEY>");
                     appConfiguration.Add("ZIPIV", "<ZIP_IV>");
