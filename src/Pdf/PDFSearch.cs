@@ -165,6 +165,7 @@ namespace WinOfflineReader.Pdf
                         }
                         else
                         {
+                            lstHeader.Clear();
                             chapter = chapterSearch(itemChild, result.PageNumber, lstHeader);
                             chapterNo = lstHeader.Count;
                         }
