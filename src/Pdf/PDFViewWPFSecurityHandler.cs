@@ -50,7 +50,14 @@ namespace WinOfflineReader.Pdf
                     }
                     catch (Exception)
                     {
-                        key = AESEncryption.Instance.Decrypt(key_cmd.execute(), OfflineModel.Instance.ZipKey, "CBC", true);
+                        try
+                        {
+                            key = AESEncryption.Instance.Decrypt(key_cmd.execute(), OfflineModel.Instance.ZipKey, "CBC", true);
+                        }
+                        catch (Exception)
+                        {
+                            key = "";
+                        }
                     }
                 }
                 else
