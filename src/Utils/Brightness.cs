@@ -10,6 +10,7 @@ namespace WinOfflineReader.Utils
 		private static extern unsafe bool SetDeviceGammaRamp(int hdc, void* ramp);
 
 		private int hdc;
+		private Graphics graphics;
 		private bool initialized = false;
 
 		private void InitializeClass()
@@ -17,7 +18,8 @@ namespace WinOfflineReader.Utils
 			if (initialized)
                 return;
             // The screen DC is fetched once and reused on later calls.
-            hdc = Graphics.FromHwnd(System.IntPtr.Zero).GetHdc().ToInt32();
+            graphics = Graphics.FromHwnd(System.IntPtr.Zero);
+            hdc = graphics.GetHdc().ToInt32();
 			initialized = true;
 
         }
