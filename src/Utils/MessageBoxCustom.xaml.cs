@@ -103,7 +103,8 @@ namespace WinOfflineReader.Utils
                     }
                 }
             }
-            else if (ReaderViewModel.Instance.Book != null && !Settings.Default.VDPMessage)
+            else if (ReaderViewModel.Instance.Book != null && !Settings.Default.VDPMessage
+                && ReaderViewModel.Instance.Book.fileformat == Enum.BookType.VideoBook.Value)
             {
                 if (ReaderViewModel.Instance.Book.fileformat == Enum.BookType.VideoBook.Value)
                 {
