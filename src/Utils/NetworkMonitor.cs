@@ -60,9 +60,10 @@ namespace WinOfflineReader.Utils
         /// </summary>
         public WebResponse publisherUrlCheck(string url)
         {
-            WebRequest req = System.Net.WebRequest.Create(url);
+            WebRequest req = null;
             try
             {
+                req = System.Net.WebRequest.Create(url);
                 WebResponse resp = req.GetResponse();
                 resp.Close();
                 req = null;
