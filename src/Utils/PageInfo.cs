@@ -309,6 +309,7 @@ namespace WinOfflineReader.Utils
                     else if (internalEpubPageList.Sum() < EPUBModel.Instance.DictChapters.Count)
                     {
                         chaptNo = 0;
+                        internalEpubPageList.Clear();
                         CopyImages(chaptNo);
                         WebBrowserTemp.LoadHtml(EPUBModel.Instance.DictChapters.ElementAt(chaptNo).Value, rootDirPath);
                     }
@@ -343,19 +344,23 @@ namespace WinOfflineReader.Utils
                 }
                 catch (Exception exception)
                 {
-                    ErrorOccured = true;
+                    // The handler and view are taken before StopCalculation disposes them, so a
+                    // handler that starts a new calculation is not stopped again here.
+                    CalcualteCompleted completed = CalcualteCompletedEvent;
+                    EpubSPView view = epubSpView;
                     StopCalculation();
-                    if (CalcualteCompletedEvent != null)
+                    ErrorOccured = true;
+                    if (completed != null)
                     {
                         IsBusy = false;
-                        CalcualteCompletedEvent((new PageCalculateEventArgs()
+                        completed((new PageCalculateEventArgs()
                         {
                             ZoomIndex = OfflineModel.Instance.ePubZoomIndex,
                             Margin = OfflineModel.Instance.epubMargin,
                             AppHeight = appHeight,
                             AppWidth = appWidth,
-                            BrowserWidth = epubSpView.gridWeb.ActualWidth,
-                            BrowserHeight = epubSpView.gridWeb.ActualHeight,
+                            BrowserWidth = view.gridWeb.ActualWidth,
+                            BrowserHeight = view.gridWeb.ActualHeight,
                             Font = ReaderViewModel.Instance.font,
                             IsErrorOccured=true,
                             IsBusy=false,
@@ -447,7 +452,7 @@ namespace WinOfflineReader.Utils
                 }
                 CloseHandle(handle);
                 handle = IntPtr.Zero;
-                ErrorOccured = false;
+                if (disposing) ErrorOccured = false;
                 rootDirPath = null;
                 chaptNo = 0;
                 internalEpubPageList = null;
@@ -458,7 +463,7 @@ namespace WinOfflineReader.Utils
                 winHostTemp = null;
                 // The event is static, so clearing it here drops every subscriber, including those
                 // added for other instances.
-                CalcualteCompletedEvent = null;
+                if (disposing) CalcualteCompletedEvent = null;
 
                 disposed = true;
             }
