@@ -57,8 +57,8 @@ namespace WinOfflineReader.Utils
                 ivBytes = keyBytes;
             }
             Console.WriteLine("Input File name :: " + inputFile);
+            MemoryStream ms = new MemoryStream();
             using (FileStream fsCrypt = new FileStream(inputFile, FileMode.Open))
-            using (MemoryStream ms = new MemoryStream())
             {
                 if (decrptyBool == true)
                 {
@@ -93,6 +93,7 @@ namespace WinOfflineReader.Utils
                 }
                 fsCrypt.Close();
 
+                ms.Position = 0;
                 return ms;
             }
 
@@ -168,7 +169,11 @@ namespace WinOfflineReader.Utils
             FileStream fsread = new FileStream(sInputFilename, FileMode.Open, FileAccess.Read);
             ICryptoTransform desdecrypt = des.CreateDecryptor();
             CryptoStream cryptostreamDecr = new CryptoStream(fsread, desdecrypt, CryptoStreamMode.Read);
-            string sReadToEnd = new StreamReader(cryptostreamDecr).ReadToEnd();
+            string sReadToEnd;
+            using (StreamReader sr = new StreamReader(cryptostreamDecr))
+            {
+                sReadToEnd = sr.ReadToEnd();
+            }
 
             return sReadToEnd;
         }
