@@ -138,7 +138,7 @@ namespace WinOfflineReader.View
                 {
                     // Picks the normal account on the current publisher site.
                     AccountModel account = BookShelfViewModel.Instance.AccountsNor.FirstOrDefault(i => i.site_id.ToString() == OfflineModel.Instance.pub_SiteId && i.usertype == AccountType.NORMAL.Value);
-                    user_id = account.user_id.ToString();
+                    user_id = account != null ? account.user_id.ToString() : OfflineModel.Instance.currentUserID;
                 }
                 LogoutCommand logoutUserCommand = new LogoutCommand();
                 logoutUserCommand.site_id = OfflineModel.Instance.pub_SiteId;
