@@ -2,6 +2,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using WinOfflineReader.Model;
@@ -47,12 +48,11 @@ namespace WinOfflineReader.View
             if (menuItem != null)
             {
                 var contextMenu = menuItem.Parent as ContextMenu;
-                // The clicked shelf is read from the list's selection, not from this grid; a
-                // right-click that does not select an item leaves item null or pointing at another
-                // shelf.
+                // The clicked shelf is read from this grid's data context, falling back to the
+                // list's selection when the grid carries no shelf.
                 grid = contextMenu.PlacementTarget as Grid;
                
-                item = edList.SelectedItem as AddShlefModel;
+                item = (grid != null ? grid.DataContext as AddShlefModel : null) ?? edList.SelectedItem as AddShlefModel;
                 if (menuItem.Header.ToString() == Properties.Resources.Rename)
                 {
                     BSAddshelfView addShelfView = new BSAddshelfView();
@@ -187,7 +187,7 @@ namespace WinOfflineReader.View
 
         /// <summary>
         /// Only for this branding: clears the spacer run and collapses runs of two or more spaces
-        /// to one in the count text, e.g. "Shelf  (3)" becomes "Shelf (3)".
+        /// to one in the count text's unbound runs, e.g. "Shelf  (3)" becomes "Shelf (3)".
         /// </summary>
         private void addShelfCount_Loaded(object sender, RoutedEventArgs e)
         {
@@ -204,7 +204,12 @@ namespace WinOfflineReader.View
 
                 RegexOptions options = RegexOptions.None;
                     Regex regex = new Regex("[ ]{2,}", options);
-                    textBlock.Text = regex.Replace(textBlock.Text, " ");
+                    foreach (Inline inline in textBlock.Inlines)
+                    {
+                        Run run = inline as Run;
+                        if (run != null && !BindingOperations.IsDataBound(run, Run.TextProperty))
+                            run.Text = regex.Replace(run.Text, " ");
+                    }
                     runItem.BaselineAlignment = System.Windows.BaselineAlignment.Center;
                     textBlock.FontSize = 14;
                 }
