@@ -32,6 +32,7 @@ namespace WinOfflineReader.View
         private AddShlefModel item;
         private long dams_id;
         private long site_id;
+        private bool downloadStarted = false;
 
 
         public bool clickFromContextMenu = false;
@@ -85,6 +86,10 @@ namespace WinOfflineReader.View
 
         void Instance_downloadCompleteEvent()
         {
+            BSBookModel Book = this.DataContext as BSBookModel;
+            if (!downloadStarted || Book == null || Book.download_status != BookDownloadStatus.DOWNLOAD_COMPLETE.Value)
+                return;
+            downloadStarted = false;
             downloadImg.Visibility = System.Windows.Visibility.Hidden;
             pauseImg.Visibility = System.Windows.Visibility.Hidden;
             ResumeImg.Visibility = System.Windows.Visibility.Hidden;
@@ -100,6 +105,9 @@ namespace WinOfflineReader.View
         void Instance_downloadProgress(int prg)
         {
             //Progress Code Goes Here  
+            BSBookModel Book = this.DataContext as BSBookModel;
+            if (Book == null || Book.download_status != BookDownloadStatus.DOWNLOADING.Value)
+                return;
             if (prg < 100)
             {
                 statusicon.Fill = new SolidColorBrush(Colors.Yellow);
@@ -392,6 +400,7 @@ namespace WinOfflineReader.View
                             {
                                 dams_id = Convert.ToInt64(Book.dams_id);
                                 site_id = Convert.ToInt64(Book.site_id);
+                                downloadStarted = true;
                                 // The button text is the PAUSE status value while the download
                                 // runs.
                                 download.Content = BookDownloadStatus.PAUSE.Value;
