@@ -82,7 +82,7 @@ namespace WinOfflineReader.View
                         v.thumbLogo.Width = 60;
                         v.thumbLogo.Height = 85;
                         v.downloadSection.Height = new GridLength(100);
-                        BooksViewModel.instance.BookArrColl[InnerListView.SelectedItems.IndexOf(v)].listExpanded = true;
+                        BooksViewModel.instance.BookArrColl[InnerListView.Items.IndexOf(v)].listExpanded = false;
                     }
                 }
             }
