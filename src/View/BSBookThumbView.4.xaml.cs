@@ -41,6 +41,7 @@ namespace WinOfflineReader.View
             }
 
             (sender as ListView).ContextMenu.Visibility = Visibility.Visible;
+            ContextMenu();
             // With no shelves at all, both the add-to-shelf submenu and the remove-from-shelf
             // entry are hidden.
             if (WinOfflineReader.ViewModel.BookShelfViewModel.Instance.AddShelfColl.Count == 0)
@@ -134,9 +135,8 @@ namespace WinOfflineReader.View
                         beginning.Visibility = Visibility.Collapsed;
                         pageoflocation.Visibility = Visibility.Collapsed;
                         sep1.Visibility = Visibility.Collapsed;
-                        // Only the expired branch hides the new-shelf entries. They are not made
-                        // visible again anywhere in this handler, so they stay hidden on later
-                        // openings.
+                        // Only the expired branch hides the new-shelf entries. They are made
+                        // visible again at the start of each opening.
                         newShelf.Visibility = Visibility.Collapsed;
                         newSelfforMultiSelect.Visibility = Visibility.Collapsed;
                     }
@@ -300,9 +300,6 @@ namespace WinOfflineReader.View
                 this.item = new AddShlefModel();
                 // Convert.ToInt16 throws if a shelf id exceeds 32767.
                 this.item.AddShelfId = Convert.ToInt16(item.Tag);
-                // The chosen shelf becomes the current shelf before the book is added, so the
-                // submenu built next time leaves it out.
-                OfflineModel.Instance.currentShelfID = this.item.AddShelfId;
                 this.item.AddShelfTitle = item.Header.ToString();
 
                 // A tag of "0" starts the create-shelf dialog, and any selected books go into the
@@ -471,6 +468,9 @@ namespace WinOfflineReader.View
                             break;
                         }
                     }
+                    // The chosen shelf becomes the current shelf once it is selected, so the
+                    // submenu built next time leaves it out.
+                    OfflineModel.Instance.currentShelfID = this.item.AddShelfId;
                     ShelvesView.Instance.shelfSelection(i);
                 }
             }
