@@ -278,7 +278,7 @@ namespace WinOfflineReader.View
                             // make download date zero
                             bookModel.download_date = 0;
                             // Only books whose status is "removed" are deleted from disk and from
-                            // the device table. Media rows are deleted for every book.
+                            // the device table. Media rows are deleted only for those books.
                             if (bookModel.status == "removed")
                             {
                                 // This path uses the fixed folder name, while itemDelete builds
@@ -298,7 +298,6 @@ namespace WinOfflineReader.View
                                 DBQueryManager.Instance.removeBookFromTablet(bookModel.dams_id, bookModel.site_id.ToString(), bookModel.user_id);
                                 DBQueryManager.Instance.mediaDeleteAll(bookModel.dams_id);
                             }
-                            DBQueryManager.Instance.mediaDeleteAll(bookModel.dams_id);
                         }
                         BookThumbPanel.SelectedItems.Clear();
                     }
@@ -321,7 +320,6 @@ namespace WinOfflineReader.View
                                     DBQueryManager.Instance.removeBookFromTablet(bookModel.dams_id, bookModel.site_id.ToString(), bookModel.user_id);
                                     DBQueryManager.Instance.mediaDeleteAll(bookModel.dams_id);
                                 }
-                                DBQueryManager.Instance.mediaDeleteAll(bookModel.dams_id);
                             }
                             BooklistView.InnerListView.SelectedItems.Clear();
 
@@ -441,9 +439,9 @@ namespace WinOfflineReader.View
                         {
                             BSBookModel bookModel = listItem.DataContext as BSBookModel;
                             bookModel.download_date = 0;
-                            // Unlike the thumbnail branch, this test has no Scholar clause, so
-                            // Scholar books in list view fall through to full removal.
-                            if (bookModel.applyrule == "0" || (OfflineModel.Instance.pub_Name == Properties.Resources.ELSBR_Reader || OfflineModel.Instance.pub_Name == Properties.Resources.CCHUS_AspenLaw))
+                            // As in the thumbnail branch, Scholar books keep their shelf entry
+                            // and only their downloaded copy is reset.
+                            if (bookModel.applyrule == "0" || (OfflineModel.Instance.pub_Name == Properties.Resources.ELSBR_Reader || OfflineModel.Instance.pub_Name == Properties.Resources.CCHUS_AspenLaw) || OfflineModel.Instance.Scholar)
                             {
                                 if (listItem.DataContext.GetType().GetProperty("download_status").GetValue(listItem.DataContext, null).ToString() == BookDownloadStatus.DOWNLOAD_COMPLETE.Value)
                                 {
