@@ -63,10 +63,11 @@ namespace WinOfflineReader.View
             else if (OfflineModel.Instance.ShelvesEvent == ShelvesEvent.GETSHELFBOOKS.Value)
             {
                 // The shelf's count is read from its label text: the number between the first '('
-                // and ')', so "Shelf (12)" gives 12. A label without parentheses, or a shelf id
-                // not found in AddShelfColl, throws here.
-                var bookCount = BookShelfViewModel.Instance.AddShelfColl.FirstOrDefault(x => x.AddShelfId == OfflineModel.Instance.currentShelfID).AddShelfBookCount;
-                BookCount = Convert.ToInt32(bookCount.Split('(', ')')[1]);
+                // and ')', so "Shelf (12)" gives 12. A label without parentheses throws here; a
+                // shelf id not found in AddShelfColl leaves the count at 0.
+                var shelf = BookShelfViewModel.Instance.AddShelfColl.FirstOrDefault(x => x.AddShelfId == OfflineModel.Instance.currentShelfID);
+                if (shelf != null)
+                    BookCount = Convert.ToInt32(shelf.AddShelfBookCount.Split('(', ')')[1]);
             }
             // Pagination state follows AllBooksCount, not BookCount, so on other shelves it
             // reflects the all-books total. Under 20 books means one page of the 20-item window,
@@ -140,13 +141,11 @@ namespace WinOfflineReader.View
             }
             else if (OfflineModel.Instance.ShelvesEvent == ShelvesEvent.GETSHELFBOOKS.Value)
             {
-                // A negative shelf id leaves itemCount at 0, so the pager resets to an empty list
-                // instead of looking up a shelf.
-                if (OfflineModel.Instance.currentShelfID >= 0)
-                {
-                    var bookCount = BookShelfViewModel.Instance.AddShelfColl.FirstOrDefault(x => x.AddShelfId == OfflineModel.Instance.currentShelfID).AddShelfBookCount;
-                    itemCount = Convert.ToInt32(bookCount.Split('(', ')')[1]);
-                }
+                // A shelf id not found in AddShelfColl, such as a negative one, leaves itemCount at 0,
+                // so the pager resets to an empty list.
+                var shelf = BookShelfViewModel.Instance.AddShelfColl.FirstOrDefault(x => x.AddShelfId == OfflineModel.Instance.currentShelfID);
+                if (shelf != null)
+                    itemCount = Convert.ToInt32(shelf.AddShelfBookCount.Split('(', ')')[1]);
             }
             else if (OfflineModel.Instance.ShelvesEvent == ShelvesEvent.PUBLISHERBOOKS.Value)
             {
