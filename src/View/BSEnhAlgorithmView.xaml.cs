@@ -117,14 +117,17 @@ namespace WinOfflineReader.View
 
         private void loadPage(String href)
         {
-            AlgorithmBrowser = new Gecko.GeckoWebBrowser();
-            AlgorithmHost = new System.Windows.Forms.Integration.WindowsFormsHost();
-            AlgorithmHost.Focusable = false;
-            AlgorithmHost.Child = AlgorithmBrowser;
-            AlgorithmBrowserGrid.Children.Add(AlgorithmHost);
-            this.AlgorithmBrowser.DomClick -= new System.EventHandler<Gecko.DomMouseEventArgs>(this.browser_DomClick);
-            AlgorithmBrowser.DomClick += new System.EventHandler<Gecko.DomMouseEventArgs>(this.browser_DomClick);
-            AlgorithmBrowser.DOMContentLoaded += new System.EventHandler<Gecko.DomEventArgs>(AlgorithmBrowser_DOMContentLoaded);
+            if (AlgorithmBrowser == null)
+            {
+                AlgorithmBrowser = new Gecko.GeckoWebBrowser();
+                AlgorithmHost = new System.Windows.Forms.Integration.WindowsFormsHost();
+                AlgorithmHost.Focusable = false;
+                AlgorithmHost.Child = AlgorithmBrowser;
+                AlgorithmBrowserGrid.Children.Add(AlgorithmHost);
+                this.AlgorithmBrowser.DomClick -= new System.EventHandler<Gecko.DomMouseEventArgs>(this.browser_DomClick);
+                AlgorithmBrowser.DomClick += new System.EventHandler<Gecko.DomMouseEventArgs>(this.browser_DomClick);
+                AlgorithmBrowser.DOMContentLoaded += new System.EventHandler<Gecko.DomEventArgs>(AlgorithmBrowser_DOMContentLoaded);
+            }
 
             String rootlib = WinOfflineReader.Model.EPUBModel.Instance.rootDirectory;
             string strPath = rootlib + "/" + System.IO.Path.GetFileName(href);
@@ -160,8 +163,9 @@ namespace WinOfflineReader.View
                             string strTemp = saImage[j];
                             string[] saImage1 = strTemp.Split(new char[] { '=' });
                             strTemp = saImage1[1];
-                            int iFirstQP = strTemp.IndexOf('"') + 1;
-                            int iLastQP = strTemp.LastIndexOf('"');
+                            char quote = strTemp.IndexOf('"') >= 0 ? '"' : '\'';
+                            int iFirstQP = strTemp.IndexOf(quote) + 1;
+                            int iLastQP = strTemp.LastIndexOf(quote);
                             strTemp = strTemp.Substring(iFirstQP, iLastQP - iFirstQP);
                             head.Replace(strTemp, "file://" + Path.GetFullPath(Path.Combine(currentfileDirectoryName, strTemp)));
                         }
@@ -172,7 +176,7 @@ namespace WinOfflineReader.View
                     string matchstr = mc[i].ToString();
                     string imgUrl = Regex.Match(matchstr, "<img.+?src=[\"'](.+?)[\"'].*?>", RegexOptions.IgnoreCase).Groups[1].Value;
                     String destfilewithdir = RandomDirectory.createRandomDirectory() + "/";
-                    if (imgUrl.IndexOf("data:image") == -1)
+                    if (!String.IsNullOrEmpty(imgUrl) && imgUrl.IndexOf("data:image") == -1)
                     {
 
                         string decryptedfile = Path.Combine(destfilewithdir, imgUrl);
@@ -180,11 +184,13 @@ namespace WinOfflineReader.View
                         {
                             string[] actualFileName = Directory.GetFiles(currentfileDirectoryName, Path.GetFileName(decryptedfile), SearchOption.AllDirectories);
                             Console.WriteLine("Actual File Name ::" + actualFileName.ToString() + actualFileName.Length);
-                            SymetricDEncrypt.DecryptImgFile(actualFileName[0].ToString(), decryptedfile, WinOfflineReader.ViewModel.ReaderViewModel.Instance.encryptKey);
+                            if (actualFileName.Length > 0)
+                                SymetricDEncrypt.DecryptImgFile(actualFileName[0].ToString(), decryptedfile, WinOfflineReader.ViewModel.ReaderViewModel.Instance.encryptKey);
                         }
                         try
                         {
-                            head.Replace(imgUrl, "file://" + Path.GetFullPath(decryptedfile));
+                            if (head.ToString().IndexOf("file://" + Path.GetFullPath(decryptedfile)) == -1)
+                                head.Replace(imgUrl, "file://" + Path.GetFullPath(decryptedfile));
                         }
                         catch (Exception)
                         {
@@ -206,7 +212,7 @@ namespace WinOfflineReader.View
                                 string[] saImage1 = strTemp.Split(new char[] { '=' });
                                 strTemp = saImage1[1];
                                 int iFirstQP = 0; int iLastQP = 0;
-                                if (strTemp.IndexOf("http://") == -1)
+                                if (strTemp.IndexOf("http://") == -1 && strTemp.IndexOf("https://") == -1)
                                 {
                                     if (strTemp.IndexOf('"') >= 0)
                                         iFirstQP = strTemp.IndexOf('"') + 1;
