@@ -145,6 +145,7 @@ namespace WinOfflineReader.View
             en_Tables.Visibility = Visibility.Hidden;
             en_Quiz.Visibility = Visibility.Hidden;
             en_Algorithm.Visibility = Visibility.Hidden;
+            stopVideo();
         }
         internal void stopVideo()
         {
