@@ -85,8 +85,9 @@ namespace WinOfflineReader.View
                             string hrefUrl = hrefSplitter[n];
                             string[] splitQuat = hrefUrl.Split('=');
                             hrefUrl = splitQuat[1];
-                            int startpos = hrefUrl.IndexOf('"') + 1;
-                            int lastpos = hrefUrl.LastIndexOf('"');
+                            char quote = hrefUrl.IndexOf('"') >= 0 ? '"' : '\'';
+                            int startpos = hrefUrl.IndexOf(quote) + 1;
+                            int lastpos = hrefUrl.LastIndexOf(quote);
                             hrefUrl = hrefUrl.Substring(startpos, lastpos - startpos);
                             sb.Replace(hrefUrl, "file://" + Path.GetFullPath(Path.Combine(tableAbsolutePath, hrefUrl)));
                         }
@@ -108,7 +109,7 @@ namespace WinOfflineReader.View
                                 scSource = splitQuat[1];
                                 int startpos = 0;
                                 int lastpos = 0;
-                                if (scSource.IndexOf("http://") == -1)
+                                if (scSource.IndexOf("http://") == -1 && scSource.IndexOf("https://") == -1)
                                 {
                                     if (scSource.IndexOf('"') >= 0)
                                         startpos = scSource.IndexOf('"') + 1;
