@@ -176,8 +176,9 @@ namespace WinOfflineReader.View
                             string hrefUrl = hrefSplitter[n];
                             string[] splitQuat = hrefUrl.Split('=');
                             hrefUrl = splitQuat[1];
-                            int startpos = hrefUrl.IndexOf('"') + 1;
-                            int lastpos = hrefUrl.LastIndexOf('"');
+                            char quote = hrefUrl.IndexOf('"') >= 0 ? '"' : '\'';
+                            int startpos = hrefUrl.IndexOf(quote) + 1;
+                            int lastpos = hrefUrl.LastIndexOf(quote);
                             hrefUrl = hrefUrl.Substring(startpos, lastpos - startpos);
                             sb.Replace(hrefUrl, "file://" + Path.GetFullPath(Path.Combine(tableAbsolutePath, hrefUrl)));
                         }
@@ -197,7 +198,7 @@ namespace WinOfflineReader.View
                             scSource = splitQuat[1];
                             int startpos = 0;
                             int lastpos = 0;
-                            if (scSource.IndexOf("http://") == -1)
+                            if (scSource.IndexOf("http://") == -1 && scSource.IndexOf("https://") == -1)
                             {
                                 if (scSource.IndexOf('"') >= 0)
                                     startpos = scSource.IndexOf('"') + 1;
@@ -229,7 +230,8 @@ namespace WinOfflineReader.View
                         string imgUrl = Path.Combine(imageAbsolutePath, imgSource);
                         try
                         {
-                            sb.Replace(imgSource, "file://" + Path.GetFullPath(imgUrl));
+                            if (sb.ToString().IndexOf("file://" + Path.GetFullPath(imgUrl)) == -1)
+                                sb.Replace(imgSource, "file://" + Path.GetFullPath(imgUrl));
                         }
                         catch (Exception)
                         {
