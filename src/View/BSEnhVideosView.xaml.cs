@@ -32,6 +32,7 @@ namespace WinOfflineReader.View
         DateTime TimerStart;
         double _sliderWidth = 0d;
         private mshtml.HTMLDocumentEvents2_Event documentEvents;
+        private bool mediaInitBegun = false;
 
         /// <summary>
         /// Expects "hh:mm:ss" and shows remaining time. A zero hour is shown as "- mm:ss", so
@@ -131,6 +132,9 @@ namespace WinOfflineReader.View
 
         private void MediaLoaded(object sender, RoutedEventArgs e)
         {
+            if (mediaInitBegun)
+                return;
+            mediaInitBegun = true;
             mediaPlayer.BeginInit();
         }
 
