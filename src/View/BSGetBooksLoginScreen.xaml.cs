@@ -688,7 +688,11 @@ namespace WinOfflineReader.View
             {
                 if (PasswordTxt.Password != "")
                     if (!LoginClicked)
+                    {
+                        Username = UserNameTxt.Text;
+                        Password = PasswordTxt.Password;
                         signIn();
+                    }
                     else
                         PasswordTxt.Focus();
             }
