@@ -223,6 +223,7 @@ namespace WinOfflineReader.View
             if (OfflineModel.Instance.customLogin == true)
             {
                 TextBlock txtBlock = sender as TextBlock;
+                txtBlock.Loaded -= TextBlock_Loaded;
                 string abc = txtBlock.Text;
                 txtBlock.Text = abc.TrimEnd(abc[abc.Length - 1]);
             }
