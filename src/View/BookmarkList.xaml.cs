@@ -216,8 +216,10 @@ namespace WinOfflineReader.View
             if (!OfflineModel.Instance.bookmarkFeautureEnabled)
             {
                 // When the bookmark feature is off, the CP_NO_B message is used instead of
-                // NoEpubResult. This write runs on the calling thread, not through the dispatcher.
-                CP_NO_B.Visibility = BookmarkViewModel.Instance.BookmarkArrColl.Count == 0 ? Visibility.Visible : Visibility.Collapsed;                
+                // NoEpubResult. This write is marshalled to the dispatcher.
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => {
+                    CP_NO_B.Visibility = BookmarkViewModel.Instance.BookmarkArrColl.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+                }));
             }
             else
             {
@@ -321,10 +323,10 @@ namespace WinOfflineReader.View
             ObservableCollection<Bookmark> al = new ObservableCollection<Bookmark>();
 
             // Matching is case-insensitive, and leading and trailing spaces in the search box are
-            // ignored. An empty box matches every bookmark. A bookmark with a null title throws
-            // here.
+            // ignored. An empty box matches every bookmark. A bookmark with a null title is
+            // matched as an empty title.
             var textSearch = from x in BookmarkViewModel.Instance.BookmarkArrColl
-                             where x.bookmarktitle.IndexOf(SearchBookmark.Text.Trim(), StringComparison.OrdinalIgnoreCase) >= 0
+                             where (x.bookmarktitle ?? "").IndexOf(SearchBookmark.Text.Trim(), StringComparison.OrdinalIgnoreCase) >= 0
                              select x;
 
             if (bkSort.SelectedIndex == 0)
@@ -464,6 +466,8 @@ namespace WinOfflineReader.View
             scholarInsight.Event_type = ScholarInsightType.BOOKMARKDELETE.Value;
             scholarInsight.EventTime = DateConversion.Instance.Millis;
             BSBookModel book = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
+            if (book == null)
+                return;
             string ISBN = "";
             //to get isbn code for the corressponding dams
             if (ISBN == "0" || String.IsNullOrEmpty(ISBN))
