@@ -281,10 +281,9 @@ namespace WinOfflineReader.View
             // instead of back into the queue.
             parseCompeleted = true;
 
-            // Only the first queued request is replayed. This throws if the page queued nothing
-            // before parsing finished.
-            string s = jsRequestArr[0];
-            initLoadEvent(s);
+            // Every request queued before parsing finished is replayed in order.
+            foreach (string s in jsRequestArr.ToList())
+                initLoadEvent(s);
             if (parsingCompeleteEvent != null)
                 parsingCompeleteEvent();
 
