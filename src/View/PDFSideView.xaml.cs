@@ -293,10 +293,12 @@ namespace WinOfflineReader.View
             if (e.NewValue == null)
                 return;
 
-            // The document lock is taken before reading the bookmark action and released only at
-            // the end of the method. An exception in the usage-event code below would leave it
-            // held.
+            // The document lock is taken before reading the bookmark action and released in the
+            // finally block at the end of the method, so an exception in the usage-event code
+            // below does not leave it held.
             _current_doc.Lock();
+            try
+            {
 
             TreeViewItem newItem = (TreeViewItem)e.NewValue;
             pdftron.PDF.Bookmark bitem = (pdftron.PDF.Bookmark)newItem.Tag;
@@ -373,7 +375,11 @@ namespace WinOfflineReader.View
             {
                 CCRInsightCall(ScholarInsightType.TOCITEMCLICK);
             }
-            _current_doc.Unlock();
+            }
+            finally
+            {
+                _current_doc.Unlock();
+            }
         }
 
         /// <summary>
@@ -814,7 +820,7 @@ namespace WinOfflineReader.View
 
         /// <summary>
         /// Deletes a highlight: it picks the stored action, removes the matching annotations from
-        /// the row's page, runs the command, reloads highlights and redraws. The button's Uid holds
+        /// the row's pages, runs the command, reloads highlights and redraws. The button's Uid holds
         /// the highlight id and its Tag holds the page.
         /// </summary>
         private void HighlightDelete_Click(object sender, RoutedEventArgs e)
@@ -834,10 +840,10 @@ namespace WinOfflineReader.View
 
 
             List<pdftron.PDF.Annot> annotations = new List<pdftron.PDF.Annot>();
-            int NumAnnot = _current_doc.GetPage(System.Convert.ToInt32(b.Tag.ToString())).GetNumAnnots();
-            for (int i = 0; i < NumAnnot; i++)
+            foreach (int pageNo in new[] { System.Convert.ToInt32(b.Tag.ToString()), (int)((PDFHighlight)b.DataContext).NextPageNo }.Distinct())
+            for (int i = 0; i < _current_doc.GetPage(pageNo).GetNumAnnots(); i++)
             {
-                pdftron.PDF.Annot annot = _current_doc.GetPage(System.Convert.ToInt32(b.Tag.ToString())).GetAnnot(i);
+                pdftron.PDF.Annot annot = _current_doc.GetPage(pageNo).GetAnnot(i);
                 // Hidden, link, widget, 3D and popup annotations are skipped, so only visible
                 // markup annotations are compared.
                 if (!annot.IsValid() || annot.GetFlag(pdftron.PDF.Annot.Flag.e_hidden) || annot.GetType() == pdftron.PDF.Annot.Type.e_Link ||
@@ -863,7 +869,7 @@ namespace WinOfflineReader.View
                 {
                     // Annotations are collected first and removed afterwards, because removing
                     // inside the index loop would shift the positions that GetAnnot(i) relies on.
-                    pdftron.PDF.Page _current_page = _current_doc.GetPage(System.Convert.ToInt32(b.Tag.ToString()));
+                    pdftron.PDF.Page _current_page = values.GetPage();
                     _current_page.AnnotRemove(values);
                 }
 
@@ -921,9 +927,8 @@ namespace WinOfflineReader.View
         {
             string chapter = string.Empty;
             // The loop starts at 1 so each pair of adjacent start pages forms a half-open range
-            // [previous, current). A page on or after the last start page matches no pair and
-            // returns an empty string, so the last chapter never gets a name. With fewer than two
-            // entries the result is always empty.
+            // [previous, current). A page on or after the last start page matches no pair and is
+            // given the last chapter's name after the loop.
             for (int i = 1; i < lstPageNo.Count; i++)
             {
                 // The casts to int assume lstPageNo holds boxed ints, as chapterListing adds from
@@ -938,6 +943,8 @@ namespace WinOfflineReader.View
                     break;
                 }
             }
+            if (chapter == string.Empty && lstPageNo.Count > 0 && ((int)lstPageNo[lstPageNo.Count - 1]) <= pageno)
+                chapter = (string)lstHeader[lstPageNo.Count - 1];
             return chapter;
         }
 
@@ -1581,10 +1588,10 @@ namespace WinOfflineReader.View
 
 
             List<pdftron.PDF.Annot> annotations = new List<pdftron.PDF.Annot>();
-            int NumAnnot = _current_doc.GetPage(System.Convert.ToInt32(b.Tag.ToString())).GetNumAnnots();
-            for (int i = 0; i < NumAnnot; i++)
+            foreach (int pageNo in new[] { System.Convert.ToInt32(b.Tag.ToString()), (int)((PDFNoteModel)b.DataContext).NextPageNo }.Distinct())
+            for (int i = 0; i < _current_doc.GetPage(pageNo).GetNumAnnots(); i++)
             {
-                pdftron.PDF.Annot annot = _current_doc.GetPage(System.Convert.ToInt32(b.Tag.ToString())).GetAnnot(i);
+                pdftron.PDF.Annot annot = _current_doc.GetPage(pageNo).GetAnnot(i);
                 if (!annot.IsValid() || annot.GetFlag(pdftron.PDF.Annot.Flag.e_hidden) || annot.GetType() == pdftron.PDF.Annot.Type.e_Link ||
                        annot.GetType() == pdftron.PDF.Annot.Type.e_Widget ||
                       annot.GetType() == pdftron.PDF.Annot.Type.e_3D || annot.GetType() == pdftron.PDF.Annot.Type.e_Popup
@@ -1606,7 +1613,7 @@ namespace WinOfflineReader.View
             // valid.
             foreach (pdftron.PDF.Annot values in annotations)
             {
-                pdftron.PDF.Page _current_page = _current_doc.GetPage(System.Convert.ToInt32(b.Tag.ToString()));
+                pdftron.PDF.Page _current_page = values.GetPage();
                 _current_page.AnnotRemove(values);
             }
             _current_viewer.Update();
@@ -1853,7 +1860,7 @@ namespace WinOfflineReader.View
                 notelist = from x in PDFViewModel.Instance.PdfNoteArrColl
                            where x.user_id == ReaderViewModel.Instance.Book.user_id
                           && x.dams_id == ReaderViewModel.Instance.Book.dams_id && x.site_id == ReaderViewModel.Instance.Book.site_id.ToString()
-                          && x.note_color == color || (color == ColorCode.underline.Value &&  (x.underline.ToLower().Equals("underline")))
+                          && (x.note_color == color || (color == ColorCode.underline.Value &&  (x.underline.ToLower().Equals("underline"))))
                            select x;
             }
             else if (color == "" && SearchNote.Text != "")
