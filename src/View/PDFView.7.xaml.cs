@@ -402,10 +402,10 @@ namespace WinOfflineReader.View
         private void WaterMarkImage(pdftron.PDF.PDFDoc doc, PrintModel settings)
         {
             System.Net.WebClient client = new System.Net.WebClient();
-            byte[] buffer = client.DownloadData("http://www.sample-images.example/superpng/pnggrad16rgb.png");
-            System.IO.File.WriteAllBytes(@"D:\Images\x.png", buffer.ToArray());
             try
             {
+                byte[] buffer = client.DownloadData("http://www.sample-images.example/superpng/pnggrad16rgb.png");
+                System.IO.File.WriteAllBytes(@"D:\Images\x.png", buffer.ToArray());
 
                 using (ElementBuilder eb = new ElementBuilder()) 	// is used to create elements
                 {
@@ -459,13 +459,20 @@ namespace WinOfflineReader.View
                             writer.WritePlacedElement(element);
 
                             writer.End();  // save the changes to the page
-                            doc.PagePushBack(page);
                         }
 
                     }
                 }
             }
             catch (PDFNetException ex)
+            {
+                Console.WriteLine("Message :---:"+ex.ToString());
+            }
+            catch (System.Net.WebException ex)
+            {
+                Console.WriteLine("Message :---:"+ex.ToString());
+            }
+            catch (IOException ex)
             {
                 Console.WriteLine("Message :---:"+ex.ToString());
             }
