@@ -412,7 +412,8 @@ namespace WinOfflineReader.View
                             // The 0.1 offset keeps a section key apart from a chapter key that
                             // starts on the same page. The later cast to long ignores it again
                             // when measuring distance.
-                            itemlist.Add(_bookmark2.GetAction().GetDest().GetPage().GetIndex() + 0.1f, "SC::" + j_item.ToolTip.ToString());
+                            if (!itemlist.ContainsKey(_bookmark2.GetAction().GetDest().GetPage().GetIndex() + 0.1f))
+                                itemlist.Add(_bookmark2.GetAction().GetDest().GetPage().GetIndex() + 0.1f, "SC::" + j_item.ToolTip.ToString());
                         }
                     }
                 }
@@ -421,7 +422,7 @@ namespace WinOfflineReader.View
                 // on the same page are the same distance away. OrderBy is stable, so the entry
                 // added first wins a tie, which is the chapter. Example: with curPage 12 and keys
                 // 10 and 13.1, the distances are 2 and 1, so the section at 13.1 is picked.
-                var closest = itemlist.OrderBy(x => Math.Abs((long)x.Key - curPage)).First();
+                var closest = itemlist.Count > 0 ? itemlist.OrderBy(x => Math.Abs((long)x.Key - curPage)).First() : new KeyValuePair<float, string>(0, "CH::");
                 ScholarInsightModel InsightData = new ScholarInsightModel();
                 string textTitle = "";
                 // Both prefixes give the same metric type. The prefix is only stripped to get the
