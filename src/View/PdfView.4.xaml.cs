@@ -76,9 +76,9 @@ namespace WinOfflineReader.View
                     rect.CornerRadius = new CornerRadius(3);
                     textBox.TextAlignment = System.Windows.TextAlignment.Center;
                    
-                    // The badge shows the raw first two characters of the title, taken before the
+                    // The badge shows up to the raw first two characters of the title, taken before the
                     // NUL replacement and trim.
-                    textBox.Text = item.GetTitle().Substring(0, 2);
+                    textBox.Text = item.GetTitle().Substring(0, Math.Min(2, item.GetTitle().Length));
                     textBox.Padding = new Thickness(0, 6, 0, 0);
 
                     System.Windows.Controls.TextBlock tbk = new System.Windows.Controls.TextBlock();
