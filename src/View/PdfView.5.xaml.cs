@@ -226,6 +226,8 @@ namespace WinOfflineReader.View
             double zoom = pdfview.GetZoom() * 100;
             double val = ((int)(zoom / 20)) + 1;
             zoom = (val * 20) / 100;
+            if (zoom < 0.5)
+                zoom = 0.5;
 
             // The 3 here (300%) is the upper end of the range. It is reached exactly as 15 steps
             // of 20, so the equality test works on the double.
