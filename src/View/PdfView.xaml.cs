@@ -267,7 +267,7 @@ namespace WinOfflineReader.View
             }
             bool printEnabled = false;
             DataTable dt = DBQueryManager.Instance.pdfPrintEnabled(ReaderViewModel.Instance.Book.user_id, ReaderViewModel.Instance.Book.dams_id);
-            Console.WriteLine(dt.Rows.Count + "");
+            Console.WriteLine((dt != null ? dt.Rows.Count : 0) + "");
             // Printing is enabled if either of the two stored columns is true, and null columns
             // count as false. No row, or a null table, leaves printing off.
             if (dt != null)
