@@ -36,8 +36,11 @@ namespace WinOfflineReader.View
             {
                 System.Windows.Controls.TextBlock item = (System.Windows.Controls.TextBlock)BSToolBar.Instance.txtWatermark.Template.FindName("txtSearch", BSToolBar.Instance.txtWatermark);
 
-                item.Text = Properties.Resources.Search;
-                item.Width = 150;
+                if (item != null)
+                {
+                    item.Text = Properties.Resources.Search;
+                    item.Width = 150;
+                }
             }
 
             string type = this.Name;
