@@ -246,7 +246,7 @@ namespace WinOfflineReader.View
         public void bookmarkMarking()
         {
             int total = ReaderViewModel.Instance.totalChapter() - 2;
-            long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / total;
+            long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / (total == 0 ? 1 : total);
             for (int i = 0; i < BookmarkViewModel.Instance.BookmarkArrColl.Count; i++)
             {
                 double val = (height * 2) + 12;
@@ -282,7 +282,7 @@ namespace WinOfflineReader.View
         public void noteMarking()
         {
             int total = ReaderViewModel.Instance.totalChapter() - 2;
-            long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / total;
+            long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / (total == 0 ? 1 : total);
             for (int i = 0; i < SaveHighlightViewModel.Instance.SavehighlightArrColl.Count; i++)
             {
                 double val = (height * 2) + 12;
@@ -783,7 +783,7 @@ namespace WinOfflineReader.View
         {
             clearNotifications();
             int total = ReaderViewModel.Instance.totalChapter() - 2;
-            long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / total;
+            long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / (total == 0 ? 1 : total);
 
 
             double val = (height * 2) + 12;
