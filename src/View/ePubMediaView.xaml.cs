@@ -619,7 +619,7 @@ namespace WinOfflineReader.View
                 {
 
                     jsContext.EvaluateScript("onPlayClick()", webBrowserVideo.Window.DomWindow);
-                    jsContext.EvaluateScript("setVolume(" + Media.Volume + ")", webBrowserVideo.Window.DomWindow);
+                    jsContext.EvaluateScript("setVolume(" + Media.Volume.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")", webBrowserVideo.Window.DomWindow);
                 }
             }
             catch (Exception ex)
@@ -878,6 +878,9 @@ namespace WinOfflineReader.View
         [DllImport("user32.dll", SetLastError = true, CharSet = CharSet.Auto)]
         static extern Int32 GetWindowThreadProcessId(nint handle, out Int32 processId);
 
+        [DllImport("gdi32.dll")]
+        static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Check is the app is currently in focus
         /// </summary>
@@ -944,7 +947,10 @@ namespace WinOfflineReader.View
             var bounds = webBrowserVideo.Bounds;
             var g = System.Drawing.Graphics.FromImage(bmp);
             g.CopyFromScreen(webBrowserVideo.PointToScreen(System.Drawing.Point.Empty).X, webBrowserVideo.PointToScreen(System.Drawing.Point.Empty).Y, 0, 0, bounds.Size);
-            BitmapSource Pimage = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            g.Dispose();
+            IntPtr hBitmap = bmp.GetHbitmap();
+            BitmapSource Pimage = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
             Pimage.Freeze();
             bmp.Dispose();
             bmp = null;
@@ -2248,7 +2254,8 @@ namespace WinOfflineReader.View
                         {
                             StopMedia();
                             // The quality query is appended to the stored media URL itself.
-                            selecteditem.media[0].mediaURL = selecteditem.media[0].mediaURL + quality;
+                            if (!selecteditem.media[0].mediaURL.EndsWith(quality))
+                                selecteditem.media[0].mediaURL = selecteditem.media[0].mediaURL + quality;
                             MediaSource = new Uri(selecteditem.media[0].mediaURL.Replace("https:/", "http:/"), UriKind.Absolute);
                         }
                         Media.Visibility = Visibility.Collapsed;
@@ -2832,7 +2839,7 @@ namespace WinOfflineReader.View
                         {
                             using (var jsContext = new AutoJSContext(webBrowserVideo.Window))
                             {
-                                jsContext.EvaluateScript("setVolume(" + Media.Volume + ")", webBrowserVideo.Window.DomWindow);
+                                jsContext.EvaluateScript("setVolume(" + Media.Volume.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")", webBrowserVideo.Window.DomWindow);
                             }
                         }
                     }
