@@ -46,6 +46,10 @@ namespace WinOfflineReader.View
         [DllImport("user32.dll", SetLastError = true)]
         static extern bool PrintWindow(IntPtr hwnd, IntPtr hDC, uint nFlags);
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         private bool startup;
         private bool toHighlight,
             isSizeChanged = false;
@@ -429,7 +433,9 @@ namespace WinOfflineReader.View
 
             browser.DrawToBitmap(img, browser.Bounds);
 
-            BitmapSource bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(img.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            IntPtr hBitmap = img.GetHbitmap();
+            BitmapSource bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
 
             bitmapSource.Freeze();
             img.Dispose();
@@ -465,10 +471,13 @@ namespace WinOfflineReader.View
             Bitmap bitmap = new Bitmap(_width, _height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             Graphics g = Graphics.FromImage(bitmap);
             g.CopyFromScreen(left, top, left, top, new System.Drawing.Size(_width, _height), CopyPixelOperation.SourceCopy);
-            bitmap.Save("Test.png", System.Drawing.Imaging.ImageFormat.Png);
+            g.Dispose();
 
 
-            var bitmapsource = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            var bitmapsource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
+            bitmap.Dispose();
             return bitmapsource;
         }
 
@@ -1962,8 +1971,8 @@ namespace WinOfflineReader.View
                 else
                 {
                     // Scroll mode adds the fractional offset kept from a paragraph bookmark. The
-                    // result goes through Int16, so offsets above 32767 px overflow.
-                    browser.Window.ScrollTo(0, (int)Convert.ToInt16(browser.Height * (scrollValue + scrollFloatValue)));
+                    // result is converted to a 32-bit integer.
+                    browser.Window.ScrollTo(0, (int)Convert.ToInt32(browser.Height * (scrollValue + scrollFloatValue)));
                     scrollValue++;
                 }
                 return false;
@@ -2326,7 +2335,10 @@ namespace WinOfflineReader.View
             try
             {
                 GeckoElement root = browser.Document.DocumentElement;
-                pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(root.ScrollWidth) / Convert.ToDouble(((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width)));
+                if (OfflineModel.Instance.epubSwipeMode)
+                    pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(root.ScrollWidth) / Convert.ToDouble(((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width)));
+                else
+                    pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(root.ScrollHeight) / Convert.ToDouble(browser.Height)));
                 if (!OfflineModel.Instance.epubSwipeMode)
                 {
                     BookmarkViewModel.Instance.RaisePropertyChangedEvent(BookmarkEvent.GETALLBOOKMARK.Value);
@@ -2426,7 +2438,10 @@ namespace WinOfflineReader.View
                 }
             }
             GeckoElement root = browser.Document.DocumentElement;
-            pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(root.ScrollWidth) / Convert.ToDouble(((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width)));
+            if (OfflineModel.Instance.epubSwipeMode)
+                pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(root.ScrollWidth) / Convert.ToDouble(((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width)));
+            else
+                pages = Convert.ToInt32(Math.Ceiling(Convert.ToDouble(root.ScrollHeight) / Convert.ToDouble(browser.Height)));
             if (!OfflineModel.Instance.epubSwipeMode)
             {
                 BookmarkViewModel.Instance.RaisePropertyChangedEvent(BookmarkEvent.GETALLBOOKMARK.Value);
@@ -3373,7 +3388,7 @@ namespace WinOfflineReader.View
                 if (S != "")
                 {
                     string[] splits1 = element.Style.GetPropertyValue("background-color").Split(new char[] { '(', ')', ',' });
-                    string color = "#" + HexFromRGB(Convert.ToInt16(splits1[1]), Convert.ToInt16(splits1[2]), Convert.ToInt16(splits1[3]));
+                    string color = splits1.Length > 3 ? "#" + HexFromRGB(Convert.ToInt16(splits1[1]), Convert.ToInt16(splits1[2]), Convert.ToInt16(splits1[3])) : S;
                 }
                 if (element.ClassName == "highlight gr")
                 {
@@ -3587,7 +3602,7 @@ namespace WinOfflineReader.View
                         break;
 
                     case "#78b4f3":
-                        imgnotePopUp5.Src = urlSelBlue.AbsoluteUri;
+                        OfflineModel.Instance.epubhilightColor = "#78b4f3"; imgnotePopUp5.Src = urlSelBlue.AbsoluteUri;
                         break;
 
                     case "#ffff55":
