@@ -743,12 +743,11 @@ namespace WinOfflineReader.View
                     }
                 }
 
-                // A document whose security handler does not initialise is never shown, yet the
-                // method still returns true, so callers cannot tell this case from success by the
-                // result.
+                // A document whose security handler does not initialise is never shown, and the
+                // method returns false.
                 if (!_pdfdoc.InitSecurityHandler())
                 {
-                    return true;
+                    return false;
                 }
                 // URL extraction is switched off in the constructor and on here, just before the
                 // document is set.
@@ -791,8 +790,8 @@ namespace WinOfflineReader.View
                         // the current rendering. Every saved highlight is rebuilt as one
                         // annotation per quad rather than one box.
                         Current_View.ClearSelection();
-                        // Only the start page is selected. A saved highlight's NextPageNo is read
-                        // but not used, so only its first-page part is rebuilt here.
+                        // The start page is selected first. A part on NextPageNo is rebuilt below
+                        // from the Page2 coordinates.
                         if (Current_View.Select(x1, y1, pageNumber, x2, y2, pageNumber))
                         {
                             Selection selection = Current_View.GetSelection(pageNumber);
@@ -829,6 +828,32 @@ namespace WinOfflineReader.View
                             }
                         }
                     }
+                        if (nextpageNumber != pageNumber)
+                        {
+                            Page nextpg = _pdfdoc.GetPage(nextpageNumber);
+                            double nx1 = Convert.ToDouble(PDFViewModel.Instance.PdfHighlightArrColl[i].Page2_X1);
+                            double nx2 = Convert.ToDouble(PDFViewModel.Instance.PdfHighlightArrColl[i].Page2_X2);
+                            double ny1 = Convert.ToDouble(PDFViewModel.Instance.PdfHighlightArrColl[i].Page2_Y1);
+                            double ny2 = Convert.ToDouble(PDFViewModel.Instance.PdfHighlightArrColl[i].Page2_Y2);
+                            Current_View.ClearSelection();
+                            if (Current_View.Select(nx1, ny1, nextpageNumber, nx2, ny2, nextpageNumber))
+                            {
+                                double[] quads = Current_View.GetSelection(nextpageNumber).GetQuads();
+                                for (int j = 1; j <= quads.Count() / 8; ++j)
+                                {
+                                    Rect quadRect = new Rect();
+                                    quadRect.x1 = Convert.ToDouble(quads[(j * 8) - 8]);
+                                    quadRect.x2 = Convert.ToDouble(quads[(j * 8) - 6]);
+                                    quadRect.y1 = Convert.ToDouble(quads[(j * 8) - 7]);
+                                    quadRect.y2 = Convert.ToDouble(quads[(j * 8) - 1]);
+                                    PdfHighlight hignLighter = new PdfHighlight();
+                                    if (PDFViewModel.Instance.PdfHighlightArrColl[i].underline == ColorCode.underline.Value)
+                                        nextpg.AnnotPushBack(hignLighter.CreateUnderLineAnnot(_pdfdoc, quadRect, "highlight#" + PDFViewModel.Instance.PdfHighlightArrColl[i].highlightid.ToString()));
+                                    else
+                                        nextpg.AnnotPushBack(hignLighter.CreateHighlightAnnot(_pdfdoc, quadRect, colorPt1, "highlight#" + PDFViewModel.Instance.PdfHighlightArrColl[i].highlightid.ToString()));
+                                }
+                            }
+                        }
                         Current_View.ClearSelection();
                         Current_View.Update();
                         _pdfdoc.RefreshFieldAppearances();
@@ -1370,11 +1395,13 @@ namespace WinOfflineReader.View
             Page page1 = Annot_ed.GetPage();
             int num = page1.GetNumAnnots();
             List<Annot> UnderlineAnnots = new List<Annot>();
+            List<Page> notePages = note == null ? new List<Page> { page1 } : PagesOfRecord(page1, note.PageNo, note.NextPageNo);
             // Matches are collected first and removed afterwards, because removing while indexing
             // by i would shift later annotations and skip some.
-            for (int i = 0; i < num; ++i)
+            foreach (Page scanPage in notePages)
+            for (int i = 0; i < scanPage.GetNumAnnots(); ++i)
             {
-                Annot annot = page1.GetAnnot(i);
+                Annot annot = scanPage.GetAnnot(i);
                 // Hidden, link, widget, popup and 3D annotations are skipped. Only visible markup
                 // is compared against the note tag.
                 if (!(annot.IsValid() && !annot.GetFlag(Annot.Flag.e_hidden) && annot.GetType() != Annot.Type.e_Link && annot.GetType() != Annot.Type.e_Widget && annot.GetType() != Annot.Type.e_Popup) || (annot.GetType() == Annot.Type.e_3D))
@@ -1383,8 +1410,7 @@ namespace WinOfflineReader.View
                 }
                 else
                 {
-                    // Only annotations on the same page as Annot_ed are matched. Parts of a note
-                    // on another page stay in place.
+                    // Annotations on both pages of the note are matched by its tag.
                     if (annot.GetContents()== "note#" + cmd.noteid.ToString())
                     {
                         UnderlineAnnots.Add(annot);
@@ -1395,7 +1421,7 @@ namespace WinOfflineReader.View
             foreach (Annot annot in UnderlineAnnots)
             {
                 Page page = annot.GetPage();
-                page1.AnnotRemove(annot);
+                page.AnnotRemove(annot);
             }
             Current_View.Update();
             // The stored command runs after the annotations are gone from the page. The note list
@@ -1420,9 +1446,11 @@ namespace WinOfflineReader.View
             Page page1 = Annot_ed.GetPage();
             int num = page1.GetNumAnnots();
             List<Annot> HighlightAnnots = new List<Annot>();
-            for (int i = 0; i < num; ++i)
+            List<Page> highlightPages = highlight == null ? new List<Page> { page1 } : PagesOfRecord(page1, highlight.PageNo, highlight.NextPageNo);
+            foreach (Page scanPage in highlightPages)
+            for (int i = 0; i < scanPage.GetNumAnnots(); ++i)
             {
-                Annot annot = page1.GetAnnot(i);
+                Annot annot = scanPage.GetAnnot(i);
                 // The same visibility and type filter as RemoveNote, so links, widgets, popups,
                 // hidden and 3D annotations are never removed here.
                 if (!(annot.IsValid() && !annot.GetFlag(Annot.Flag.e_hidden) && annot.GetType() != Annot.Type.e_Link && annot.GetType() != Annot.Type.e_Widget && annot.GetType() != Annot.Type.e_Popup) || (annot.GetType() == Annot.Type.e_3D))
@@ -1432,7 +1460,7 @@ namespace WinOfflineReader.View
                 else
                 {
                     // The exact tag text decides membership, so every quad annotation of the
-                    // highlight on this page is removed together.
+                    // highlight on its pages is removed together.
                     if (annot.GetContents()== "highlight#" + cmd.highlightid.ToString())
                     {
                         HighlightAnnots.Add(annot);
@@ -1442,12 +1470,23 @@ namespace WinOfflineReader.View
             foreach (Annot annot in HighlightAnnots)
             {
                 Page page = annot.GetPage();
-                page1.AnnotRemove(annot);
+                page.AnnotRemove(annot);
             }
             Current_View.Update();
             cmd.execute();
             ReadInitCommand cmd1 = new ReadInitCommand();
             cmd1.getPDFHighlights();
+        }
+
+        private List<Page> PagesOfRecord(Page page1, object pageNo, object nextPageNo)
+        {
+            List<Page> pages = new List<Page> { page1 };
+            int otherPageNo;
+            if (int.TryParse(Convert.ToString(nextPageNo), out otherPageNo) && otherPageNo == page1.GetIndex())
+                int.TryParse(Convert.ToString(pageNo), out otherPageNo);
+            if (otherPageNo > 0 && otherPageNo <= _pdfdoc.GetPageCount() && otherPageNo != page1.GetIndex())
+                pages.Add(_pdfdoc.GetPage(otherPageNo));
+            return pages;
         }
 
         public bool ToHighlight(int color, Annot annot)
@@ -3063,7 +3102,7 @@ namespace WinOfflineReader.View
         {
             string result = string.Empty;
             // A chapter is the last start page not greater than pageno. Pages at or after the
-            // final chapter start match no interval and give an empty name.
+            // final chapter start are given the last chapter's name after the loop.
             for (int index = 1; index < lstPageNo.Count; index++)
             {
                 if ((int)lstPageNo[index - 1] <= pageno && (int)lstPageNo[index] > pageno)
@@ -3072,6 +3111,8 @@ namespace WinOfflineReader.View
                     break;
                 }
             }
+            if (result == string.Empty && lstPageNo.Count > 0 && (int)lstPageNo[lstPageNo.Count - 1] <= pageno)
+                result = (string)lstHeader[lstPageNo.Count - 1];
             return result;
         }
 
@@ -3100,6 +3141,7 @@ namespace WinOfflineReader.View
                 {
                     Console.WriteLine("Message :-46-: " + le.ToString());
                 }
+                    clearNotifications();
                     // The markers and sliders are built later on the dispatcher so the new line
                     // width is already laid out when they are placed.
                     this.Dispatcher.BeginInvoke(new Action(() =>
