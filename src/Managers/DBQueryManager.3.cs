@@ -402,9 +402,7 @@ namespace WinOfflineReader.Managers
             EpubHighlightModel epubHighlightModel = new EpubHighlightModel();
             for (int row = 0; row < dt.Rows.Count; row++)
             {
-                // highlightId is parsed as Int16, so an id above 32767 throws an OverflowException
-                // here.
-                epubHighlightModel.highlightId = Convert.ToInt16(dt.Rows[row]["highlightId"].ToString());
+                epubHighlightModel.highlightId = Convert.ToInt32(dt.Rows[row]["highlightId"].ToString());
                 // serverhighlightid must hold digits; an empty or NULL value throws a
                 // FormatException.
                 epubHighlightModel.serverSaveHighlightId = Convert.ToInt32(dt.Rows[row]["serverhighlightid"].ToString());
@@ -467,7 +465,7 @@ namespace WinOfflineReader.Managers
 
             for (int row = 0; row < dt.Rows.Count; row++)
             {
-                epubHighlightModel.highlightId = Convert.ToInt16(dt.Rows[row]["highlightId"].ToString());
+                epubHighlightModel.highlightId = Convert.ToInt32(dt.Rows[row]["highlightId"].ToString());
                 epubHighlightModel.serverSaveHighlightId = Convert.ToInt32(dt.Rows[row]["serverhighlightid"].ToString());
                 epubHighlightModel.siteid = Convert.ToInt32(dt.Rows[row]["site_id"]);
                 epubHighlightModel.highlightWordCount = Convert.ToInt32(dt.Rows[row]["highlightwordcount"]);
