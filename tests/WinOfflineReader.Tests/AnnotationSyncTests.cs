@@ -28,6 +28,15 @@ namespace WinOfflineReader.Tests
             Assert.Equal("#FF6D55", pulled.Data.HighlightsList[0].HighlightData.NoteColor);
         }
 
+        // SyncCommand posts highlight text through Utf8ToBase64 and reads pulled text back through Base64ToUtf8.
+        [Fact]
+        public void HighlightTextKeepsItsAccentsThroughBase64()
+        {
+            var scholar = new APIsConstantsScholar();
+
+            Assert.Equal("caf\u00e9 na\u00efve", scholar.Base64ToUtf8(scholar.Utf8ToBase64("caf\u00e9 na\u00efve")));
+        }
+
         [Theory]
         [InlineData("#ffff55", 255, 255, 85)]
         [InlineData("#80FF6D55", 255, 109, 85)]

@@ -70,6 +70,10 @@ namespace WinOfflineReader.Tests
             SymetricDEncrypt.EncryptFile(page, page + "i");
             Assert.NotEqual(chapter, File.ReadAllBytes(page));
             Assert.Equal(chapter, SymetricDEncrypt.DecryptMemoryStream(page, true).ToArray());
+            // EpubView serves the chapter from the start of the returned stream, through a StreamReader.
+            MemoryStream served = SymetricDEncrypt.DecryptMemoryStream(page, true);
+            served.Position = 0;
+            Assert.Equal("<html><body>Chapter one</body></html>", new StreamReader(served).ReadToEnd());
         }
 
         [Fact]
