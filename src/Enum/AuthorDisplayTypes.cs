@@ -2,7 +2,7 @@ namespace WinOfflineReader.Enum
 {
     /// <summary>
     /// Label shown before a book's author line: Author when author_name is stored, By when the
-    /// "By" column is shown instead (DBQueryManager.11).
+    /// "By" column is shown instead (DBQueryManager.InsightsAndSearch).
     /// </summary>
     public class AuthorDisplayTypes
     {
