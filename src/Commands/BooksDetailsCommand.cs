@@ -15,7 +15,7 @@ namespace WinOfflineReader.Commands
     class BooksDetailsCommand : AbstractCommand
     {
 
-        public AccountModel obj;
+        public AccountModel account;
         public string action = "";
 
         private string sortQuery = "";
@@ -32,7 +32,7 @@ namespace WinOfflineReader.Commands
 
             if (action == ShelvesEvent.PUBLISHERBOOKS.Value)
             {
-                getPublisherBooks(obj);
+                getPublisherBooks(account);
             }
             else if (action == ShelvesEvent.ALLBOOKS.Value)
             {
@@ -121,9 +121,9 @@ namespace WinOfflineReader.Commands
             notifyComplete(this, RoutedEventArgs);
         }
 
-        private void getPublisherBooks(AccountModel obj)
+        private void getPublisherBooks(AccountModel account)
         {
-            DBQueryManager.Instance.bsGetPublisherBooks(obj,sortQuery);
+            DBQueryManager.Instance.bsGetPublisherBooks(account,sortQuery);
             notifyComplete(this, RoutedEventArgs);
         }
         public System.Windows.RoutedEventArgs RoutedEventArgs { get; set; }

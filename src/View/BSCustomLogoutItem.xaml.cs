@@ -202,7 +202,7 @@ namespace WinOfflineReader.View
                 cmd.action = ShelvesEvent.ALLBOOKS.Value;
                 AccountModel accMdl = new AccountModel();
                 accMdl.site_id = Convert.ToInt64(site_id);
-                cmd.obj = accMdl;
+                cmd.account = accMdl;
                 cmd.CompleteEvent += new AbstractCommand.Complete(bookshelf_CompleteEvent);
                 cmd.ErrorEvent += new AbstractCommand.Error(bookshelf_ErrorEvent);
                 cmd.execute();

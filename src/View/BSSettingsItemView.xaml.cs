@@ -437,7 +437,7 @@ namespace WinOfflineReader.View
                 // Convert.ToInt64 throws on a null or non-numeric site_id, and the catch below
                 // swallows that, which stops the chain silently.
                 acc.site_id = Convert.ToInt64(site_id);
-                command1.obj = acc;
+                command1.account = acc;
                 command1.CompleteEvent += bookshelf_CompleteEvent;
                 command1.ErrorEvent += bookshelf_ErrorEvent;
                 command1.execute();

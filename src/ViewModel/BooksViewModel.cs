@@ -148,7 +148,7 @@ namespace WinOfflineReader.ViewModel
         {
             BooksDetailsCommand booksDetailsCommand = new BooksDetailsCommand();
             booksDetailsCommand.action = shelvesEvent;
-            booksDetailsCommand.obj = account;
+            booksDetailsCommand.account = account;
             if (draw)
                 booksDetailsCommand.CompleteEvent += booksDetailsCommand_CompleteEvent;
             booksDetailsCommand.ErrorEvent += booksDetailsCommand_ErrorEvent;
