@@ -48,10 +48,9 @@ namespace WinOfflineReader.Utils
 		public string GenerateUniqueAnnotationId()
 		{
 			var random = new Random();
-			string uniqueRand = String.Join(String.Empty,
+			return String.Join(String.Empty,
 				Enumerable.Range(0, 13).Select(number => random.Next(0, 9).ToString())
 			);
-			return uniqueRand;
 		}
 	}
 }

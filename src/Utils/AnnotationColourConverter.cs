@@ -15,21 +15,21 @@ namespace WinOfflineReader.Utils
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 		{
 			string text = JToken.Load(reader).ToString();
-			string text2;
+			string colour;
 			// Names containing "colorbx_" go through the lookup table; any other text is parsed as
 			// an object with R, G and B.
 			if (text.Contains("colorbx_"))
 			{
 				AnnotationColorFormConversion annotationColorFormConversion = new AnnotationColorFormConversion();
-				text2 = annotationColorFormConversion.GetColorInformation(text);
+				colour = annotationColorFormConversion.GetColorInformation(text);
 			}
 			else
 			{
 				Colorname colorName = Newtonsoft.Json.JsonConvert.DeserializeObject<Colorname>(text, new DefaultJsonSetting());
 				// R=255, G=109, B=85 gives "#FF6D55", two uppercase hex digits per channel.
-				text2 = $"#{colorName.R:X2}{colorName.G:X2}{colorName.B:X2}";
+				colour = $"#{colorName.R:X2}{colorName.G:X2}{colorName.B:X2}";
 			}
-			return text2;
+			return colour;
 		}
 
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

@@ -38,59 +38,57 @@ namespace WinOfflineReader.Utils
 		}
 		public void Pager(int totalItems, int currentPage = 1, int pageSize = 10, int maxPages = 10)
 		{
-			int num = (int)Math.Ceiling((decimal)totalItems / (decimal)pageSize);
+			int totalPages = (int)Math.Ceiling((decimal)totalItems / (decimal)pageSize);
 			if (currentPage < 1)
 			{
 				currentPage = 1;
 			}
-			else if (currentPage > num)
+			else if (currentPage > totalPages)
 			{
-				currentPage = num;
+				currentPage = totalPages;
 			}
-			int num2;
-			int num3;
-			IEnumerable<int> pages;
-			if (num <= maxPages)
+			int startPage;
+			int endPage;
+			if (totalPages <= maxPages)
 			{
-				num2 = 1;
-				num3 = num;
+				startPage = 1;
+				endPage = totalPages;
 			}
 			else
 			{
-				// The window shows num4 page numbers before currentPage and num5 after it. For
+				// The window shows pagesBefore page numbers before currentPage and pagesAfter after it. For
 				// example, maxPages 10 with 20 pages on page 12 shows pages 7 to 16.
-				int num4 = (int)Math.Floor((decimal)maxPages / 2m);
-				int num5 = (int)Math.Ceiling((decimal)maxPages / 2m) - 1;
-				if (currentPage <= num4)
+				int pagesBefore = (int)Math.Floor((decimal)maxPages / 2m);
+				int pagesAfter = (int)Math.Ceiling((decimal)maxPages / 2m) - 1;
+				if (currentPage <= pagesBefore)
 				{
-					num2 = 1;
-					num3 = maxPages;
+					startPage = 1;
+					endPage = maxPages;
 				}
-				else if (currentPage + num5 >= num)
+				else if (currentPage + pagesAfter >= totalPages)
 				{
-					num2 = num - maxPages + 1;
-					num3 = num;
+					startPage = totalPages - maxPages + 1;
+					endPage = totalPages;
 				}
 				else
 				{
-					num2 = currentPage - num4;
-					num3 = currentPage + num5;
+					startPage = currentPage - pagesBefore;
+					endPage = currentPage + pagesAfter;
 				}
 			}
 			// This is the zero-based item range of the page, capped at the last item. For example,
 			// 25 items on page 3 with size 10 gives 20 to 24.
-			int num6 = (currentPage - 1) * pageSize;
-			int num7 = Math.Min(num6 + pageSize - 1, totalItems - 1);
-			pages = Enumerable.Range(num2, num3 + 1 - num2);
+			int startIndex = (currentPage - 1) * pageSize;
+			int endIndex = Math.Min(startIndex + pageSize - 1, totalItems - 1);
+			Pages = Enumerable.Range(startPage, endPage + 1 - startPage);
 			TotalItems = totalItems;
 			CurrentPage = currentPage;
 			PageSize = pageSize;
-			TotalPages = num;
-			StartPage = num2;
-			EndPage = num3;
-			StartIndex = num6;
-			EndIndex = num7;
-			Pages = pages;
+			TotalPages = totalPages;
+			StartPage = startPage;
+			EndPage = endPage;
+			StartIndex = startIndex;
+			EndIndex = endIndex;
 		}
 	}
 }

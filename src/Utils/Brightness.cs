@@ -32,22 +32,21 @@ namespace WinOfflineReader.Utils
             if (brightness < 0)
                 brightness = 0;
             // These are three 256-entry tables for red, green and blue, in that order.
-            short* ptr = stackalloc short[3 * 256];
-			short* ptr2 = ptr;
+            short* ramp = stackalloc short[3 * 256];
+			short* entry = ramp;
 			for (int i = 0; i < 3; i++)
 			{
 				for (int j = 0; j < 256; j++)
 				{
 					// For example, brightness 128 gives 256 per step, so entry 255 is 65280.
-					int num = j * (brightness + 128);
-					if (num > ushort.MaxValue)
-                        num = ushort.MaxValue;
-                    *ptr2 = (short)num;
-					ptr2++;
+					int level = j * (brightness + 128);
+					if (level > ushort.MaxValue)
+                        level = ushort.MaxValue;
+                    *entry = (short)level;
+					entry++;
 				}
 			}
-			bool result = SetDeviceGammaRamp(hdc, ptr);
-			return result;
+			return SetDeviceGammaRamp(hdc, ramp);
 		}
 
 	}

@@ -33,9 +33,9 @@ namespace WinOfflineReader.Utils
                 if (recursive)
                 {
                     var subfolders = Directory.GetDirectories(path);
-                    foreach (var s in subfolders)
+                    foreach (var subfolder in subfolders)
                     {
-                        DeleteDirectory(s, recursive);
+                        DeleteDirectory(subfolder, recursive);
                     }
                 }
                 var files = Directory.GetFiles(path);

@@ -48,10 +48,10 @@ namespace WinOfflineReader.Utils
                 this.imgBorder.Visibility = Visibility.Collapsed;
                 this.cancelBtn.Width = 100;
                 this.headerView.Visibility = Visibility.Collapsed;
-                ControlTemplate templl = this.FindResource("ElsCancelTemplete") as ControlTemplate;
-                cancelBtn.Template = templl;
-                ControlTemplate tempilk = this.FindResource("ElsokTemplete") as ControlTemplate;
-                okBtn.Template = tempilk;
+                ControlTemplate cancelTemplate = this.FindResource("ElsCancelTemplete") as ControlTemplate;
+                cancelBtn.Template = cancelTemplate;
+                ControlTemplate okTemplate = this.FindResource("ElsokTemplete") as ControlTemplate;
+                okBtn.Template = okTemplate;
 
 
             }
@@ -68,10 +68,10 @@ namespace WinOfflineReader.Utils
                     // Only the OK button stays visible, so this alert can only end with YES or by
                     // closing the window.
                     this.cancelBtn.Visibility = Visibility.Collapsed;
-                    ControlTemplate templl1 = this.FindResource("talvovexCancelTemplete") as ControlTemplate;
-                    cancelBtn.Template = templl1;
-                    ControlTemplate tempilk1 = this.FindResource("cchusokTemplete") as ControlTemplate;
-                    okBtn.Template = tempilk1;
+                    ControlTemplate cancelTemplate = this.FindResource("talvovexCancelTemplete") as ControlTemplate;
+                    cancelBtn.Template = cancelTemplate;
+                    ControlTemplate okTemplate = this.FindResource("cchusokTemplete") as ControlTemplate;
+                    okBtn.Template = okTemplate;
 
                 }
                 else
@@ -86,20 +86,20 @@ namespace WinOfflineReader.Utils
                     // "Skip" records YES.
                     if (Level2)
                     {
-                        ControlTemplate templl2 = this.FindResource("talvovexYesSignin") as ControlTemplate;
-                        cancelBtn.Template = templl2;
+                        ControlTemplate cancelTemplate = this.FindResource("talvovexYesSignin") as ControlTemplate;
+                        cancelBtn.Template = cancelTemplate;
 
-                        ControlTemplate tempilk2 = this.FindResource("talvovexSkipL2") as ControlTemplate;
-                        okBtn.Template = tempilk2;
+                        ControlTemplate okTemplate = this.FindResource("talvovexSkipL2") as ControlTemplate;
+                        okBtn.Template = okTemplate;
                         okBtn.Width = 120;
                         this.cancelBtn.Width = 120;
                     }
                     else
                     {
-                        ControlTemplate templl2 = this.FindResource("talvovexCancelTemplete") as ControlTemplate;
-                        cancelBtn.Template = templl2;
-                        ControlTemplate tempilk2 = this.FindResource("talvovexSkipTemplete") as ControlTemplate;
-                        okBtn.Template = tempilk2;
+                        ControlTemplate cancelTemplate = this.FindResource("talvovexCancelTemplete") as ControlTemplate;
+                        cancelBtn.Template = cancelTemplate;
+                        ControlTemplate okTemplate = this.FindResource("talvovexSkipTemplete") as ControlTemplate;
+                        okBtn.Template = okTemplate;
                     }
                 }
             }
@@ -110,8 +110,8 @@ namespace WinOfflineReader.Utils
                 {
                     if (!Settings.Default.VDPMessage)
                     {
-                        ControlTemplate templl2 = this.FindResource("VDPCancelTemplete") as ControlTemplate;
-                        cancelBtn.Template = templl2;
+                        ControlTemplate cancelTemplate = this.FindResource("VDPCancelTemplete") as ControlTemplate;
+                        cancelBtn.Template = cancelTemplate;
                         imgBorder.Visibility = Visibility.Collapsed;
                         imgIcon.Visibility = Visibility.Collapsed;
                         this.messagedesc.FontSize = 16;

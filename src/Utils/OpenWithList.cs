@@ -9,14 +9,14 @@ namespace WinOfflineReader.Utils
 
 		public OpenWithList(string[] openWithPaths)
 		{
-			List<string> list = new List<string>();
+			List<string> fileNames = new List<string>();
 			foreach (string path in openWithPaths)
 			{
 				FileInfo fileInfo = new FileInfo(path);
 				// Keeps only the file name and drops the directory. Duplicates stay.
-				list.Add(fileInfo.Name);
+				fileNames.Add(fileInfo.Name);
 			}
-			List = list.ToArray();
+			List = fileNames.ToArray();
 		}
 	}
 }

@@ -23,29 +23,29 @@ namespace WinOfflineReader.Utils
 		/// </summary>
 		public bool CopyKey(RegistryKey parentKey, string keyNameToCopy, string newKeyName)
 		{
-			RegistryKey registryKey = parentKey.CreateSubKey(newKeyName, RegistryKeyPermissionCheck.ReadWriteSubTree);
-			RegistryKey key = parentKey.OpenSubKey(keyNameToCopy, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
-			RecurseCopyKey(key, registryKey);
+			RegistryKey newKey = parentKey.CreateSubKey(newKeyName, RegistryKeyPermissionCheck.ReadWriteSubTree);
+			RegistryKey keyToCopy = parentKey.OpenSubKey(keyNameToCopy, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+			RecurseCopyKey(keyToCopy, newKey);
 			return true;
 		}
 		
 		private void RecurseCopyKey(RegistryKey sourceKey, RegistryKey destinationKey)
 		{
 			string[] valueNames = sourceKey.GetValueNames();
-			foreach (string text in valueNames)
+			foreach (string valueName in valueNames)
 			{
-				object value = sourceKey.GetValue(text);
-				RegistryValueKind valueKind = sourceKey.GetValueKind(text);
+				object value = sourceKey.GetValue(valueName);
+				RegistryValueKind valueKind = sourceKey.GetValueKind(valueName);
 				// Passing the source kind keeps each value's registry type, such as binary or
 				// expandable string.
-				destinationKey.SetValue(text, value, valueKind);
+				destinationKey.SetValue(valueName, value, valueKind);
 			}
 			string[] subKeyNames = sourceKey.GetSubKeyNames();
-			foreach (string text2 in subKeyNames)
+			foreach (string subKeyName in subKeyNames)
 			{
-				RegistryKey key = sourceKey.OpenSubKey(text2, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
-				RegistryKey destinationKey2 = destinationKey.CreateSubKey(text2, RegistryKeyPermissionCheck.ReadWriteSubTree);
-				RecurseCopyKey(key, destinationKey2);
+				RegistryKey sourceSubKey = sourceKey.OpenSubKey(subKeyName, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+				RegistryKey destinationSubKey = destinationKey.CreateSubKey(subKeyName, RegistryKeyPermissionCheck.ReadWriteSubTree);
+				RecurseCopyKey(sourceSubKey, destinationSubKey);
 			}
 		}
 	}

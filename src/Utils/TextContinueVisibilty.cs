@@ -16,11 +16,11 @@ namespace WinOfflineReader.Utils
                 UIElementCollection button_panel = (UIElementCollection)value;
             
 
-                if ((Visibility)button_panel[0].Visibility == Visibility.Visible && button_panel[1].Visibility == Visibility.Visible)
+                if (button_panel[0].Visibility == Visibility.Visible && button_panel[1].Visibility == Visibility.Visible)
                 {
                     return "Click or tap Play or Replay to continue.";
                 }
-                else if ((Visibility)button_panel[0].Visibility == Visibility.Visible && button_panel[1].Visibility == Visibility.Collapsed)
+                else if (button_panel[0].Visibility == Visibility.Visible && button_panel[1].Visibility == Visibility.Collapsed)
                 {
                     return "Click or tap Play to continue.";
                 }

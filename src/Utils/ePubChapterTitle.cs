@@ -35,10 +35,10 @@ namespace WinOfflineReader.Utils
 
                 for (int p = 0; p < Model.EPUBModel.Instance.tocList.Count; p++)
                 {
-                    string SL = Model.EPUBModel.Instance.tocList[p].Source;
-                    if (SL.IndexOf('#') > -1)
+                    string source = Model.EPUBModel.Instance.tocList[p].Source;
+                    if (source.IndexOf('#') > -1)
                     {
-                        if (SL.Split('#')[0] == (fileName))
+                        if (source.Split('#')[0] == (fileName))
                         {
                             navPoint = Model.EPUBModel.Instance.tocList[p];
                         }

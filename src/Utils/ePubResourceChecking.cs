@@ -25,25 +25,25 @@ namespace WinOfflineReader.Utils
         /// </summary>
         public ResourceDictionary getResource()
         {
-            ResourceDictionary temp = null;
+            ResourceDictionary toolbarStyle = null;
             // Forces a full garbage collection before every style load.
             GC.Collect();
             if (Model.OfflineModel.Instance.ePubMode == ePubModes.Normal.Value)
             {
 
                 // LoadComponent throws if the XAML resource is not in that assembly.
-                temp = (ResourceDictionary)Application.LoadComponent(new Uri(Model.OfflineModel.Instance.AssemblyName + ";component/Style/EPubToolbarStyle.xaml", UriKind.RelativeOrAbsolute));
+                toolbarStyle = (ResourceDictionary)Application.LoadComponent(new Uri(Model.OfflineModel.Instance.AssemblyName + ";component/Style/EPubToolbarStyle.xaml", UriKind.RelativeOrAbsolute));
             }
             else if (Model.OfflineModel.Instance.ePubMode == ePubModes.Sepia.Value)
             {
-                temp = (ResourceDictionary)Application.LoadComponent(new Uri(Model.OfflineModel.Instance.AssemblyName + ";component/Style/EPubToolbarSepiaStyle.xaml", UriKind.RelativeOrAbsolute));
+                toolbarStyle = (ResourceDictionary)Application.LoadComponent(new Uri(Model.OfflineModel.Instance.AssemblyName + ";component/Style/EPubToolbarSepiaStyle.xaml", UriKind.RelativeOrAbsolute));
             }
             else if (Model.OfflineModel.Instance.ePubMode == ePubModes.Night.Value)
             {
-                temp = (ResourceDictionary)Application.LoadComponent(new Uri(Model.OfflineModel.Instance.AssemblyName + ";component/Style/EPubToolbarNightStyle.xaml", UriKind.RelativeOrAbsolute));
+                toolbarStyle = (ResourceDictionary)Application.LoadComponent(new Uri(Model.OfflineModel.Instance.AssemblyName + ";component/Style/EPubToolbarNightStyle.xaml", UriKind.RelativeOrAbsolute));
             }
 
-            return temp;
+            return toolbarStyle;
         }
     }
 }

@@ -425,9 +425,9 @@ namespace WinOfflineReader.View
                         GetBooksViewModel.Instance.BannerList[i].bannerURLLandscape == "no_value")
                             GetBooksViewModel.Instance.BannerList[i].bannerURLLandscape = AppDomain.CurrentDomain.BaseDirectory + "/Images/noCoverImage.jpg";
 
-                        var result1 = from a in BookShelfViewModel.Instance.accountsArrColl where a.site_id.ToString().Equals(GetBooksViewModel.Instance.BannerList[i].accountId) select a;
-                        var accountsArrColl1 = new ObservableCollection<AccountModel>(result1);
-                        if (accountsArrColl1.Count > 0)
+                        var accountsWithSiteId = from a in BookShelfViewModel.Instance.accountsArrColl where a.site_id.ToString().Equals(GetBooksViewModel.Instance.BannerList[i].accountId) select a;
+                        var matchingAccounts = new ObservableCollection<AccountModel>(accountsWithSiteId);
+                        if (matchingAccounts.Count > 0)
                             GetBooksViewModel.Instance.BannerList[i].tickVisibility = Visibility.Visible;
                         else
                             GetBooksViewModel.Instance.BannerList[i].tickVisibility = Visibility.Collapsed;
@@ -618,13 +618,13 @@ namespace WinOfflineReader.View
             BannerModel bannerModel = (BannerModel)image!.Tag;
             string site_id = bannerModel?.accountId!;
             var result = from x in GetBooksViewModel.Instance.PublisherList where x.accountId.Equals(site_id) select x;
-            var result1 = new ObservableCollection<PublisherModel>(result);
-            if (result1.Count > 0 && bannerModel != null)
+            var matchingPublishers = new ObservableCollection<PublisherModel>(result);
+            if (matchingPublishers.Count > 0 && bannerModel != null)
             {
-                logoURL = result1[0].logoUrl;
-                portalURL = result1[0].portalUrl;
-                accountID = result1[0].accountId;
-                accountName = result1[0].accountName;
+                logoURL = matchingPublishers[0].logoUrl;
+                portalURL = matchingPublishers[0].portalUrl;
+                accountID = matchingPublishers[0].accountId;
+                accountName = matchingPublishers[0].accountName;
                 if (login_icon1.IsVisible == true)
                 {
                     AccountModel accountModel = new AccountModel();
@@ -665,13 +665,13 @@ namespace WinOfflineReader.View
             BannerModel bannerModel = (BannerModel)image!.Tag;
             string site_id = bannerModel?.accountId!;
             var result = from x in GetBooksViewModel.Instance.PublisherList where x.accountId.Equals(site_id) select x;
-            var result1 = new ObservableCollection<PublisherModel>(result);
-            if (result1.Count > 0 && bannerModel != null)
+            var matchingPublishers = new ObservableCollection<PublisherModel>(result);
+            if (matchingPublishers.Count > 0 && bannerModel != null)
             {
-                logoURL = result1[0].logoUrl;
-                portalURL = result1[0].portalUrl;
-                accountID = result1[0].accountId;
-                accountName = result1[0].accountName;
+                logoURL = matchingPublishers[0].logoUrl;
+                portalURL = matchingPublishers[0].portalUrl;
+                accountID = matchingPublishers[0].accountId;
+                accountName = matchingPublishers[0].accountName;
                 if (login_icon2.IsVisible == true)
                 {
                     AccountModel accountModel = new AccountModel();
@@ -706,13 +706,13 @@ namespace WinOfflineReader.View
             BannerModel bannerModel = (BannerModel)image!.Tag;
             string site_id = bannerModel?.accountId!;
             var result = from x in GetBooksViewModel.Instance.PublisherList where x.accountId.Equals(site_id) select x;
-            var result1 = new ObservableCollection<PublisherModel>(result);
-            if (result1.Count > 0 && bannerModel != null)
+            var matchingPublishers = new ObservableCollection<PublisherModel>(result);
+            if (matchingPublishers.Count > 0 && bannerModel != null)
             {
-                logoURL = result1[0].logoUrl;
-                portalURL = result1[0].portalUrl;
-                accountID = result1[0].accountId;
-                accountName = result1[0].accountName;
+                logoURL = matchingPublishers[0].logoUrl;
+                portalURL = matchingPublishers[0].portalUrl;
+                accountID = matchingPublishers[0].accountId;
+                accountName = matchingPublishers[0].accountName;
                 if (login_icon3.IsVisible == true)
                 {
                     AccountModel accountModel = new AccountModel();
@@ -748,13 +748,13 @@ namespace WinOfflineReader.View
             BannerModel bannerModel = (BannerModel)image!.Tag;
             string site_id = bannerModel?.accountId!;
             var result = from x in GetBooksViewModel.Instance.PublisherList where x.accountId.Equals(site_id) select x;
-            var result1 = new ObservableCollection<PublisherModel>(result);
-            if (result1.Count > 0 && bannerModel != null)
+            var matchingPublishers = new ObservableCollection<PublisherModel>(result);
+            if (matchingPublishers.Count > 0 && bannerModel != null)
             {
-                logoURL = result1[0].logoUrl;
-                portalURL = result1[0].portalUrl;
-                accountID = result1[0].accountId;
-                accountName = result1[0].accountName;
+                logoURL = matchingPublishers[0].logoUrl;
+                portalURL = matchingPublishers[0].portalUrl;
+                accountID = matchingPublishers[0].accountId;
+                accountName = matchingPublishers[0].accountName;
                 if (login_icon4.IsVisible == true)
                 {
                     AccountModel accountModel = new AccountModel();
@@ -795,19 +795,19 @@ namespace WinOfflineReader.View
             string site_id = bannerModel!.accountId!;
 
             var result = from x in GetBooksViewModel.Instance.PublisherList where x.accountId.Equals(site_id) select x;
-            var result1 = new ObservableCollection<PublisherModel>(result);
-            if (result1.Count > 0 && bannerModel != null)
+            var matchingPublishers = new ObservableCollection<PublisherModel>(result);
+            if (matchingPublishers.Count > 0 && bannerModel != null)
             {
                 if (bannerModel.enable == "1")
                 {
-                    logoURL = result1[0].logoUrl;
-                    portalURL = result1[0].portalUrl;
-                    accountID = result1[0].accountId;
-                    accountName = result1[0].accountName;
+                    logoURL = matchingPublishers[0].logoUrl;
+                    portalURL = matchingPublishers[0].portalUrl;
+                    accountID = matchingPublishers[0].accountId;
+                    accountName = matchingPublishers[0].accountName;
                     // The tick state comes from the first PublisherModel with this accountId, as
                     // set by the last UserControl_Loaded. It is not taken from the banner's own
                     // tick.
-                    if (result1[0].tickVisibility != System.Windows.Visibility.Visible)
+                    if (matchingPublishers[0].tickVisibility != System.Windows.Visibility.Visible)
                     {
                         showLogin();
                         loginScreen!.UserNameTxt.Focus();
@@ -847,16 +847,16 @@ namespace WinOfflineReader.View
             string site_id = publisherModel!.accountId!;
 
             var result = from x in GetBooksViewModel.Instance.PublisherList where x.accountId.Equals(site_id) select x;
-            var result1 = new ObservableCollection<PublisherModel>(result);
-            if (result1.Count > 0 && publisherModel != null)
+            var matchingPublishers = new ObservableCollection<PublisherModel>(result);
+            if (matchingPublishers.Count > 0 && publisherModel != null)
             {
                 if (publisherModel.enable == "1")
                 {
-                    logoURL = result1[0].logoUrl;
-                    portalURL = result1[0].portalUrl;
-                    accountID = result1[0].accountId;
-                    accountName = result1[0].accountName;
-                    if (result1[0].tickVisibility != System.Windows.Visibility.Visible)
+                    logoURL = matchingPublishers[0].logoUrl;
+                    portalURL = matchingPublishers[0].portalUrl;
+                    accountID = matchingPublishers[0].accountId;
+                    accountName = matchingPublishers[0].accountName;
+                    if (matchingPublishers[0].tickVisibility != System.Windows.Visibility.Visible)
                     {
                         showLogin();
                     }

@@ -242,11 +242,11 @@ namespace WinOfflineReader.View
         {
             if (btn != null)
             {
-                StackPanel o = btn.Parent as StackPanel;
-                string currentTabName = o.Name;
+                StackPanel tabPanel = btn.Parent as StackPanel;
+                string currentTabName = tabPanel.Name;
                 if (currentTabName != this.previousTabName)
                 {
-                    o.Background = Brushes.Black;
+                    tabPanel.Background = Brushes.Black;
                     // previousTabName must be one of the *_line names, because FindName returns
                     // null for any other value.
                     this.getStackPanel(this.previousTabName).Background = Brushes.Transparent;
@@ -269,10 +269,9 @@ namespace WinOfflineReader.View
             }
         }
 
-        private StackPanel getStackPanel(string val)
+        private StackPanel getStackPanel(string panelName)
         {
-            StackPanel o1 = this.tabBtnsPanel.FindName(val) as StackPanel;
-            return o1;
+            return this.tabBtnsPanel.FindName(panelName) as StackPanel;
         }
     }
 }

@@ -297,8 +297,8 @@ namespace WinOfflineReader.View
             if (ToolBarClickedEvent != null)
             {
 
-                var str = (sender as System.Windows.Controls.Button).Name;
-                switch (str)
+                var buttonName = (sender as System.Windows.Controls.Button).Name;
+                switch (buttonName)
                 {
                     case "ThumbnailView":
                         ThumbnailView.IsEnabled = false;
@@ -814,36 +814,36 @@ namespace WinOfflineReader.View
         private void CCRInsightCall(ScholarInsightType scholarInsightType)
         {
             Console.WriteLine("Ixbetor CCR Insight:: " + scholarInsightType.Value.ToString());
-            ScholarInsightModel obj = new ScholarInsightModel();
-            obj.DamsId = "";
-            obj.UserId = ViewModel.BookShelfViewModel.Instance.Accounts[0].user_id.ToString();
+            ScholarInsightModel insight = new ScholarInsightModel();
+            insight.DamsId = "";
+            insight.UserId = ViewModel.BookShelfViewModel.Instance.Accounts[0].user_id.ToString();
             // pub_SiteId must convert to Int64, or Convert throws. It is also sent unconverted as
             // Insight_SiteId.
-            obj.SiteId = Convert.ToInt64(OfflineModel.Instance.pub_SiteId);
-            obj.FileFormat = "";
-            obj.Event_type = scholarInsightType.Value;
-            obj.EventTime = DateConversion.Instance.Millis;
-            obj.Isbn = "";
-            obj.TenantId = OfflineModel.Instance.TenantId;
-            obj.Insight_SiteId = OfflineModel.Instance.pub_SiteId;
-            obj.PublishDate = "";
-            obj.InstitutionId = OfflineModel.Instance.currentInstitutionId;
-            obj.UserType = ViewModel.BookShelfViewModel.Instance.Accounts[0].usertype;
-            obj.ChapterTitle = "";
-            obj.SectitonTitle = "";
-            obj.PageNumber = "";
+            insight.SiteId = Convert.ToInt64(OfflineModel.Instance.pub_SiteId);
+            insight.FileFormat = "";
+            insight.Event_type = scholarInsightType.Value;
+            insight.EventTime = DateConversion.Instance.Millis;
+            insight.Isbn = "";
+            insight.TenantId = OfflineModel.Instance.TenantId;
+            insight.Insight_SiteId = OfflineModel.Instance.pub_SiteId;
+            insight.PublishDate = "";
+            insight.InstitutionId = OfflineModel.Instance.currentInstitutionId;
+            insight.UserType = ViewModel.BookShelfViewModel.Instance.Accounts[0].usertype;
+            insight.ChapterTitle = "";
+            insight.SectitonTitle = "";
+            insight.PageNumber = "";
             // MetricType is always ITEMREQUEST, whatever the event type.
-            obj.MetricType = ScholarInsightType.ITEMREQUEST.Value;
+            insight.MetricType = ScholarInsightType.ITEMREQUEST.Value;
             // The keyword is read when the call is made, so each of the click and result events
             // carries the box text at that moment.
-            obj.SearchKeyword = SearchTextBox.Text.ToString();
-            obj.AppUUID = ViewModel.ReaderViewModel.Instance.encryptKey;
-            obj.SessionID = OfflineModel.Instance.SessionId;
-            obj.ChapterCount = "0";
+            insight.SearchKeyword = SearchTextBox.Text.ToString();
+            insight.AppUUID = ViewModel.ReaderViewModel.Instance.encryptKey;
+            insight.SessionID = OfflineModel.Instance.SessionId;
+            insight.ChapterCount = "0";
 
             ScholarInsightCommand command = new ScholarInsightCommand();
-            command.DataModel = obj;
-            command.SetOfflineInsight(obj);
+            command.DataModel = insight;
+            command.SetOfflineInsight(insight);
         }
 
 

@@ -111,12 +111,12 @@ namespace WinOfflineReader.View
                         // The part of act_bkmark before the first '|' is read as a percentage of
                         // the chapter. For example "40|..." on a 25-page chapter gives 0.4 * 25 =
                         // 10, and "41|..." gives 10.25, rounded up to 11.
-                        double parse = double.Parse(data.act_bkmark.Split('|')[0]) / 100;
+                        double chapterFraction = double.Parse(data.act_bkmark.Split('|')[0]) / 100;
 
                         // Rounding up means any progress into a page counts as being on that page.
                         // This offset is set before BookmarkClickEvent is raised, so handlers can
                         // read it.
-                        OfflineModel.Instance.EPubPageOffset = (int)Math.Ceiling(totalBkPages * parse);
+                        OfflineModel.Instance.EPubPageOffset = (int)Math.Ceiling(totalBkPages * chapterFraction);
                     }
                 }
                 catch (Exception) { }
@@ -288,10 +288,10 @@ namespace WinOfflineReader.View
                         }
                         else
                         {
-                            var bk = double.Parse(item.act_bkmark.Split('|')[0]) / 100;
+                            var chapterFraction = double.Parse(item.act_bkmark.Split('|')[0]) / 100;
                             // The absolute page is the pages before the chapter plus the
                             // rounded-up position inside it. For example 20 + ceil(0.4 * 25) = 30.
-                            item.location = ((int)prevPages + (int)Math.Ceiling(totalBkPages * bk)).ToString();
+                            item.location = (prevPages + (int)Math.Ceiling(totalBkPages * chapterFraction)).ToString();
                         }
 
                     }
