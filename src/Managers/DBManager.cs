@@ -162,14 +162,14 @@ namespace WinOfflineReader.Managers
                     _conn.Open();
                     using (SQLiteCommand _cmdcon = new SQLiteCommand())
                     {
-                        using (SQLiteDataAdapter OledbAdapter = new SQLiteDataAdapter())
+                        using (SQLiteDataAdapter dataAdapter = new SQLiteDataAdapter())
                         {
                             using (DataTable _newDataTable = new DataTable())
                             {
                                 _cmdcon.Connection = _conn;
                                 _cmdcon.CommandText = txtQuery;
-                                OledbAdapter.SelectCommand = _cmdcon;
-                                OledbAdapter.Fill(_newDataTable);
+                                dataAdapter.SelectCommand = _cmdcon;
+                                dataAdapter.Fill(_newDataTable);
                                 return _newDataTable;
                             }
                         }

@@ -98,15 +98,15 @@ namespace WinOfflineReader.Managers
                     string modified_date = "";
                     string selectionTitle = EpubHL.Rows[i]["selectionTitle"].ToString();
                     string annotationId = EpubHL.Rows[i]["annotationId"].ToString();
-                    DateTime d1 = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
+                    DateTime createdOn = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
 
                     try
                     {
-                        d1 = d1.AddSeconds(Convert.ToDouble(created_date.ToString()));
+                        createdOn = createdOn.AddSeconds(Convert.ToDouble(created_date.ToString()));
                     }
                     catch (Exception)
                     {
-                        d1 = d1.AddSeconds(Double.Parse("0"));
+                        createdOn = createdOn.AddSeconds(Double.Parse("0"));
                     }
                     if (EpubHL.Rows[i]["modifieddate"].ToString() != "")
                     {
@@ -153,7 +153,7 @@ namespace WinOfflineReader.Managers
                         type = typeCl,
                         userid = userID,
                         privacy_visible = priacy_vis,
-                        displaydate = d1.ToString("dd-MM-yyyy"),
+                        displaydate = createdOn.ToString("dd-MM-yyyy"),
                         selectionTitle= selectionTitle
                     };
                     arreyEpubHL.Add(highModel);
@@ -208,21 +208,21 @@ namespace WinOfflineReader.Managers
                             string noteText = EpubHL.Rows[i]["note_text"].ToString();
                             string modified_date = "";
                             string selectionTitle = EpubHL.Rows[i]["selectionTitle"].ToString();
-                            DateTime d2 = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
+                            DateTime createdOn = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
 
                             if (OfflineModel.Instance.Scholar)
                             {
-                                DateTime.TryParse(created_date, out d2);
+                                DateTime.TryParse(created_date, out createdOn);
                             }
                             else
                             {
                                 try
                                 {
-                                    d2 = d2.AddSeconds(Convert.ToDouble(created_date.ToString()));
+                                    createdOn = createdOn.AddSeconds(Convert.ToDouble(created_date.ToString()));
                                 }
                                 catch (Exception)
                                 {
-                                    d2 = d2.AddSeconds(Double.Parse("0"));
+                                    createdOn = createdOn.AddSeconds(Double.Parse("0"));
                                 }
                             }
 
@@ -270,7 +270,7 @@ namespace WinOfflineReader.Managers
                                 type = typeCl,
                                 userid = userID,
                                 privacy_visible = priacy_vis,
-                                displaydate = d2.ToString("dd-MM-yyyy"),
+                                displaydate = createdOn.ToString("dd-MM-yyyy"),
                                 selectionTitle= selectionTitle
                             });
                         }

@@ -152,8 +152,8 @@ namespace WinOfflineReader.Managers
                 }
 
                 Int64 isbn13 = 0;
-                bool is_numeric10 = checkNumeric(dt.Rows[ind]["ISBN13"].ToString());
-                if (dt.Rows[ind]["ISBN13"].ToString() != "" & is_numeric10)
+                bool is_numeric13 = checkNumeric(dt.Rows[ind]["ISBN13"].ToString());
+                if (dt.Rows[ind]["ISBN13"].ToString() != "" & is_numeric13)
                 {
                     isbn13 = dt.Columns.Contains("ISBN13") == false ? Convert.ToInt64(0) : Convert.ToInt64(dt.Rows[ind]["ISBN13"]);
                 }

@@ -701,10 +701,10 @@ namespace WinOfflineReader.Managers
                             daTemp.Fill(DataTableTemp);
                             if (DataTableTemp.Rows.Count == 0)
                             {
-                                long createddate3;
+                                long serverCreatedDate;
                                 // The server's created date is stored as the long returned by
                                 // DateConversion, and modifieddate is stored as "0".
-                                createddate3 = DateConversion.Instance.convertDate(Data[i].createdDate.ToString());
+                                serverCreatedDate = DateConversion.Instance.convertDate(Data[i].createdDate.ToString());
 
                                 string[] split = Data[i].actBookmark.Split('|');
 
@@ -732,7 +732,7 @@ namespace WinOfflineReader.Managers
                                 cmd.Parameters.Add(new SQLiteParameter("@p5", Data[i].opfId));
                                 cmd.Parameters.Add(new SQLiteParameter("@p6", SyncdataStatus.ON.Value));
                                 cmd.Parameters.Add(new SQLiteParameter("@p7", site_id));
-                                cmd.Parameters.Add(new SQLiteParameter("@p8", createddate3));
+                                cmd.Parameters.Add(new SQLiteParameter("@p8", serverCreatedDate));
                                 cmd.Parameters.Add(new SQLiteParameter("@p9", "0"));
                                 cmd.Parameters.Add(new SQLiteParameter("@p10", Data[i].serverId)); //ServerID
                                 cmd.Parameters.Add(new SQLiteParameter("@p11", act_bkmark));

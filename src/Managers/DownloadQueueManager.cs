@@ -101,11 +101,11 @@ namespace WinOfflineReader.Managers
                 bSBookModel.download_status = BookDownloadStatus.QUEUED.Value;
                 bSBookModel.status = BookDownloadStatus.QUEUED.Value;
             }
-            BSBookModel bSBookModel2 = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel x) => x.site_id == data.site_id && x.dams_id == data.dams_id.ToString());
-            if (bSBookModel2 != null)
+            BSBookModel allListBook = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel x) => x.site_id == data.site_id && x.dams_id == data.dams_id.ToString());
+            if (allListBook != null)
             {
-                bSBookModel2.download_status = BookDownloadStatus.QUEUED.Value;
-                bSBookModel2.status = BookDownloadStatus.QUEUED.Value;
+                allListBook.download_status = BookDownloadStatus.QUEUED.Value;
+                allListBook.status = BookDownloadStatus.QUEUED.Value;
             }
             BSShelvesBookPanelView.Instance.Queue(OfflineModel.Instance.BookView, data.dams_id.ToString());
         }
@@ -159,11 +159,11 @@ namespace WinOfflineReader.Managers
                 bSBookModel.status = "";
                 DateConversion.Instance.convertDate(DateTime.Now.ToString());
                 bSBookModel.foreground = Brushes.Gray;
-                BSBookModel bSBookModel2 = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel x) => x.site_id == Data.site_id && x.dams_id == Data.dams_id.ToString());
-                if (bSBookModel2 != null)
+                BSBookModel allListBook = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel x) => x.site_id == Data.site_id && x.dams_id == Data.dams_id.ToString());
+                if (allListBook != null)
                 {
-                    bSBookModel2.download_status = BookDownloadStatus.RETRY.Value;
-                    bSBookModel2.status = BookDownloadStatus.RETRY.Value;
+                    allListBook.download_status = BookDownloadStatus.RETRY.Value;
+                    allListBook.status = BookDownloadStatus.RETRY.Value;
                 }
                 ShelvesView.Instance.bookCountShow();
                 DBQueryManager.Instance.downloadQueueUpdateStausInDB(BookDownloadStatus.DOWNLOAD_ERROR.Value, Data.dams_id, Data.site_id, Data.user_id, Data.applyrule, Data.institution_id, DateConversion.Instance.convertDate(DateTime.Now.ToString()));
@@ -212,13 +212,13 @@ namespace WinOfflineReader.Managers
                 // The key the download has just stored (for cp books "bk|||biv"), which the read
                 // button hands to the reader.
                 bSBookModel.decryption_key = DBQueryManager.Instance.bsGetBookKey(sender.dams_id, sender.site_id.ToString(), bSBookModel.user_id);
-                BSBookModel bSBookModel2 = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel x) => x.site_id == sender.site_id && x.dams_id == sender.dams_id.ToString());
-                if (bSBookModel2 != null)
+                BSBookModel allListBook = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel x) => x.site_id == sender.site_id && x.dams_id == sender.dams_id.ToString());
+                if (allListBook != null)
                 {
-                    bSBookModel2.readerStatus = BookDownloadStatus.DOWNLOADING.Value;
-                    bSBookModel2.download_status = BookDownloadStatus.DOWNLOAD_COMPLETE.Value;
-                    bSBookModel2.status = BookDownloadStatus.DOWNLOAD_COMPLETE.Value;
-                    bSBookModel2.download_date = sender.download_date;
+                    allListBook.readerStatus = BookDownloadStatus.DOWNLOADING.Value;
+                    allListBook.download_status = BookDownloadStatus.DOWNLOAD_COMPLETE.Value;
+                    allListBook.status = BookDownloadStatus.DOWNLOAD_COMPLETE.Value;
+                    allListBook.download_date = sender.download_date;
                 }
                 ShelvesView.Instance.bookCountShow();
                 BSShelvesBookPanelView.Instance.Downloaded(OfflineModel.Instance.BookView, sender.dams_id);
@@ -242,11 +242,11 @@ namespace WinOfflineReader.Managers
                     bSBookModel.download_date = DateConversion.Instance.convertDate(DateTime.Now.ToString());
                     // This lookup in AllBookList matches on dams_id alone, unlike the BookArrColl
                     // lookup above, which also checks site_id.
-                    BSBookModel bSBookModel2 = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel i) => i.dams_id == modal.dams_id.ToString());
-                    if (bSBookModel2 != null)
+                    BSBookModel allListBook = BooksViewModel.instance.AllBookList.FirstOrDefault((BSBookModel i) => i.dams_id == modal.dams_id.ToString());
+                    if (allListBook != null)
                     {
-                        bSBookModel2.readerStatus = BookDownloadStatus.DOWNLOADING.Value;
-                        bSBookModel2.download_date = DateConversion.Instance.convertDate(DateTime.Now.ToString());
+                        allListBook.readerStatus = BookDownloadStatus.DOWNLOADING.Value;
+                        allListBook.download_date = DateConversion.Instance.convertDate(DateTime.Now.ToString());
                     }
                     // Cover opacity follows progress, for example 45% gives 0.45. At 10% or less
                     // it stays at 0.1 so the cover never disappears.
@@ -264,9 +264,9 @@ namespace WinOfflineReader.Managers
             }
         }
 
-        private void updateStatusInDB(string p, BSBookModel bSBookModel)
+        private void updateStatusInDB(string status, BSBookModel bSBookModel)
         {
-            DBQueryManager.Instance.downloadQueueUpdateStausInDB(p, bSBookModel.dams_id, bSBookModel.site_id, bSBookModel.user_id, bSBookModel.applyrule, bSBookModel.institution_id, DateConversion.Instance.convertDate(DateTime.Now.ToString()));
+            DBQueryManager.Instance.downloadQueueUpdateStausInDB(status, bSBookModel.dams_id, bSBookModel.site_id, bSBookModel.user_id, bSBookModel.applyrule, bSBookModel.institution_id, DateConversion.Instance.convertDate(DateTime.Now.ToString()));
             // UI work is posted to the main window's dispatcher and runs later, after the database
             // write above has already finished.
             Application.Current.MainWindow.Dispatcher.BeginInvoke((Action)delegate
@@ -289,21 +289,21 @@ namespace WinOfflineReader.Managers
                 }
                 // In shelf view, the book is moved to the front of BookArrColl, matched by dams_id
                 // only. Its thumbnail is then moved to index 0, selected and scrolled into view.
-                BSBookModel bSBookModel2 = BooksViewModel.instance.BookArrColl.Where((BSBookModel x) => x.dams_id == bSBookModel.dams_id).FirstOrDefault();
-                if (bSBookModel2 == null)
+                BSBookModel collectionBook = BooksViewModel.instance.BookArrColl.Where((BSBookModel x) => x.dams_id == bSBookModel.dams_id).FirstOrDefault();
+                if (collectionBook == null)
                 {
                     return;
                 }
-                BooksViewModel.instance.BookArrColl.Remove(bSBookModel2);
-                bSBookModel2.download_status = p;
-                bSBookModel2.download_date = DateConversion.Instance.convertDate(DateTime.Now.ToString());
-                BooksViewModel.instance.BookArrColl.Insert(0, bSBookModel2);
+                BooksViewModel.instance.BookArrColl.Remove(collectionBook);
+                collectionBook.download_status = status;
+                collectionBook.download_date = DateConversion.Instance.convertDate(DateTime.Now.ToString());
+                BooksViewModel.instance.BookArrColl.Insert(0, collectionBook);
                 foreach (BSBookThumbItemView item in ((Offline)Application.Current.MainWindow).bsView.bsshelbookview.BsBooksView.BookThumbPanel.Items)
                 {
-                    if (((BSBookModel)item.DataContext).dams_id == bSBookModel2.dams_id)
+                    if (((BSBookModel)item.DataContext).dams_id == collectionBook.dams_id)
                     {
                         ((Offline)Application.Current.MainWindow).bsView.bsshelbookview.BsBooksView.BookThumbPanel.Items.Remove(item);
-                        item.DataContext = bSBookModel2;
+                        item.DataContext = collectionBook;
                         ((Offline)Application.Current.MainWindow).bsView.bsshelbookview.BsBooksView.BookThumbPanel.Items.Insert(0, item);
                         ((Offline)Application.Current.MainWindow).bsView.bsshelbookview.BsBooksView.BookThumbPanel.UpdateLayout();
                         ((Offline)Application.Current.MainWindow).bsView.bsshelbookview.BsBooksView.BookThumbPanel.SelectedItem = ((Offline)Application.Current.MainWindow).bsView.bsshelbookview.BsBooksView.BookThumbPanel.Items[0];

@@ -328,15 +328,14 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
                 try
                 {
                     DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(UserInfoResponseJParser));
-                    UserInfoResponseJParser authResult = JsonConvert.DeserializeObject<UserInfoResponseJParser>(r);
-                    UserInfoResponseJParser p = authResult;
+                    UserInfoResponseJParser authResult = JsonConvert.DeserializeObject<UserInfoResponseJParser>(responseJson);
 
-                    if (null != UserInfoCompletedEvent) UserInfoCompletedEvent(p);
+                    if (null != UserInfoCompletedEvent) UserInfoCompletedEvent(authResult);
                 }
                 catch (Exception ex)
                 {
@@ -495,14 +494,14 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
                 try
                 {
                     if (OfflineModel.Instance.publisher_branding == Resources.BRIVILIO && OfflineModel.Instance.Login)
                     {
                         DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(AuthResponse_AHAEUJParser));
-                        AuthResponse_AHAEUJParser authResult = JsonConvert.DeserializeObject<AuthResponse_AHAEUJParser>(r);
+                        AuthResponse_AHAEUJParser authResult = JsonConvert.DeserializeObject<AuthResponse_AHAEUJParser>(responseJson);
 
                         if (null != AuthCompletedEvent_BRIVILIO)
                         {
@@ -512,7 +511,7 @@ namespace WinOfflineReader.Services
                     else if (OfflineModel.Instance.Scholar)
                     {
                         DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(AuthResponse_ScholarJParser));
-                        AuthResponse_ScholarJParser authResult = JsonConvert.DeserializeObject<AuthResponse_ScholarJParser>(r);
+                        AuthResponse_ScholarJParser authResult = JsonConvert.DeserializeObject<AuthResponse_ScholarJParser>(responseJson);
 
                         if (null != AuthCompletedEventScholar)
                         {
@@ -523,10 +522,9 @@ namespace WinOfflineReader.Services
                     else
                     {
                         DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(AuthResponseJParser));
-                        AuthResponseJParser authResult = JsonConvert.DeserializeObject<AuthResponseJParser>(r);
-                        AuthResponseJParser p = authResult;
+                        AuthResponseJParser authResult = JsonConvert.DeserializeObject<AuthResponseJParser>(responseJson);
 
-                        if (null != AuthCompletedEvent) AuthCompletedEvent(p);
+                        if (null != AuthCompletedEvent) AuthCompletedEvent(authResult);
                     }
 
 
@@ -551,18 +549,17 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + responseJson);
 
                 DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(SyncBookShelfParser));
                 try
                 {
-                    SyncBookShelfParser synceBookShelfResult = JsonConvert.DeserializeObject<SyncBookShelfParser>(r);
-                    SyncBookShelfParser p = synceBookShelfResult;
+                    SyncBookShelfParser synceBookShelfResult = JsonConvert.DeserializeObject<SyncBookShelfParser>(responseJson);
                     if (null != SyncCompletedEvent)
                     {
-                        SyncCompletedEvent(p);
+                        SyncCompletedEvent(synceBookShelfResult);
                     }
                 }
                 catch (Exception ex)
@@ -578,16 +575,15 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
                 DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(TokenParser));
                 try
                 {
-                    TokenParser synceBookShelfResult = JsonConvert.DeserializeObject<TokenParser>(r);
-                    TokenParser p = synceBookShelfResult;
+                    TokenParser tokenResult = JsonConvert.DeserializeObject<TokenParser>(responseJson);
                     if (null != TokenResponseEvent)
                     {
-                        TokenResponseEvent(p);
+                        TokenResponseEvent(tokenResult);
                     }
                 }
                 catch (Exception ex)
@@ -604,11 +600,11 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
                 try
                 {
-                    ResetpasswordResponse_BRIVILIO ResetPasswordResult = JsonConvert.DeserializeObject<ResetpasswordResponse_BRIVILIO>(r);
+                    ResetpasswordResponse_BRIVILIO ResetPasswordResult = JsonConvert.DeserializeObject<ResetpasswordResponse_BRIVILIO>(responseJson);
                     ResetpasswordResponse_BRIVILIO p = ResetPasswordResult;
                     if (null != ResetPasswordCompletedEvent_BRIVILIO)
                     {
@@ -866,13 +862,13 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + responseJson);
 
                 try
                 {
-                    SyncEpubNoteResponseParser epubNoteResult = JsonConvert.DeserializeObject<SyncEpubNoteResponseParser>(r);
+                    SyncEpubNoteResponseParser epubNoteResult = JsonConvert.DeserializeObject<SyncEpubNoteResponseParser>(responseJson);
                     SyncEpubNoteResponseParser epubNote = epubNoteResult;
                     if (null != SyncEpubOfflineNoteEvent) SyncEpubOfflineNoteEvent(epubNote);
                 }
@@ -888,13 +884,13 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + responseJson);
 
                 try
                 {
-                    SyncEpubBookmarkResponseParser epubBookResult = JsonConvert.DeserializeObject<SyncEpubBookmarkResponseParser>(r);
+                    SyncEpubBookmarkResponseParser epubBookResult = JsonConvert.DeserializeObject<SyncEpubBookmarkResponseParser>(responseJson);
                     SyncEpubBookmarkResponseParser epubBooks = epubBookResult;
                     if (null != SyncEpubOfflineBookmarkEvent) SyncEpubOfflineBookmarkEvent(epubBooks);
                 }
@@ -1127,13 +1123,13 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + responseJson);
 
                 try
                 {
-                    SyncPDFNoteResponseParser pdfNoteResult = JsonConvert.DeserializeObject<SyncPDFNoteResponseParser>(r);
+                    SyncPDFNoteResponseParser pdfNoteResult = JsonConvert.DeserializeObject<SyncPDFNoteResponseParser>(responseJson);
                     SyncPDFNoteResponseParser pdfNote = pdfNoteResult;
                     if (null != SyncPDFofflineNoteEvent) SyncPDFofflineNoteEvent(pdfNote);
                 }
@@ -1149,15 +1145,14 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + responseJson);
 
                 try
                 {
-                    SyncPDFBookmarkResponseParser synceBookInsertDeleteResult = JsonConvert.DeserializeObject<SyncPDFBookmarkResponseParser>(r);
-                    SyncPDFBookmarkResponseParser p = synceBookInsertDeleteResult;
-                    if (null != SyncPDFBookmarkEvent) SyncPDFBookmarkEvent(p);
+                    SyncPDFBookmarkResponseParser synceBookInsertDeleteResult = JsonConvert.DeserializeObject<SyncPDFBookmarkResponseParser>(responseJson);
+                    if (null != SyncPDFBookmarkEvent) SyncPDFBookmarkEvent(synceBookInsertDeleteResult);
                 }
                 catch (Exception ex)
                 {
@@ -1317,15 +1312,14 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT HIGHLIGHT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT HIGHLIGHT :: " + responseJson);
 
                 try
                 {
-                    SyncHighlightParser synceBookInsertDeleteResult = JsonConvert.DeserializeObject<SyncHighlightParser>(r);
-                    SyncHighlightParser p = synceBookInsertDeleteResult;
-                    if (null != SyncPDFHighlightEvent) SyncPDFHighlightEvent(p);
+                    SyncHighlightParser synceBookInsertDeleteResult = JsonConvert.DeserializeObject<SyncHighlightParser>(responseJson);
+                    if (null != SyncPDFHighlightEvent) SyncPDFHighlightEvent(synceBookInsertDeleteResult);
                 }
                 catch (Exception ex)
                 {
@@ -1413,15 +1407,14 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT EPUB Bookmark Sync:: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT EPUB Bookmark Sync:: " + responseJson);
 
                 try
                 {
-                    SyncEpubBookmarkParser synceEpubBookmarkResult = JsonConvert.DeserializeObject<SyncEpubBookmarkParser>(r);
-                    SyncEpubBookmarkParser p = synceEpubBookmarkResult;
-                    if (null != SyncEPUBBookmarkEvent) SyncEPUBBookmarkEvent(p);
+                    SyncEpubBookmarkParser synceEpubBookmarkResult = JsonConvert.DeserializeObject<SyncEpubBookmarkParser>(responseJson);
+                    if (null != SyncEPUBBookmarkEvent) SyncEPUBBookmarkEvent(synceEpubBookmarkResult);
                 }
                 catch (Exception ex)
                 {
@@ -1509,15 +1502,14 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT EPUB Sync Epub Note:: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT EPUB Sync Epub Note:: " + responseJson);
 
                 try
                 {
-                    SyncEpubNoteParser synceEpubNoteResult = JsonConvert.DeserializeObject<SyncEpubNoteParser>(r);
-                    SyncEpubNoteParser p = synceEpubNoteResult;
-                    if (null != SyncEPUBNoteEvent) SyncEPUBNoteEvent(p);
+                    SyncEpubNoteParser synceEpubNoteResult = JsonConvert.DeserializeObject<SyncEpubNoteParser>(responseJson);
+                    if (null != SyncEPUBNoteEvent) SyncEPUBNoteEvent(synceEpubNoteResult);
                 }
                 catch (Exception ex)
                 {
@@ -1605,15 +1597,14 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT PDF NOTE :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT PDF NOTE :: " + responseJson);
 
                 try
                 {
-                    SyncNoteParser synceBookInsertDeleteResult = JsonConvert.DeserializeObject<SyncNoteParser>(r);
-                    SyncNoteParser p = synceBookInsertDeleteResult;
-                    if (null != SyncPDFNoteEvent) SyncPDFNoteEvent(p);
+                    SyncNoteParser synceBookInsertDeleteResult = JsonConvert.DeserializeObject<SyncNoteParser>(responseJson);
+                    if (null != SyncPDFNoteEvent) SyncPDFNoteEvent(synceBookInsertDeleteResult);
                 }
                 catch (Exception ex)
                 {
@@ -1627,16 +1618,15 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + responseJson);
 
                 DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(SyncBookShelfParser));
                 try
                 {
-                    SyncPDFBookmarkParser synceBookInsertDeleteResult = JsonConvert.DeserializeObject<SyncPDFBookmarkParser>(r);
-                    SyncPDFBookmarkParser p = synceBookInsertDeleteResult;
-                    if (null != SyncPDFBookmarkCompletedEvent) SyncPDFBookmarkCompletedEvent(p);
+                    SyncPDFBookmarkParser synceBookInsertDeleteResult = JsonConvert.DeserializeObject<SyncPDFBookmarkParser>(responseJson);
+                    if (null != SyncPDFBookmarkCompletedEvent) SyncPDFBookmarkCompletedEvent(synceBookInsertDeleteResult);
                 }
                 catch (Exception ex)
                 {
@@ -1731,18 +1721,17 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST RESULT :: " + responseJson);
 
                 DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(SiteConfigurationparmeters));
                 try
                 {
-                    SiteConfigurationParser SiteConfigurationResult = JsonConvert.DeserializeObject<SiteConfigurationParser>(r);
-                    SiteConfigurationParser p = SiteConfigurationResult;
+                    SiteConfigurationParser SiteConfigurationResult = JsonConvert.DeserializeObject<SiteConfigurationParser>(responseJson);
                     if (null != SiteConfigurationResponseEvent)
                     {
-                        SiteConfigurationResponseEvent(p);
+                        SiteConfigurationResponseEvent(SiteConfigurationResult);
                     }
                 }
                 catch (Exception ex)
@@ -1919,11 +1908,11 @@ namespace WinOfflineReader.Services
                     }
 
                     StreamReader sr = new StreamReader(webResponse.GetResponseStream());
-                    string result1 = sr.ReadToEnd();
+                    string responseJson = sr.ReadToEnd();
 
                     try
                     {
-                        JSONGetbookParser getbooksResult = JsonConvert.DeserializeObject<JSONGetbookParser>(result1);
+                        JSONGetbookParser getbooksResult = JsonConvert.DeserializeObject<JSONGetbookParser>(responseJson);
 
                         dynamic getbookData = JsonConvert.DeserializeObject<JSONGetbookDataParameters>(getbooksResult.Data.ToString());
                         JArray bannerData = JArray.Parse(getbookData.banners.ToString());
@@ -2620,8 +2609,8 @@ namespace WinOfflineReader.Services
             {
                 try
                 {
-                    string absolutePath1 = System.IO.Directory.GetParent(absolutePath).FullName;
-                    string srtPath = System.IO.Path.Combine(absolutePath1, url);
+                    string parentDirectory = System.IO.Directory.GetParent(absolutePath).FullName;
+                    string srtPath = System.IO.Path.Combine(parentDirectory, url);
 
                     System.IO.File.Copy(srtPath, filePath, true);
                     DownloadSrtCompletedEvent();
@@ -2753,18 +2742,17 @@ namespace WinOfflineReader.Services
             using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
             {
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                string r = sr.ReadToEnd();
+                string responseJson = sr.ReadToEnd();
 
-                System.Diagnostics.Debug.WriteLine("XML POST InstitutionSyncBookShelfParser RESULT :: " + r);
+                System.Diagnostics.Debug.WriteLine("XML POST InstitutionSyncBookShelfParser RESULT :: " + responseJson);
 
                 DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(SyncInstBookShelfParser));
                 try
                 {
-                    SyncInstBookShelfParser synceBookShelfResult = JsonConvert.DeserializeObject<SyncInstBookShelfParser>(r);
-                    SyncInstBookShelfParser p = synceBookShelfResult;
+                    SyncInstBookShelfParser synceBookShelfResult = JsonConvert.DeserializeObject<SyncInstBookShelfParser>(responseJson);
                     if (null != SyncInstCompletedEvent)
                     {
-                        SyncInstCompletedEvent(p);
+                        SyncInstCompletedEvent(synceBookShelfResult);
                     }
                 }
                 catch (Exception ex)
@@ -2824,9 +2812,9 @@ namespace WinOfflineReader.Services
             {
                 try
                 {
-                    StringBuilder str2 = new StringBuilder();
-                    str2.Append(OfflineModel.Instance.pub_SiteURL);
-                    string url = str2.Append("reader/v1/highlights").ToString();
+                    StringBuilder urlBuilder = new StringBuilder();
+                    urlBuilder.Append(OfflineModel.Instance.pub_SiteURL);
+                    string url = urlBuilder.Append("reader/v1/highlights").ToString();
                     ServicePointManager.ServerCertificateValidationCallback = AcceptAllCertifications;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
@@ -2879,16 +2867,16 @@ namespace WinOfflineReader.Services
         {
             try
             {
-                StringBuilder str2 = new StringBuilder();
-                str2.Append(OfflineModel.Instance.pub_SiteURL);
-                str2.Append("reader/v1/highlights");
+                StringBuilder urlBuilder = new StringBuilder();
+                urlBuilder.Append(OfflineModel.Instance.pub_SiteURL);
+                urlBuilder.Append("reader/v1/highlights");
                 ServicePointManager.ServerCertificateValidationCallback = AcceptAllCertifications;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 String serverIdstr = "/" + serverId.ToString();
-                str2.Append(serverIdstr);
+                urlBuilder.Append(serverIdstr);
 
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(str2.ToString());
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(urlBuilder.ToString());
                 request.Method = "DELETE";
                 request.Headers.Add("tenantId", OfflineModel.Instance.TenantId);
                 request.Headers.Add("X-Jwt-Token", OfflineModel.Instance.Token);
@@ -2907,13 +2895,13 @@ namespace WinOfflineReader.Services
         {
             try
             {
-                StringBuilder str2 = new StringBuilder();
-                str2.Append(OfflineModel.Instance.pub_SiteURL);
-                str2.Append("reader/v1/highlights");
+                StringBuilder urlBuilder = new StringBuilder();
+                urlBuilder.Append(OfflineModel.Instance.pub_SiteURL);
+                urlBuilder.Append("reader/v1/highlights");
                 ServicePointManager.ServerCertificateValidationCallback = AcceptAllCertifications;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                
-                String url = str2.ToString();
+                String url = urlBuilder.ToString();
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                 request.Method = "POST";
                 request.Proxy = null;
@@ -2979,16 +2967,16 @@ namespace WinOfflineReader.Services
         {
             try
             {
-                StringBuilder str2 = new StringBuilder();
-                str2.Append(OfflineModel.Instance.pub_SiteURL);
-                str2.Append("reader/v1/bookmarks");
+                StringBuilder urlBuilder = new StringBuilder();
+                urlBuilder.Append(OfflineModel.Instance.pub_SiteURL);
+                urlBuilder.Append("reader/v1/bookmarks");
                 ServicePointManager.ServerCertificateValidationCallback = AcceptAllCertifications;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 String serverIdstr = "/" + serverId.ToString();
-                str2.Append(serverIdstr);
+                urlBuilder.Append(serverIdstr);
 
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(str2.ToString());
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(urlBuilder.ToString());
                 request.Method = "DELETE";
                 request.Headers.Add("tenantId", OfflineModel.Instance.TenantId);
                 request.Headers.Add("X-Jwt-Token", OfflineModel.Instance.Token);
@@ -3009,9 +2997,9 @@ namespace WinOfflineReader.Services
             {
                 try
                 {
-                    StringBuilder str2 = new StringBuilder();
-                    str2.Append(OfflineModel.Instance.pub_SiteURL);
-                    string url = str2.Append("reader/v1/bookmarks").ToString();
+                    StringBuilder urlBuilder = new StringBuilder();
+                    urlBuilder.Append(OfflineModel.Instance.pub_SiteURL);
+                    string url = urlBuilder.Append("reader/v1/bookmarks").ToString();
 
                     ServicePointManager.ServerCertificateValidationCallback = AcceptAllCertifications;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;

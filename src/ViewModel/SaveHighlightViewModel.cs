@@ -174,8 +174,7 @@ namespace WinOfflineReader.ViewModel
         internal void editEpubHighlightColor(EpubHighlightModel saveHighlightModel, string action)
         {
             OfflineModel.Instance.epubhilightColor = saveHighlightModel.highlight_color;
-            long date = DateConversion.Instance.convertDate(DateTime.Now.ToString());
-            saveHighlightModel.modifieddate = date;
+            saveHighlightModel.modifieddate = DateConversion.Instance.convertDate(DateTime.Now.ToString());
             EpubHighlightCommand eAni = new EpubHighlightCommand();
             eAni.action = action;
             eAni.item = saveHighlightModel;
@@ -268,8 +267,7 @@ namespace WinOfflineReader.ViewModel
         /// </summary>
         internal void editEpubNote(EpubHighlightModel saveHighlightModel, string action)
         {
-            long date = DateConversion.Instance.convertDate(DateTime.Now.ToString());
-            saveHighlightModel.modifieddate = date;
+            saveHighlightModel.modifieddate = DateConversion.Instance.convertDate(DateTime.Now.ToString());
             EpubHighlightCommand eAni = new EpubHighlightCommand();
             eAni.action = action;
             OfflineModel.Instance.epubhilightColor = saveHighlightModel.highlight_color;
