@@ -35,13 +35,11 @@ public class APIsConstantsScholar
     /// </summary>
     public string GetHighlightsBaseURL(string userId, int pageNumber)
     {
-        var getSCHOLARURLAPi = "reader/v1/highlights?page-number=" + pageNumber + "&page-size=500&userId=" + userId;
-        return getSCHOLARURLAPi;
+        return "reader/v1/highlights?page-number=" + pageNumber + "&page-size=500&userId=" + userId;
     }
     public string BookmarkFetchBaseURL(string uid, int pageNumber)
     {
-        var bookmarksbaseurl = "reader/v1/bookmarks?page-number=" + pageNumber + "&page-size=500&userId=" + uid;
-        return bookmarksbaseurl;
+        return "reader/v1/bookmarks?page-number=" + pageNumber + "&page-size=500&userId=" + uid;
 
     }
     /// <summary>
@@ -53,8 +51,7 @@ public class APIsConstantsScholar
         byte[] encodedDataAsBytes = System.Convert.FromBase64String(data);
 
         System.Text.Encoding target = System.Text.Encoding.UTF8;
-        string returnValue = target.GetString(encodedDataAsBytes);
-        return returnValue;
+        return target.GetString(encodedDataAsBytes);
 
     }
     /// <summary>
@@ -63,8 +60,7 @@ public class APIsConstantsScholar
     public string Utf8ToBase64(string decodedData)
     {
         byte[] bytes = System.Text.Encoding.UTF8.GetBytes(decodedData);
-        string encodedData = System.Convert.ToBase64String(bytes);
-        return encodedData;
+        return System.Convert.ToBase64String(bytes);
     }
     // Custom settings
     public const string TenantIdKey = "tenantId";

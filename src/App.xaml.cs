@@ -138,15 +138,15 @@ namespace WinOfflineReader
                 {
                     if (OfflineModel.Instance.publisher_branding != WinOfflineReader.Properties.Resources.Ixbetor_eBooks)
                     {
-                        String tempSentece = "";
+                        String joinedArgs = "";
                         for (int i = 0; i < e.Args.Length; i++)
                         {
-                            tempSentece += e.Args[i] + " ";
+                            joinedArgs += e.Args[i] + " ";
                         }
 
                         try
                         {
-                            File.WriteAllText(OfflineModel.Instance.ParameterFile, tempSentece.Trim());
+                            File.WriteAllText(OfflineModel.Instance.ParameterFile, joinedArgs.Trim());
                         }
                         catch (Exception xt)
                         {
@@ -155,18 +155,18 @@ namespace WinOfflineReader
                     }
                     else
                     {
-                        String tempSentece = "";
+                        String joinedArgs = "";
                         Console.WriteLine("Args" + e.Args[0].ToString());
                         OfflineModel.Instance.LoginTokenKey = e.Args[0].ToString();
 
                         for (int i = 0; i < e.Args.Length; i++)
                         {
-                            tempSentece += e.Args[i] + " ";
+                            joinedArgs += e.Args[i] + " ";
                         }
 
                         try
                         {
-                            File.WriteAllText(OfflineModel.Instance.ParameterFile, tempSentece.Trim());
+                            File.WriteAllText(OfflineModel.Instance.ParameterFile, joinedArgs.Trim());
                         }
                         catch (Exception ext)
                         {
@@ -293,40 +293,40 @@ namespace WinOfflineReader
 
                     Console.WriteLine(IsAssociated().ToString() + " // " + e.Args.Length);
 
-                    String temp = "";
+                    String filePath = "";
                     for (int i = 0; i < e.Args.Length; i++)
                     {
-                        temp += e.Args[i] + " ";
+                        filePath += e.Args[i] + " ";
                     }
 
-                    String TempS = temp;
+                    String untrimmedPath = filePath;
 
-                    temp = temp.Trim();
+                    filePath = filePath.Trim();
 
                     try
                     {
                         File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "APP XML - CP Opening - Place 1" });
                         File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "-----------------------------------------------" });
-                        File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "String Before Triming: " + TempS });
-                        File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "String After Triming: " + temp });
-                        File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "File Exists: " + File.Exists(temp).ToString() });
-                        File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "Extention Check: " + Path.GetExtension(temp).ToLower() });
+                        File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "String Before Triming: " + untrimmedPath });
+                        File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "String After Triming: " + filePath });
+                        File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "File Exists: " + File.Exists(filePath).ToString() });
+                        File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "Extention Check: " + Path.GetExtension(filePath).ToLower() });
                     }
                     catch (Exception vbe)
                     {
 
                     }
 
-                    if (Path.GetExtension(temp).ToLower() == ".ipef" || Path.GetExtension(temp).ToLower() == ".ipe")
+                    if (Path.GetExtension(filePath).ToLower() == ".ipef" || Path.GetExtension(filePath).ToLower() == ".ipe")
                     {
                         System.Windows.Input.Mouse.SetCursor(System.Windows.Input.Cursors.Wait);
 
                         File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "Application_Startup:::: wnd.loadCp" });
-                        wnd.loadCp(temp);
+                        wnd.loadCp(filePath);
                     }
                     else
                     {
-                        Toast.Show(WinOfflineReader.Properties.Resources.Incorrect_file_path + " " + temp);
+                        Toast.Show(WinOfflineReader.Properties.Resources.Incorrect_file_path + " " + filePath);
                     }
                 }
             }
@@ -357,8 +357,8 @@ namespace WinOfflineReader
             //For multiple accounts
             for (int i = 0; i < BookShelfViewModel.Instance.Accounts.Count; i++)
             {
-                var EIDResult = from x in BooksViewModel.instance.AllBookList where x.site_id.Equals(BookShelfViewModel.Instance.Accounts[i].site_id) select x;
-                ObservableCollection<BSBookModel> collection = new ObservableCollection<BSBookModel>(EIDResult);
+                var siteBooks = from x in BooksViewModel.instance.AllBookList where x.site_id.Equals(BookShelfViewModel.Instance.Accounts[i].site_id) select x;
+                ObservableCollection<BSBookModel> collection = new ObservableCollection<BSBookModel>(siteBooks);
                 BookShelfViewModel.Instance.Accounts[i].subscript = "(" + collection.Count + ")";
             }
             DBQueryManager.Instance.bsShelfUpdate();
@@ -400,12 +400,12 @@ namespace WinOfflineReader
         // Most of the EXCEPTION will be handled here
         void App_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
-            string tempInner = "";
+            string innerExceptionText = "";
             if (e.Exception.InnerException != null)
             {
-                tempInner = e.Exception.InnerException.ToString();
+                innerExceptionText = e.Exception.InnerException.ToString();
             }
-            File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "App_DispatcherUnhandledException" + e.Exception.Message + "::::" + tempInner.ToString() + "::::" + e.Exception.GetBaseException().ToString() });
+            File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "App_DispatcherUnhandledException" + e.Exception.Message + "::::" + innerExceptionText.ToString() + "::::" + e.Exception.GetBaseException().ToString() });
 
             e.Handled = true;
         }
@@ -447,11 +447,11 @@ namespace WinOfflineReader
 
         public static void Associate()
         {
-            Microsoft.Win32.RegistryKey key,
-            key2;
-            key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\classes\\.ipef");
-            key2 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\classes\\Applications\\WinOfflineReader.exe");
-            Microsoft.Win32.RegistryKey key3 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Microsorft\\windows\\CurrentVersion\\Explorer\\FileExts\\.ipef");
+            Microsoft.Win32.RegistryKey extensionKey,
+            applicationKey;
+            extensionKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\classes\\.ipef");
+            applicationKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\classes\\Applications\\WinOfflineReader.exe");
+            Microsoft.Win32.RegistryKey fileExtsKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Microsorft\\windows\\CurrentVersion\\Explorer\\FileExts\\.ipef");
 
             Uri uri;
 
@@ -464,19 +464,19 @@ namespace WinOfflineReader
                 uri = new Uri(OfflineModel.Instance.pub_Icon, UriKind.RelativeOrAbsolute);
             }
 
-            key.CreateSubKey("DefaultIcon").SetValue("", uri);
-            key.CreateSubKey("PerceivedType").SetValue("", "xml");
-            key2.CreateSubKey(@"shell\open\command").SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + "\" %1");
-            key2.CreateSubKey("DefaultIcon").SetValue("", uri);
-            key3.CreateSubKey("UserChoice").SetValue("Progid", "Applications\\WinOfflineReader.exe");
+            extensionKey.CreateSubKey("DefaultIcon").SetValue("", uri);
+            extensionKey.CreateSubKey("PerceivedType").SetValue("", "xml");
+            applicationKey.CreateSubKey(@"shell\open\command").SetValue("", "\"" + Assembly.GetExecutingAssembly().Location + "\" %1");
+            applicationKey.CreateSubKey("DefaultIcon").SetValue("", uri);
+            fileExtsKey.CreateSubKey("UserChoice").SetValue("Progid", "Applications\\WinOfflineReader.exe");
             SHChangeNotify(0x8000000, 0, IntPtr.Zero, IntPtr.Zero);
 
             //Register WileysgP App as URL Protocol.
-            Microsoft.Win32.RegistryKey key4;
-            key4 = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Classes\\wileysgp");
-            key4.SetValue("", "URL:wileysgp Protocol");
-            key4.SetValue("URL Protocol", "");
-            key4.CreateSubKey(@"shell\open\command").SetValue("", "C:\\Program Files (x86)\\Ixbetor\\Ixbetor eText\\Ixbetor\\WileyeText.exe %1");
+            Microsoft.Win32.RegistryKey protocolKey;
+            protocolKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Classes\\wileysgp");
+            protocolKey.SetValue("", "URL:wileysgp Protocol");
+            protocolKey.SetValue("URL Protocol", "");
+            protocolKey.CreateSubKey(@"shell\open\command").SetValue("", "C:\\Program Files (x86)\\Ixbetor\\Ixbetor eText\\Ixbetor\\WileyeText.exe %1");
         }
 
         public static bool IsAssociatedToApp(string extension)
@@ -516,7 +516,7 @@ namespace WinOfflineReader
 
             if (File.Exists(OfflineModel.Instance.ParameterFile))
             {
-                String[] strsplit = File.ReadAllLines(OfflineModel.Instance.ParameterFile);
+                String[] parameterLines = File.ReadAllLines(OfflineModel.Instance.ParameterFile);
                 try
                 {
                     File.Delete(OfflineModel.Instance.ParameterFile);
@@ -529,7 +529,7 @@ namespace WinOfflineReader
                 {
                     if (OfflineModel.Instance.publisher_branding == WinOfflineReader.Properties.Resources.Ixbetor_eBooks)
                     {
-                        OfflineModel.Instance.LoginTokenKey = strsplit[0].ToString().Replace("wileysgp:", "");
+                        OfflineModel.Instance.LoginTokenKey = parameterLines[0].ToString().Replace("wileysgp:", "");
                         if (BookShelfViewModel.Instance.Accounts.Count > 0 && !string.IsNullOrEmpty(OfflineModel.Instance.LoginTokenKey) && OfflineModel.Instance.publisher_branding == WinOfflineReader.Properties.Resources.Ixbetor_eBooks)
                         {
                             LogoutExistinguser(Convert.ToString(BookShelfViewModel.Instance.Accounts.Select(x => x.site_id).FirstOrDefault()), Convert.ToString(BookShelfViewModel.Instance.Accounts.Select(x => x.user_id).FirstOrDefault()));
@@ -551,37 +551,37 @@ namespace WinOfflineReader
                                 return;
                             }
 
-                            String tempSentece = "";
-                            for (int i = 0; i < strsplit.Length; i++)
+                            String filePath = "";
+                            for (int i = 0; i < parameterLines.Length; i++)
                             {
-                                tempSentece += strsplit[i] + " ";
+                                filePath += parameterLines[i] + " ";
                             }
 
-                            String TempS = tempSentece;
+                            String untrimmedPath = filePath;
 
-                            tempSentece = tempSentece.Trim();
+                            filePath = filePath.Trim();
 
                             try
                             {
                                 File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "APP XML - CP Opening - Place 2" });
                                 File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "-----------------------------------------------" });
-                                File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "String Before Triming: " + TempS });
-                                File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "String After Triming: " + tempSentece });
-                                File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "File Exists: " + File.Exists(tempSentece).ToString() });
-                                File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "Extention Check: " + Path.GetExtension(tempSentece).ToLower() });
+                                File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "String Before Triming: " + untrimmedPath });
+                                File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "String After Triming: " + filePath });
+                                File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "File Exists: " + File.Exists(filePath).ToString() });
+                                File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "Extention Check: " + Path.GetExtension(filePath).ToLower() });
                             }
                             catch (Exception vbe)
                             {
 
                             }
 
-                            if (Path.GetExtension(tempSentece).ToLower() == ".ipef" || Path.GetExtension(tempSentece).ToLower() == ".ipe")
+                            if (Path.GetExtension(filePath).ToLower() == ".ipef" || Path.GetExtension(filePath).ToLower() == ".ipe")
                             {
                                 System.Windows.Input.Mouse.SetCursor(System.Windows.Input.Cursors.Wait);
                                 OfflineModel.Instance.isAppAssociated = true;
                                 Associate();
                                 File.AppendAllLines(OfflineModel.Instance.LogFile, new string[] { "Application_Activated:::: wnd.loadCp" });
-                                wnd.loadCp(tempSentece);
+                                wnd.loadCp(filePath);
                             }
                             else
                             {

@@ -176,7 +176,7 @@ namespace WinOfflineReader.Commands
             string client_tp = "Desktop";
             string client_vs = WinOfflineReader.ViewModel.Constants.version;
             string commonAPI_support_version = "1";
-            char quath = '\"';
+            char quote = '\"';
             // APIsCommonParaName must have no more than six entries, or the index into
             // APIsCommonValue goes out of range.
             int codeLength = APIsConstants.APIsCommonParaName.Length;
@@ -186,9 +186,9 @@ namespace WinOfflineReader.Commands
             // can be joined into a larger JSON body.
             for (int Count = 0; Count < codeLength; Count++)
             {
-                sb.Append(quath+APIsConstants.APIsCommonParaName[Count]+ quath);
+                sb.Append(quote+APIsConstants.APIsCommonParaName[Count]+ quote);
                 sb.Append(":");
-                sb.Append(quath+APIsCommonValue[Count]+ quath);
+                sb.Append(quote+APIsCommonValue[Count]+ quote);
                 sb.Append(",");
             }
             // The string is built on every run, but it is stored only for the AHA publisher.
@@ -202,13 +202,13 @@ namespace WinOfflineReader.Commands
         /// Returns the Caption of the first Win32_OperatingSystem row, or the Manufacturer of the
         /// first row of any other class; returns empty when the query gives no rows.
         /// </summary>
-        private string GetOSFriendlyName(string val)
+        private string GetOSFriendlyName(string wmiClass)
         {
             string result = string.Empty;
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_" + val);
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_" + wmiClass);
             foreach (ManagementObject os in searcher.Get())
             {
-                if (val == "OperatingSystem")
+                if (wmiClass == "OperatingSystem")
                     result = os["Caption"].ToString();
                 else
                 {
@@ -319,20 +319,20 @@ namespace WinOfflineReader.Commands
         {
         }
 
-        private void addSiteConfiguration(int val)
+        private void addSiteConfiguration(int accountIndex)
         {
             siteConfigCommand = new SiteConfigurationCommand();
-            siteConfigCommand.siteUrl = BookShelfViewModel.Instance.Accounts[val].site_url;
-            siteConfigCommand.uid = BookShelfViewModel.Instance.Accounts[val].user_id.ToString();
-            siteConfigCommand.userID = BookShelfViewModel.Instance.Accounts[val].user_id.ToString();
+            siteConfigCommand.siteUrl = BookShelfViewModel.Instance.Accounts[accountIndex].site_url;
+            siteConfigCommand.uid = BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString();
+            siteConfigCommand.userID = BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString();
             
-            siteConfigCommand.siteID = BookShelfViewModel.Instance.Accounts[val].site_id;
-            siteConfigCommand.userType = BookShelfViewModel.Instance.Accounts[val].usertype;
+            siteConfigCommand.siteID = BookShelfViewModel.Instance.Accounts[accountIndex].site_id;
+            siteConfigCommand.userType = BookShelfViewModel.Instance.Accounts[accountIndex].usertype;
             siteConfigCommand.CompleteEvent += new Complete(siteConfigCommand_CompleteEvent);
             siteConfigCommand.ErrorEvent += new Error(siteConfigCommand_ErrorEvent);
             if (OfflineModel.Instance.Scholar)
             {
-                siteConfigCommand.setOfflineCongif(BookShelfViewModel.Instance.Accounts[val].site_id, BookShelfViewModel.Instance.Accounts[val].user_id.ToString(), BookShelfViewModel.Instance.Accounts[val].usertype);
+                siteConfigCommand.setOfflineCongif(BookShelfViewModel.Instance.Accounts[accountIndex].site_id, BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString(), BookShelfViewModel.Instance.Accounts[accountIndex].usertype);
             }
             else
             {

@@ -94,8 +94,8 @@ namespace WinOfflineReader.Commands
                             // query error into a crash; the error is not passed to callers either.
                             try
                             {
-                                string[] loga = { "Database Return table error! " + command.CommandText + " exception " + ex?.ToString() };
-                                File.AppendAllLines(OfflineModel.Instance.LogFile, loga);
+                                string[] logLines = { "Database Return table error! " + command.CommandText + " exception " + ex?.ToString() };
+                                File.AppendAllLines(OfflineModel.Instance.LogFile, logLines);
                             }
                             catch (Exception) { }
 

@@ -130,13 +130,13 @@ namespace WinOfflineReader.Commands
                     sb.Append("bookdownloadurl");                    
                 }
 
-                var urlParameters1 = new[] { dams_id, user_id, "1", "en_IN", ReaderViewModel.Instance.physicalKey, Constants.version };
+                var urlParameters = new[] { dams_id, user_id, "1", "en_IN", ReaderViewModel.Instance.physicalKey, Constants.version };
 
                 // The handler is removed before it is added so that it is registered exactly once
                 // and downloadFile does not run twice.
                 reqService.BookDownloadResponseEvent -= resultHandler;
                 reqService.BookDownloadResponseEvent += resultHandler;
-                reqService.HttpBookDownload(sb.ToString(), APIsConstants.APIsDownloadBookParaName, urlParameters1);
+                reqService.HttpBookDownload(sb.ToString(), APIsConstants.APIsDownloadBookParaName, urlParameters);
             }
             else if (cp == "1" || cp == "2")
             {
@@ -192,11 +192,11 @@ namespace WinOfflineReader.Commands
         /// EPUB and video books share the .epub file name because both are unpacked as zip
         /// archives. Any other format leaves fileName unchanged from the previous value.
         /// </summary>
-        private void downloadFile(string p)
+        private void downloadFile(string downloadUrl)
         {
             SaveTo = string.Empty;
             string thuURL = string.Empty;
-            bookUrl = p;
+            bookUrl = downloadUrl;
             if (fileformat == BookType.EPUB.Value)
             {
                 fileName = "epub-" + dams_id + ".epub";
@@ -210,7 +210,7 @@ namespace WinOfflineReader.Commands
                 fileName = "epub-" + dams_id + ".epub";
             }
             SaveTo = damsDirPath + Path.DirectorySeparatorChar + fileName;
-            Console.WriteLine("p::" + p + " :saveto::" + SaveTo);
+            Console.WriteLine("p::" + downloadUrl + " :saveto::" + SaveTo);
             downloader = new FileDownloader();
 
             // A new downloader is created on each call. Handlers are removed before they are added
@@ -228,7 +228,7 @@ namespace WinOfflineReader.Commands
             downloader.FileDownloadFailed += downloadFailed;
             downloader.LocalDirectory = damsDirPath;
             downloader.Files.Clear();
-            downloader.Files.Add(new FileDownloader.FileInfo(p, fileName));
+            downloader.Files.Add(new FileDownloader.FileInfo(downloadUrl, fileName));
             downloader.Start();
         }
 
@@ -261,17 +261,17 @@ namespace WinOfflineReader.Commands
             if (currentPercentage > percentage)
             {
                 Console.WriteLine("Downloading...." + currentPercentage);
-                var boooModelData = BooksViewModel.instance.BookArrColl.FirstOrDefault(i => i.dams_id == dams_id && i.site_id == site_id);
-                if (boooModelData != null)
+                var bookModel = BooksViewModel.instance.BookArrColl.FirstOrDefault(i => i.dams_id == dams_id && i.site_id == site_id);
+                if (bookModel != null)
                 {
-                    if (boooModelData.download_status == BookDownloadStatus.PAUSE.Value)
+                    if (bookModel.download_status == BookDownloadStatus.PAUSE.Value)
                         pauseDownload();
-                    else if (boooModelData.download_status == BookDownloadStatus.RESUME.Value)
+                    else if (bookModel.download_status == BookDownloadStatus.RESUME.Value)
                         ResumeDownload();
                 }
 
                 percentage = currentPercentage;
-                notifyProgress(int.Parse(Math.Truncate(percentage).ToString()), boooModelData);
+                notifyProgress(int.Parse(Math.Truncate(percentage).ToString()), bookModel);
             }
         }
 
@@ -385,10 +385,10 @@ namespace WinOfflineReader.Commands
                                         // For scholar books, the decrypted value is JSON that
                                         // holds the zip password plus the IV and KEY used
                                         // afterwards by DecryptScholarFiles.
-                                        var tbData = JsonConvert.DeserializeObject<UnzipPasswordData>(AESEncryption.Instance.Decrypt(bk,OfflineModel.Instance.ZipKey,"CBC",true));
-                                        zip.Password = tbData.Password.ToString();
-                                        iv = tbData.IV;
-                                        key = tbData.KEY;
+                                        var unzipPasswordData = JsonConvert.DeserializeObject<UnzipPasswordData>(AESEncryption.Instance.Decrypt(bk,OfflineModel.Instance.ZipKey,"CBC",true));
+                                        zip.Password = unzipPasswordData.Password.ToString();
+                                        iv = unzipPasswordData.IV;
+                                        key = unzipPasswordData.KEY;
                                     }
                                     else
                                     {
@@ -455,41 +455,41 @@ namespace WinOfflineReader.Commands
                 // password that gets stored.
                 if (OfflineModel.Instance.Scholar && fileformat == BookType.PDF.Value && bk != "")
                 {
-                    var temData = JsonConvert.DeserializeObject<UnzipPasswordData>(AESEncryption.Instance.Decrypt(bk,OfflineModel.Instance.ZipKey,"CBC",true));
-                    bk = temData.Password;
+                    var unzipPasswordData = JsonConvert.DeserializeObject<UnzipPasswordData>(AESEncryption.Instance.Decrypt(bk,OfflineModel.Instance.ZipKey,"CBC",true));
+                    bk = unzipPasswordData.Password;
                 }
-                string strBK = "";
+                string storedKey = "";
                 if (cp == "0" || OfflineModel.Instance.Scholar)//for licensed biv is encrypted
                 {
-                    strBK = bk;
+                    storedKey = bk;
                 }
                 else
                 {
                     // For cp "1" and "2", the stored key is bk joined to Biv by "|||", for example
                     // "pw|||biv".
-                    strBK = bk + "|||" + EntitlementModel.Instance.Biv;
+                    storedKey = bk + "|||" + EntitlementModel.Instance.Biv;
                 }
                 // With no key from the server, the key already saved in the database is used.
                 if (bk == null || bk=="")
                 {
-                    strBK = DBQueryManager.Instance.bsGetBookKey(dams_id,site_id.ToString(),user_id);
+                    storedKey = DBQueryManager.Instance.bsGetBookKey(dams_id,site_id.ToString(),user_id);
                 }
 
                 
 
                 // A PDF that has no key gets the reader's encryptKey as its user password, and the
                 // AES-encrypted form of that key is stored.
-                if (fileformat == BookType.PDF.Value && String.IsNullOrEmpty(strBK))
+                if (fileformat == BookType.PDF.Value && String.IsNullOrEmpty(storedKey))
                 {
                     encryptPDFKey();
                     bool isPDFEncrypted = encryptPDFContent(SaveTo);
                     if (isPDFEncrypted)
                     {
-                        strBK = pdfKey;
+                        storedKey = pdfKey;
                     }
                 }
 
-                download_Date = DBQueryManager.Instance.bsDownload_complete(fileformat, strBK, dams_id, site_id.ToString(), user_id);
+                download_Date = DBQueryManager.Instance.bsDownload_complete(fileformat, storedKey, dams_id, site_id.ToString(), user_id);
                 notifyComplete(this, RoutedEventArgs);
             }
         }

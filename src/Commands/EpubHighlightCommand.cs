@@ -156,8 +156,8 @@ namespace WinOfflineReader.Commands
 
             }
             // With no valid IDs the list is "()", which goes to the query unchanged.
-            string arr = "(" + string.Join(",", ids) + ")";
-            DBQueryManager.Instance.epubDeleteMultipleHighlights(arr);
+            string idList = "(" + string.Join(",", ids) + ")";
+            DBQueryManager.Instance.epubDeleteMultipleHighlights(idList);
             getHighlights();
         }
 

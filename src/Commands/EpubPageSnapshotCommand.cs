@@ -175,10 +175,10 @@ namespace WinOfflineReader.Commands
            thumbArry.Add(bmpPath);
         }
 
-        private string createImage(string path, string p)
+        private string createImage(string path, string imageFileName)
         {
-            string newImageFileName = thumbPath + p;
-           PageSnapshot.Create(path, newImageFileName, 90, p);
+            string newImageFileName = thumbPath + imageFileName;
+           PageSnapshot.Create(path, newImageFileName, 90, imageFileName);
 
             return newImageFileName;
         }

@@ -58,17 +58,17 @@ namespace WinOfflineReader.Commands
         /// Stored rows are keyed by EventTime, so two events with the same timestamp cannot be told
         /// apart when one is deleted.
         /// </summary>
-        private void OnlineInsight(ScholarInsightModel obj)
+        private void OnlineInsight(ScholarInsightModel insight)
         {
             string ipAddr = NetworkMonitor.Instance.GetPublicIpAddress();
             // Registers the shared "default" credential profile on every call, using the current
             // keys from OfflineModel.
             new NetSDKCredentialsFile().RegisterProfile(new CredentialProfile("default", new CredentialProfileOptions { AccessKey = OfflineModel.Instance.AccessKeyId, SecretKey = OfflineModel.Instance.InsightSecretKey }));
-            char _cm = '"';
+            char quote = '"';
             // The JSON is built by string concatenation with no escaping. A quote or backslash in
             // a title, keyword or other field makes the record invalid JSON. chapterCount is the
             // only value written without quotes, so it must be numeric.
-            string records = "{" + _cm + "event_type" + _cm + ":" + _cm + obj.Event_type + _cm + "," + _cm + "event_timestamp" + _cm + ":" + _cm + obj.EventTime + _cm + "," + _cm + "event_version" + _cm + ":" + _cm + "3.0" + _cm + "," + _cm + "session" + _cm + ": {" + _cm + "session_id" + _cm + ":" + _cm + obj.SessionID + _cm + "}, " + _cm + "application" + _cm + ": {" + _cm + "version_name" + _cm + ":" + _cm + "Windows Desktop" + _cm + "," + _cm + "title" + _cm + ":" + _cm + OfflineModel.Instance.pub_Name + _cm + "}, " + _cm + "device" + _cm + ": {" + _cm + "locale" + _cm + ": {" + _cm + "code" + _cm + ":" + _cm + OfflineModel.Instance.countryCode + _cm + "," + _cm + "country" + _cm + ":" + _cm + OfflineModel.Instance.country + _cm + "," + _cm + "language" + _cm + ":" + _cm + OfflineModel.Instance.language + _cm + "}, " + _cm + "model" + _cm + ":" + _cm + "Windows Desktop" + _cm + "," + _cm + "make" + _cm + ":" + _cm + OfflineModel.Instance.SystemManufacturer + _cm + "," + _cm + "platform" + _cm + ": {" + _cm + "name" + _cm + ":" + _cm + OfflineModel.Instance.systemOs + _cm + "," + _cm + "version" + _cm + ":" + _cm + OfflineModel.Instance.osVersion + _cm + "} }, " + _cm + "attributes" + _cm + ": {" + _cm + "tenantId" + _cm + ":" + _cm + obj.TenantId + _cm + "," + _cm + "siteId" + _cm + ":" + _cm + obj.SiteId + _cm + "," + _cm + "appUUID" + _cm + ":" + _cm + obj.AppUUID + _cm + "," + _cm + "profileId" + _cm + ":" + _cm + obj.UserId + _cm + "," + _cm + "institutionId" + _cm + ":" + _cm + obj.InstitutionId + _cm + "," + _cm + "institutionType" + _cm + ":" + _cm + "org" + _cm + "," + _cm + "bookId" + _cm + ":" + _cm + obj.DamsId + _cm + "," + _cm + "productId" + _cm + ":" + _cm + obj.DamsId + _cm + "," + _cm + "productType" + _cm + ":" + _cm + "ebook" + _cm + "," + _cm + "parentId" + _cm + ":" + _cm + _cm + "," + _cm + "chapterTitle" + _cm + ":" + _cm + obj.ChapterTitle + _cm + "," + _cm + "sectionTitle" + _cm + ":" + _cm + obj.SectitonTitle + _cm + "," + _cm + "yearOfPublication" + _cm + ":" + _cm + obj.PublishDate + _cm + "," + _cm + "publishingStatus" + _cm + ":" + _cm + "published" + _cm + "," + _cm + "ip" + _cm + ":" + _cm + ipAddr + _cm + "," + _cm + "proxyIp" + _cm + ":" + _cm + _cm + "," + _cm + "userAgent" + _cm + ":" + _cm + "windows" + _cm + "," + _cm + "referral" + _cm + ":" + _cm + _cm + "," + _cm + "type" + _cm + ":" + _cm + "windows" + _cm + "," + _cm + "eventCategory" + _cm + ":" + _cm + _cm + "," + _cm + "userId" + _cm + ":" + _cm + obj.UserId + _cm + "," + _cm + "userType" + _cm + ":" + _cm + obj.UserType + _cm + "," + _cm + "fileFormat" + _cm + ":" + _cm + obj.FileFormat + _cm + "," + _cm + "pageNumber" + _cm + ":" + _cm + obj.PageNumber + _cm + "," + _cm + "pageDisplayNumber" + _cm + ":" + _cm + obj.PageDiplayNumber + _cm + "," + _cm + "accessType" + _cm + ":" + _cm + "controlled" + _cm + "," + _cm + "searchKeyword" + _cm + ":" + _cm + obj.SearchKeyword + _cm + "," + _cm + "accessMethod" + _cm + ":" + _cm + "regular" + _cm + "," + _cm + "dataType" + _cm + ":" + _cm + "Book" + _cm + "," + _cm + "readerType" + _cm + ":" + _cm + "INTERNAL" + _cm + "," + _cm + "metricType" + _cm + ":" + _cm + obj.MetricType + _cm + "}, " + _cm + "metrics" + _cm + ": {" + _cm + "chapterCount" + _cm + ":" + obj.ChapterCount + "}}";
+            string records = "{" + quote + "event_type" + quote + ":" + quote + insight.Event_type + quote + "," + quote + "event_timestamp" + quote + ":" + quote + insight.EventTime + quote + "," + quote + "event_version" + quote + ":" + quote + "3.0" + quote + "," + quote + "session" + quote + ": {" + quote + "session_id" + quote + ":" + quote + insight.SessionID + quote + "}, " + quote + "application" + quote + ": {" + quote + "version_name" + quote + ":" + quote + "Windows Desktop" + quote + "," + quote + "title" + quote + ":" + quote + OfflineModel.Instance.pub_Name + quote + "}, " + quote + "device" + quote + ": {" + quote + "locale" + quote + ": {" + quote + "code" + quote + ":" + quote + OfflineModel.Instance.countryCode + quote + "," + quote + "country" + quote + ":" + quote + OfflineModel.Instance.country + quote + "," + quote + "language" + quote + ":" + quote + OfflineModel.Instance.language + quote + "}, " + quote + "model" + quote + ":" + quote + "Windows Desktop" + quote + "," + quote + "make" + quote + ":" + quote + OfflineModel.Instance.SystemManufacturer + quote + "," + quote + "platform" + quote + ": {" + quote + "name" + quote + ":" + quote + OfflineModel.Instance.systemOs + quote + "," + quote + "version" + quote + ":" + quote + OfflineModel.Instance.osVersion + quote + "} }, " + quote + "attributes" + quote + ": {" + quote + "tenantId" + quote + ":" + quote + insight.TenantId + quote + "," + quote + "siteId" + quote + ":" + quote + insight.SiteId + quote + "," + quote + "appUUID" + quote + ":" + quote + insight.AppUUID + quote + "," + quote + "profileId" + quote + ":" + quote + insight.UserId + quote + "," + quote + "institutionId" + quote + ":" + quote + insight.InstitutionId + quote + "," + quote + "institutionType" + quote + ":" + quote + "org" + quote + "," + quote + "bookId" + quote + ":" + quote + insight.DamsId + quote + "," + quote + "productId" + quote + ":" + quote + insight.DamsId + quote + "," + quote + "productType" + quote + ":" + quote + "ebook" + quote + "," + quote + "parentId" + quote + ":" + quote + quote + "," + quote + "chapterTitle" + quote + ":" + quote + insight.ChapterTitle + quote + "," + quote + "sectionTitle" + quote + ":" + quote + insight.SectitonTitle + quote + "," + quote + "yearOfPublication" + quote + ":" + quote + insight.PublishDate + quote + "," + quote + "publishingStatus" + quote + ":" + quote + "published" + quote + "," + quote + "ip" + quote + ":" + quote + ipAddr + quote + "," + quote + "proxyIp" + quote + ":" + quote + quote + "," + quote + "userAgent" + quote + ":" + quote + "windows" + quote + "," + quote + "referral" + quote + ":" + quote + quote + "," + quote + "type" + quote + ":" + quote + "windows" + quote + "," + quote + "eventCategory" + quote + ":" + quote + quote + "," + quote + "userId" + quote + ":" + quote + insight.UserId + quote + "," + quote + "userType" + quote + ":" + quote + insight.UserType + quote + "," + quote + "fileFormat" + quote + ":" + quote + insight.FileFormat + quote + "," + quote + "pageNumber" + quote + ":" + quote + insight.PageNumber + quote + "," + quote + "pageDisplayNumber" + quote + ":" + quote + insight.PageDiplayNumber + quote + "," + quote + "accessType" + quote + ":" + quote + "controlled" + quote + "," + quote + "searchKeyword" + quote + ":" + quote + insight.SearchKeyword + quote + "," + quote + "accessMethod" + quote + ":" + quote + "regular" + quote + "," + quote + "dataType" + quote + ":" + quote + "Book" + quote + "," + quote + "readerType" + quote + ":" + quote + "INTERNAL" + quote + "," + quote + "metricType" + quote + ":" + quote + insight.MetricType + quote + "}, " + quote + "metrics" + quote + ": {" + quote + "chapterCount" + quote + ":" + insight.ChapterCount + "}}";
             System.Console.WriteLine("Insight Events ::" + records);
             AmazonKinesisConfig kinesisClientconfig = new AmazonKinesisConfig { RegionEndpoint = OfflineModel.Instance.KinesisRegionEndPoint };
             AmazonKinesisClient kinesisClient = new AmazonKinesisClient(kinesisClientconfig);
@@ -88,16 +88,16 @@ namespace WinOfflineReader.Commands
                     var response = kinesisClient.PutRecord(request);
                     // An empty sequence number counts as a failed send. A new event is queued, but
                     // a replayed event is left in storage because nothing is done for it.
-                    if (response.SequenceNumber == "" && obj.SeverSynced == ScholarInsightType.ONLINE_SYNC.Value)
+                    if (response.SequenceNumber == "" && insight.SeverSynced == ScholarInsightType.ONLINE_SYNC.Value)
                     {
-                        SetOfflineInsight(obj);
+                        SetOfflineInsight(insight);
                     }
                     else
                     {
                         // A replayed event is removed from storage only after Kinesis accepts it.
-                        if (obj.SeverSynced == ScholarInsightType.OFFLINE_SYNC.Value)
+                        if (insight.SeverSynced == ScholarInsightType.OFFLINE_SYNC.Value)
                         {
-                            DBQueryManager.Instance.deleteScholarOfflineInsightRecord(obj.EventTime);
+                            DBQueryManager.Instance.deleteScholarOfflineInsightRecord(insight.EventTime);
                         }
                     }
                     System.Console.WriteLine("Successfully sent record to Kinesis. Sequence number: {0}", response.SequenceNumber);
@@ -115,12 +115,12 @@ namespace WinOfflineReader.Commands
                 }
                 catch (Exception ex)
                 {
-                    if (obj.SeverSynced == ScholarInsightType.ONLINE_SYNC.Value)
+                    if (insight.SeverSynced == ScholarInsightType.ONLINE_SYNC.Value)
                     {
                         // On an exception a new event is queued and a replayed event stays stored
                         // for the next replay. The log write below has no guard, so a failure
                         // there propagates to the caller.
-                        SetOfflineInsight(obj);
+                        SetOfflineInsight(insight);
                     }
                     System.Console.WriteLine("Failed to send record  to Kinesis. Exception: {0}", ex.Message);
                     System.IO.File.AppendAllLines(OfflineModel.Instance.LogFile, new[] { "log function= Failed to send record  to Kinesis. AWSInsights ,message=" + ex.Message });

@@ -114,18 +114,18 @@ namespace WinOfflineReader.Commands
         public static string[] currentPageNum(string result)
         {
             DataCurrentPage[] dataObject = JsonConvert.DeserializeObject<DataCurrentPage[]>(result);
-            string[] strArr = new string[2] { null, null };
+            string[] idrefs = new string[2] { null, null };
             if (dataObject.Length == 1)
             {
-                strArr[0] = "";
-                strArr[1] = dataObject[0].Idref;
+                idrefs[0] = "";
+                idrefs[1] = dataObject[0].Idref;
             }
             else
             {
-                strArr[0] = dataObject[0].Idref;
-                strArr[1] = dataObject[1].Idref;
+                idrefs[0] = dataObject[0].Idref;
+                idrefs[1] = dataObject[1].Idref;
             }
-            return strArr;
+            return idrefs;
         }
 
     }

@@ -389,7 +389,7 @@ namespace WinOfflineReader.Commands
                         Console.WriteLine("Current Record :: " + i.ToString());
                         try
                         {
-                            string ee = "0";
+                            string pageCount = "0";
 
                             // Only formats that map to 7 or 8 are stored. Rows in any other format
                             // are counted as processed but write nothing.
@@ -534,7 +534,7 @@ namespace WinOfflineReader.Commands
                                 htb.Add("imageUrl", instresponse.Data[i].LargeImageURL);
                                 type = "L";
                                 htb.Add("applyrule", applyrule);
-                                htb.Add("no_of_pages", ee);
+                                htb.Add("no_of_pages", pageCount);
                                 htb.Add("institution_id", instituionid);
                                 if (firstlogin)
                                 {
@@ -663,24 +663,24 @@ namespace WinOfflineReader.Commands
             conn.Close();
             conn.Dispose();
             cmd.Dispose();
-            TimeSpan ts2 = DateTime.Now - start_instres;
-            int ms2 = (int)ts2.TotalMilliseconds;
+            TimeSpan elapsed = DateTime.Now - start_instres;
+            int elapsedMs = (int)elapsed.TotalMilliseconds;
         }
 
         /// <summary>
-        /// This sets up the account at index val in the shared fields and starts its request. The
+        /// This sets up the account at accountIndex in the shared fields and starts its request. The
         /// reply handlers later advance i and call this again for the next account.
         /// </summary>
-        private void syncBoolshelfPreExecute(int val)
+        private void syncBoolshelfPreExecute(int accountIndex)
         {
-            siteUrl = BookShelfViewModel.Instance.Accounts[val].site_url;
-            uid = BookShelfViewModel.Instance.Accounts[val].user_id.ToString();
-            userID = BookShelfViewModel.Instance.Accounts[val].user_id.ToString();
-            siteID = BookShelfViewModel.Instance.Accounts[val].site_id;
+            siteUrl = BookShelfViewModel.Instance.Accounts[accountIndex].site_url;
+            uid = BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString();
+            userID = BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString();
+            siteID = BookShelfViewModel.Instance.Accounts[accountIndex].site_id;
             // currentSiteID is global, and the database writes read it. It must be set before the
             // request, and the next account must not be prepared until this one's worker has
             // finished.
-            OfflineModel.Instance.currentSiteID = BookShelfViewModel.Instance.Accounts[val].site_id.ToString();
+            OfflineModel.Instance.currentSiteID = BookShelfViewModel.Instance.Accounts[accountIndex].site_id.ToString();
             if ((OfflineModel.Instance.publisher_branding == Resources.CYLATIX_Reader || OfflineModel.Instance.publisher_branding == Resources.TALVOVEX_ValviRen) && BookShelfViewModel.Instance.Accounts[i].usertype != AccountType.NORMAL.Value)
             {
                 try
@@ -744,7 +744,7 @@ namespace WinOfflineReader.Commands
                         // resultHandler.
                         if (OfflineModel.Instance.Scholar == true)
                         {
-                            ScholarSubscribtion(val);
+                            ScholarSubscribtion(accountIndex);
                         }
                         RESTService.Instance.HttpPostSyncBookshelf(url.ToString(), APIsConstants.APIsSyncBookShelfParaName, paramVal);
                     }
@@ -765,11 +765,11 @@ namespace WinOfflineReader.Commands
                         // added lists are still fetched for that last account before finishing.
                         if (OfflineModel.Instance.Scholar && !firstlogin)
                         {
-                            siteUrl = BookShelfViewModel.Instance.Accounts[val].site_url;
-                            uid = BookShelfViewModel.Instance.Accounts[val].user_id.ToString();
-                            userID = BookShelfViewModel.Instance.Accounts[val].user_id.ToString();
-                            siteID = BookShelfViewModel.Instance.Accounts[val].site_id;
-                            OfflineModel.Instance.currentSiteID = BookShelfViewModel.Instance.Accounts[val].site_id.ToString();
+                            siteUrl = BookShelfViewModel.Instance.Accounts[accountIndex].site_url;
+                            uid = BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString();
+                            userID = BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString();
+                            siteID = BookShelfViewModel.Instance.Accounts[accountIndex].site_id;
+                            OfflineModel.Instance.currentSiteID = BookShelfViewModel.Instance.Accounts[accountIndex].site_id.ToString();
 
                             try
                             {
@@ -1126,7 +1126,7 @@ namespace WinOfflineReader.Commands
                         try
                         {
                             string typeofManifest = ""; string defaultManifest = ""; string endUserLicense = "";
-                            string ee = "0";
+                            string pageCount = "0";
                             string isvideo = "";
                             string only_bookformat = "";
                             string bookid = "";
@@ -1154,7 +1154,7 @@ namespace WinOfflineReader.Commands
                                     htb.Add("author", typeofManifest);
                                     htb.Add("By", defaultManifest);
                                     htb.Add("filesize", endUserLicense);
-                                    htb.Add("pages", ee);
+                                    htb.Add("pages", pageCount);
                                     long expirydate = 0;
                                     if (OfflineModel.Instance.Elibrary)
                                     {
@@ -1276,8 +1276,8 @@ namespace WinOfflineReader.Commands
                                             {
                                                 if (response.Data[i].additionalInfo[j].pages != null)
                                                 {
-                                                    ee = (response.Data[i].additionalInfo[j].pages[0].ToString());
-                                                    if (ee != "")
+                                                    pageCount = (response.Data[i].additionalInfo[j].pages[0].ToString());
+                                                    if (pageCount != "")
                                                     {
                                                         break;
                                                     }
@@ -1310,7 +1310,7 @@ namespace WinOfflineReader.Commands
                                     htb.Add("author", typeofManifest);
                                     htb.Add("By", defaultManifest);
                                     htb.Add("filesize", endUserLicense);
-                                    htb.Add("pages", ee);
+                                    htb.Add("pages", pageCount);
                                     long expirydate = DateConversion.Instance.convertExpiryDate(response.Data[i].ExpiryDate.ToString());
                                     Console.WriteLine("ExpiryDate form server :: " + response.Data[i].ExpiryDate.ToString() + " // " + expirydate.ToString());
 
@@ -1525,7 +1525,7 @@ namespace WinOfflineReader.Commands
                                     }
                                 }
                                 htb.Add("applyrule", applyrule);
-                                htb.Add("no_of_pages", ee);
+                                htb.Add("no_of_pages", pageCount);
                                 htb.Add("isVideoBook", isvideo);
                                 htb.Add("institution_id", instituionid);
                                 // On first login an existing entitlement is left as it is, and
@@ -1668,8 +1668,8 @@ namespace WinOfflineReader.Commands
                 conn.Dispose();
                 cmd.Dispose();
                 GC.Collect();
-                TimeSpan ts = DateTime.Now - start_res;
-                int ms = (int)ts.TotalMilliseconds;
+                TimeSpan elapsed = DateTime.Now - start_res;
+                int elapsedMs = (int)elapsed.TotalMilliseconds;
             }
             catch (Exception re)
             {
@@ -1688,15 +1688,15 @@ namespace WinOfflineReader.Commands
 
         /// <summary>
         /// This fetches the removed and added subscription lists since the last Scholar sync for
-        /// the account at val. It uses the current pagenumber and 100 items per page.
+        /// the account at accountIndex. It uses the current pagenumber and 100 items per page.
         /// </summary>
-        private void ScholarSubscribtion(int val)
+        private void ScholarSubscribtion(int accountIndex)
         {
-            siteUrl = BookShelfViewModel.Instance.Accounts[val].site_url;
-            uid = BookShelfViewModel.Instance.Accounts[val].user_id.ToString();
-            userID = BookShelfViewModel.Instance.Accounts[val].user_id.ToString();
-            siteID = BookShelfViewModel.Instance.Accounts[val].site_id;
-            OfflineModel.Instance.currentSiteID = BookShelfViewModel.Instance.Accounts[val].site_id.ToString();
+            siteUrl = BookShelfViewModel.Instance.Accounts[accountIndex].site_url;
+            uid = BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString();
+            userID = BookShelfViewModel.Instance.Accounts[accountIndex].user_id.ToString();
+            siteID = BookShelfViewModel.Instance.Accounts[accountIndex].site_id;
+            OfflineModel.Instance.currentSiteID = BookShelfViewModel.Instance.Accounts[accountIndex].site_id.ToString();
             try
             {
                 Console.WriteLine("SyncBookshelf.....");

@@ -547,8 +547,8 @@ namespace WinOfflineReader.Commands
                 {
                     // Only the "section/span/" sequence is rewritten. A "span/" found elsewhere in
                     // the path makes this branch run but is left as it is.
-                    string str = strFromBase64Encode.Replace("section/span/", "section/");
-                    string base64Encode = apIsConstantsScholar.Utf8ToBase64(str);
+                    string serverXpath = strFromBase64Encode.Replace("section/span/", "section/");
+                    string base64Encode = apIsConstantsScholar.Utf8ToBase64(serverXpath);
                     noteXpath.Add(base64Encode);
                 }
                 else
@@ -884,13 +884,13 @@ namespace WinOfflineReader.Commands
                                             // holds "section/span" is stored unchanged.
                                             if (strFromBase64Encode.Contains("section/section/"))
                                             {
-                                                string str = strFromBase64Encode.Replace("section/section/", "section/section/span/");
-                                                epubHighlightModel.highlightvalue = apIsConstantsScholar.Utf8ToBase64(str);
+                                                string localXpath = strFromBase64Encode.Replace("section/section/", "section/section/span/");
+                                                epubHighlightModel.highlightvalue = apIsConstantsScholar.Utf8ToBase64(localXpath);
                                             }
                                             else if (strFromBase64Encode.Contains("section/") && !strFromBase64Encode.Contains("section/span"))
                                             {
-                                                string str = strFromBase64Encode.Replace("section/", "section/span/");
-                                                epubHighlightModel.highlightvalue = apIsConstantsScholar.Utf8ToBase64(str);
+                                                string localXpath = strFromBase64Encode.Replace("section/", "section/span/");
+                                                epubHighlightModel.highlightvalue = apIsConstantsScholar.Utf8ToBase64(localXpath);
                                             }
                                             else
                                             {

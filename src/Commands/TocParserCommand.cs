@@ -107,17 +107,17 @@ namespace WinOfflineReader.Commands
         /// </summary>
         private void populateChilds(Epub.NavPoint navPoint)
         {
-            Epub.NavPoint level = (Epub.NavPoint)navPoint.Tag;
-            for (int i = level.Index + 1; i < TOCsubList.Count; i++)
+            Epub.NavPoint previousNavPoint = (Epub.NavPoint)navPoint.Tag;
+            for (int i = previousNavPoint.Index + 1; i < TOCsubList.Count; i++)
             {
 
-                if (TOCsubList[i].Level == level.Level + 1)
+                if (TOCsubList[i].Level == previousNavPoint.Level + 1)
                 {
                     navPoint.TOC.Add(TOCsubList[i]);
                     navPoint.TOC[navPoint.TOC.Count - 1].Tag = TOCsubList[i];
                     populateChilds(navPoint.TOC[navPoint.TOC.Count - 1]);
                 }
-                if (TOCsubList[i].Level <= level.Level)
+                if (TOCsubList[i].Level <= previousNavPoint.Level)
                     break;
 
             }

@@ -61,7 +61,7 @@ namespace WinOfflineReader.Commands
         /// Builds the event JSON by string concatenation and puts it on the stream. No value is
         /// escaped, so a quote or backslash in any field changes the JSON structure.
         /// </summary>
-        private void onlineInsight(ZallenorInsightModel obj)
+        private void onlineInsight(ZallenorInsightModel insight)
         {
             // Credentials are registered under the "default" profile on every call, which the
             // client built below then picks up.
@@ -69,11 +69,11 @@ namespace WinOfflineReader.Commands
             // c is the double-quote character, used to wrap every key and string value.
             char c = '\u0022';
             string jsonString = "{" + c + "device" + c + ": {" + c + "locale" + c + ": {" + c + "country" + c + ":" + c + OfflineModel.Instance.country + c + "," + c + "language" + c + ":" + c + OfflineModel.Instance.language + c + "," + c + "code" + c + ":" + c + OfflineModel.Instance.countryCode + c + "}, " + c + "model" + c + ":" + c + "Windows Desktop" + c + "," + c + "make" + c + ":" + c + OfflineModel.Instance.SystemManufacturer + c + "," + c + "platform" + c + ": {" + c + "name" + c + ":" + c + OfflineModel.Instance.systemOs + c + "," + c + "version" + c + ":" + c + OfflineModel.Instance.osVersion + c + "} }, " + c + "client" + c +
-                ":" + c + "YOUR_CLIENT_ID" + c + "," + c + "event_version" + c + ":" + c + "3.0" + c + "," + c + "event_type" + c + ":" + c + obj.event_type + c + "," + c + "event_timestamp" + c + ":" + c + obj.eventTime.ToString() + c + "," + c + "session" + c +
-                ": {" + c + "session_id" + c + ":" + c + c + "}, " + c + "attributes" + c + ": {" + c + "contentCompletionPercent" + c + ":" + c + c + "," + c + "publishingStatus" + c + ":" + c + c + "," + c + "linkURL" + c + ":" + c + c + "," + c + "tocUrl" + c + ":" + c + c + "," + c + "contentUrl" + c + ":" + c + c + "," + c + "contentSectionName" + c + ":" + c + c + "," + c + "displayOrientation" + c + ":" + c + c + "," + c + "fontSize" + c + ":" + c + c + "," + c + "sortOrder" + c + ":" + c + c + "," + c + "proxyIp" + c + ":" + c + c + "," + c + "publisherName" + c + ":" + c + c + "," + c + "tenantId" + c + ":" + c + obj.tenantId + c + "," + c + "userAgent" + c + ":" + c + "windows" + c + "," + c +
+                ":" + c + "YOUR_CLIENT_ID" + c + "," + c + "event_version" + c + ":" + c + "3.0" + c + "," + c + "event_type" + c + ":" + c + insight.event_type + c + "," + c + "event_timestamp" + c + ":" + c + insight.eventTime.ToString() + c + "," + c + "session" + c +
+                ": {" + c + "session_id" + c + ":" + c + c + "}, " + c + "attributes" + c + ": {" + c + "contentCompletionPercent" + c + ":" + c + c + "," + c + "publishingStatus" + c + ":" + c + c + "," + c + "linkURL" + c + ":" + c + c + "," + c + "tocUrl" + c + ":" + c + c + "," + c + "contentUrl" + c + ":" + c + c + "," + c + "contentSectionName" + c + ":" + c + c + "," + c + "displayOrientation" + c + ":" + c + c + "," + c + "fontSize" + c + ":" + c + c + "," + c + "sortOrder" + c + ":" + c + c + "," + c + "proxyIp" + c + ":" + c + c + "," + c + "publisherName" + c + ":" + c + c + "," + c + "tenantId" + c + ":" + c + insight.tenantId + c + "," + c + "userAgent" + c + ":" + c + "windows" + c + "," + c +
                 "collectionName" + c + ":" + c + c + "," + c + "searchType" + c + ":" + c + c + "," + c + "contentUrlFragment" + c + ":" + c + c + "," + c + "chapterName" + c + ":" + c + c + "," + c + "type" + c + ":" + c + c + "," + c + "tocName" + c + ":" + c + c + "," + c + "screenWidth" + c + ":" + c + c + "," + c + "institutionId" + c + ":" + c + c + "," + c + "mediaFormatId" + c + ":" + c + c + "," + c + "highlights" + c + ":" + c + c + "," + c + "displayPageNumber" + c + ":" + c + c + "," + c + "readerType" + c + ":" + c + "INTERNAL" + c + "," + c + "institutionType" + c + ":" + c + c + "," + c + "contentProtection" + c + ":" + c + c + "," + c +
-                "fileFormat" + c + ":" + c + obj.fileFormat + c + "," + c + "screenName" + c + ":" + c + c + "," + c + "eventCategory" + c + ":" + c + c + "," + c + "totalSearchResults" + c + ":" + c + c + "," + c + "pageNumber" + c + ":" + c + c + "," + c + "themeName" + c + ":" + c + c + "," + c + "bookId" + c + ":" + c + obj.damsId + c + "," + c + "appUUID" + c + ":" + c + "YOUR_APP_UUID" + c + "," + c + "screenHeight" + c + ":" + c + c + "," + c + "pageCountFlag" + c + ":" + c + c + "," + c + "touchY" + c + ":" + c + c + "," + c + "yearOfPublication" + c + ":" + c + c + "," + c + "userType" + c + ":" + c + "Regular" + c + "," + c + "searchKeyword" + c + ":" + c + c + "," + c + "siteId" + c + ":" + c + obj.insight_SiteId + c + "," + c + "touchX" + c + ":" + c + c + "," + c + "isbn" + c + ":" + c + obj.isbn + c + "," + c + "bookType" + c +
-                ":" + c + c + "," + c + "parentId" + c + ":" + c + c + "," + c + "ip" + c + ":" + c + c + "," + c + "referral" + c + ":" + c + c + "," + c + "notes" + c + ":" + c + c + "," + c + "fontType" + c + ":" + c + c + "," + c + "userId" + c + ":" + c + obj.userId + c + "," + c + "brightness" + c + ":" + c + c + "}, " + c + "metrics" + c + ": {" + c + "bookOpenTime" + c + ": 0," + c + "fullSyncTime" + c + ": 0," + c + "fileSize" + c + ": " + obj.fileSize + "," + c + "battery" + c + ": 0," + c + "bookDownloadTime" + c + ": 0}}";
+                "fileFormat" + c + ":" + c + insight.fileFormat + c + "," + c + "screenName" + c + ":" + c + c + "," + c + "eventCategory" + c + ":" + c + c + "," + c + "totalSearchResults" + c + ":" + c + c + "," + c + "pageNumber" + c + ":" + c + c + "," + c + "themeName" + c + ":" + c + c + "," + c + "bookId" + c + ":" + c + insight.damsId + c + "," + c + "appUUID" + c + ":" + c + "YOUR_APP_UUID" + c + "," + c + "screenHeight" + c + ":" + c + c + "," + c + "pageCountFlag" + c + ":" + c + c + "," + c + "touchY" + c + ":" + c + c + "," + c + "yearOfPublication" + c + ":" + c + c + "," + c + "userType" + c + ":" + c + "Regular" + c + "," + c + "searchKeyword" + c + ":" + c + c + "," + c + "siteId" + c + ":" + c + insight.insight_SiteId + c + "," + c + "touchX" + c + ":" + c + c + "," + c + "isbn" + c + ":" + c + insight.isbn + c + "," + c + "bookType" + c +
+                ":" + c + c + "," + c + "parentId" + c + ":" + c + c + "," + c + "ip" + c + ":" + c + c + "," + c + "referral" + c + ":" + c + c + "," + c + "notes" + c + ":" + c + c + "," + c + "fontType" + c + ":" + c + c + "," + c + "userId" + c + ":" + c + insight.userId + c + "," + c + "brightness" + c + ":" + c + c + "}, " + c + "metrics" + c + ": {" + c + "bookOpenTime" + c + ": 0," + c + "fullSyncTime" + c + ": 0," + c + "fileSize" + c + ": " + insight.fileSize + "," + c + "battery" + c + ": 0," + c + "bookDownloadTime" + c + ": 0}}";
             AmazonKinesisConfig config = new AmazonKinesisConfig();
             config.RegionEndpoint = RegionEndpoint.USEast1;
             AmazonKinesisClient kClient = new AmazonKinesisClient(config);
@@ -95,12 +95,12 @@ namespace WinOfflineReader.Commands
                     // event is queued. A queued event that was replayed is deleted by its
                     // timestamp, so two queued events with the same timestamp are removed
                     // together.
-                    if (responseRecord.SequenceNumber == "" && obj.severSynced == ZallenorInsightsType.ONLINE_SYNC.Value)
+                    if (responseRecord.SequenceNumber == "" && insight.severSynced == ZallenorInsightsType.ONLINE_SYNC.Value)
                     {                       
-                        setOfflineInsight(obj);
-                    }else if(obj.severSynced == ZallenorInsightsType.OFFLINE_SYNC.Value)
+                        setOfflineInsight(insight);
+                    }else if(insight.severSynced == ZallenorInsightsType.OFFLINE_SYNC.Value)
                     {
-                        DBQueryManager.Instance.deleteOfflineInsightRecord(obj.eventTime);
+                        DBQueryManager.Instance.deleteOfflineInsightRecord(insight.eventTime);
                     }
                     else
                     {
@@ -122,10 +122,10 @@ namespace WinOfflineReader.Commands
                 {
                     // Only new events are queued on failure. A replayed event stays in the table
                     // with its offline flag and is retried on the next replay.
-                    bool queued = obj.severSynced == ZallenorInsightsType.ONLINE_SYNC.Value;
+                    bool queued = insight.severSynced == ZallenorInsightsType.ONLINE_SYNC.Value;
                     if (queued)
                     {
-                        setOfflineInsight(obj);
+                        setOfflineInsight(insight);
                     }
                     Console.WriteLine("Failed to send record  to Kinesis. Exception: {0}", e.Message);
                     File.AppendAllLines(OfflineModel.Instance.LogFile, new[] { "log function= Failed to send record  to Kinesis. AWSInsights ,message=" + e.Message });

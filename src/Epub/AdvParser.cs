@@ -128,7 +128,7 @@ namespace WinOfflineReader.Epub
             string opfId = string.Empty;
             foreach (XmlNode navpoint in navPoint)
             {
-                NavPoint _obj = new NavPoint();
+                NavPoint tocEntry = new NavPoint();
                 if (navpoint.HasChildNodes)
                 {
                     if (navpoint.Attributes.Count > 0)
@@ -196,18 +196,18 @@ namespace WinOfflineReader.Epub
 
                     if (mediaPoint != null || mediaMap != null)
                     {
-                        recurseMediaPt(_obj, navpoint);
+                        recurseMediaPt(tocEntry, navpoint);
                     }
-                    _obj.ID = id;
-                    _obj.Order = playOrder;
-                    _obj.Title = title;
-                    _obj.Source = src;
+                    tocEntry.ID = id;
+                    tocEntry.Order = playOrder;
+                    tocEntry.Title = title;
+                    tocEntry.Source = src;
 
-                    _obj.Level = level;
-                    _obj.LevelUpIndex = levelUp;
-                    _obj.OpfId = opfId;
-                    _obj.CoverArtPath = coverArtPath;
-                    TOCsubList.Add(_obj);
+                    tocEntry.Level = level;
+                    tocEntry.LevelUpIndex = levelUp;
+                    tocEntry.OpfId = opfId;
+                    tocEntry.CoverArtPath = coverArtPath;
+                    TOCsubList.Add(tocEntry);
 
                     if (subPoints.Count > 0)
                     {
@@ -238,23 +238,23 @@ namespace WinOfflineReader.Epub
         /// Collects media from direct mediaPoint children, or from mediaMap/mediaPoint when there
         /// are none; direct children take precedence.
         /// </summary>
-        private void recurseMediaPt(NavPoint Obj, XmlNode navPt)
+        private void recurseMediaPt(NavPoint tocEntry, XmlNode navPt)
         {
-            XmlNodeList _mediPt = navPt.SelectNodes("mediaPoint");
+            XmlNodeList mediaPoints = navPt.SelectNodes("mediaPoint");
             if (navPt.SelectSingleNode("mediaPoint") != null)
             {
-                _mediPt = navPt.SelectNodes("mediaPoint");
+                mediaPoints = navPt.SelectNodes("mediaPoint");
             }
             else if (navPt.SelectSingleNode("mediaMap") != null)
             {
-                _mediPt = navPt.SelectNodes("mediaMap/mediaPoint");
+                mediaPoints = navPt.SelectNodes("mediaMap/mediaPoint");
             }
 
-            if (_mediPt.Count > 0)
+            if (mediaPoints.Count > 0)
             {
-                Obj.MElement = new List<AdvMediaPoint>();
+                tocEntry.MElement = new List<AdvMediaPoint>();
 
-                foreach (XmlNode mediaPT in _mediPt)
+                foreach (XmlNode mediaPT in mediaPoints)
                 {
                     XmlNodeList media = mediaPT.SelectNodes("mediaPath");
                     XmlNode desc = mediaPT.SelectSingleNode("desc");
@@ -268,27 +268,27 @@ namespace WinOfflineReader.Epub
                     {
 
 
-                        AdvMediaPoint _med = new AdvMediaPoint();
-                        _med.ID = mediaPT.Attributes["id"] != null ? mediaPT.Attributes["id"].Value : "";
-                        _med.Title = mediaPT.Attributes["title"] != null ? mediaPT.Attributes["title"].Value : "";
-                        _med.Order = mediaPT.Attributes["order"] != null ? mediaPT.Attributes["order"].Value : "";
-                        _med.Href = mediaPT.Attributes["href"] != null ? mediaPT.Attributes["href"].Value : "";
+                        AdvMediaPoint advMediaPoint = new AdvMediaPoint();
+                        advMediaPoint.ID = mediaPT.Attributes["id"] != null ? mediaPT.Attributes["id"].Value : "";
+                        advMediaPoint.Title = mediaPT.Attributes["title"] != null ? mediaPT.Attributes["title"].Value : "";
+                        advMediaPoint.Order = mediaPT.Attributes["order"] != null ? mediaPT.Attributes["order"].Value : "";
+                        advMediaPoint.Href = mediaPT.Attributes["href"] != null ? mediaPT.Attributes["href"].Value : "";
 
-                        _med.Src = media[j].Attributes["src"] != null ? media[j].Attributes["src"].Value : "";
-                        _med.ThumbSrc = media[j].Attributes["thumbSrc"] != null ? media[j].Attributes["thumbSrc"].Value : "";
-                        _med.MediaType = mediatype != null ? mediatype : "";
-                        _med.Desc = desc != null ? desc.InnerText : "";
+                        advMediaPoint.Src = media[j].Attributes["src"] != null ? media[j].Attributes["src"].Value : "";
+                        advMediaPoint.ThumbSrc = media[j].Attributes["thumbSrc"] != null ? media[j].Attributes["thumbSrc"].Value : "";
+                        advMediaPoint.MediaType = mediatype != null ? mediatype : "";
+                        advMediaPoint.Desc = desc != null ? desc.InnerText : "";
 
-                        Obj.MediaExist = true;
-                        Obj.MElement.Add(_med);
+                        tocEntry.MediaExist = true;
+                        tocEntry.MElement.Add(advMediaPoint);
                         if (OfflineModel.Instance.pub_Name == Resources.AHA || OfflineModel.Instance.pub_Name == Resources.BRIVILIO)
                         {
-                            EPUBModel.Instance.enhAssestsList.Add(_med);
+                            EPUBModel.Instance.enhAssestsList.Add(advMediaPoint);
 
                         }
                         else
                         {
-                            EPUBModel.Instance.enhAssestsList.Add(_med);
+                            EPUBModel.Instance.enhAssestsList.Add(advMediaPoint);
                         }
                     }
                 }

@@ -96,10 +96,10 @@ namespace WinOfflineReader.Epub
                         {
                             System.Windows.Forms.Application.DoEvents();
                         }
-                        System.Windows.Forms.HtmlElementCollection ell = browser.Document.GetElementsByTagName("nav");
+                        System.Windows.Forms.HtmlElementCollection navElements = browser.Document.GetElementsByTagName("nav");
                         // With no nav element the method returns at once and parsedTOC keeps
                         // whatever it held before.
-                        if (ell.Count <= 0)
+                        if (navElements.Count <= 0)
                         {
                             EPUBModel.Instance.IsToc = false;
                             return;
@@ -107,16 +107,16 @@ namespace WinOfflineReader.Epub
                         else
                         {
                             EPUBModel.Instance.IsToc = true;
-                            foreach (System.Windows.Forms.HtmlElement el in ell)
+                            foreach (System.Windows.Forms.HtmlElement navElement in navElements)
                             {
-                                if (el.GetAttribute("epub:type") == "toc")
+                                if (navElement.GetAttribute("epub:type") == "toc")
                                 {
                                     // The ol lookup covers the whole document, not just this nav
                                     // element. The break after one pass means the body runs
                                     // exactly once, and it parses the decrypted bytes in ms rather
                                     // than the browser DOM.
-                                    System.Windows.Forms.HtmlElementCollection ell1 = browser.Document.GetElementsByTagName("ol");
-                                    foreach (System.Windows.Forms.HtmlElement ol in ell1)
+                                    System.Windows.Forms.HtmlElementCollection listElements = browser.Document.GetElementsByTagName("ol");
+                                    foreach (System.Windows.Forms.HtmlElement ol in listElements)
                                     {
                                         string response = ol.InnerText;
 
@@ -334,7 +334,7 @@ namespace WinOfflineReader.Epub
             string source = string.Empty;
             for (int i = 0; i < navPoint.ChildNodes.Count; i++)
             {
-                NavPoint a = new NavPoint();
+                NavPoint tocEntry = new NavPoint();
                 XmlNode navPointNode = navPoint.ChildNodes[i];
                 if (navPointNode.Name == "li")
                 {
@@ -388,30 +388,30 @@ namespace WinOfflineReader.Epub
                         }
 
                     }
-                    a.Level = level;
-                    a.Title = navLabel;
-                    a.Source = source;
-                    a.ID = id;
-                    a.Order = playOrder;
-                    a.OpfId = opfid;
+                    tocEntry.Level = level;
+                    tocEntry.Title = navLabel;
+                    tocEntry.Source = source;
+                    tocEntry.ID = id;
+                    tocEntry.Order = playOrder;
+                    tocEntry.OpfId = opfid;
 
                 }
-                if (a.ID != null)
-                    TOCsubList.Add(a);
+                if (tocEntry.ID != null)
+                    TOCsubList.Add(tocEntry);
 
 
 
-                XmlNodeList xn1 = navPointNode.ChildNodes;
+                XmlNodeList childNodes = navPointNode.ChildNodes;
 
-                for (int ii = 0; ii < xn1.Count; ii++)
+                for (int ii = 0; ii < childNodes.Count; ii++)
                 {
 
-                    if (xn1[ii].Name == "ol")
+                    if (childNodes[ii].Name == "ol")
                     {
                         // Nested lists are built one level deeper; the decrement restores level
                         // for the remaining siblings.
                         level++;
-                        buildTOC(xn1[ii], level, opfid);
+                        buildTOC(childNodes[ii], level, opfid);
                         level--;
                     }
                 }
@@ -465,8 +465,8 @@ namespace WinOfflineReader.Epub
                         {
                             System.Windows.Forms.Application.DoEvents();
                         }
-                        System.Windows.Forms.HtmlElementCollection ell = browser.Document.GetElementsByTagName("nav");
-                        if (ell.Count <= 0)
+                        System.Windows.Forms.HtmlElementCollection navElements = browser.Document.GetElementsByTagName("nav");
+                        if (navElements.Count <= 0)
                         {
                             EPUBModel.Instance.IsToc = false;
                             return;
@@ -474,12 +474,12 @@ namespace WinOfflineReader.Epub
                         else
                         {
                             EPUBModel.Instance.IsToc = true;
-                            foreach (System.Windows.Forms.HtmlElement el in ell)
+                            foreach (System.Windows.Forms.HtmlElement navElement in navElements)
                             {
-                                if (el.GetAttribute("epub:type") == "toc")
+                                if (navElement.GetAttribute("epub:type") == "toc")
                                 {
-                                    System.Windows.Forms.HtmlElementCollection ell1 = browser.Document.GetElementsByTagName("ol");
-                                    foreach (System.Windows.Forms.HtmlElement ol in ell1)
+                                    System.Windows.Forms.HtmlElementCollection listElements = browser.Document.GetElementsByTagName("ol");
+                                    foreach (System.Windows.Forms.HtmlElement ol in listElements)
                                     {
                                         string response = ol.InnerText;
 

@@ -63,7 +63,7 @@ namespace WinOfflineReader.Epub
             {
                 for (int i = 0; i < navPoint.ChildNodes.Count; i++)
                 {
-                    NavPoint a = new NavPoint();
+                    NavPoint tocEntry = new NavPoint();
                     XmlNode navPointNode = navPoint.ChildNodes[i];
                     if (navPointNode.HasChildNodes)
                     {
@@ -203,7 +203,7 @@ namespace WinOfflineReader.Epub
             {
                 for (int i = 0; i < navPoint.ChildNodes.Count; i++)
                 {
-                    NavPoint a = new NavPoint();
+                    NavPoint tocEntry = new NavPoint();
                     XmlNode navPointNode = navPoint.ChildNodes[i];
                     if (navPointNode.HasChildNodes)
                     {
@@ -242,15 +242,15 @@ namespace WinOfflineReader.Epub
 
                                 }
                             }
-                            a.Level = level;
-                            a.Title = navLabel;
-                            a.Source = source;
-                            a.ID = id;
-                            a.Order = playOrder;
-                            a.OpfId = opfid;
+                            tocEntry.Level = level;
+                            tocEntry.Title = navLabel;
+                            tocEntry.Source = source;
+                            tocEntry.ID = id;
+                            tocEntry.Order = playOrder;
+                            tocEntry.OpfId = opfid;
 
-                            if (a.ID != null)
-                                TOCsubList.Add(a);
+                            if (tocEntry.ID != null)
+                                TOCsubList.Add(tocEntry);
 
                             // More than two child nodes means nested navPoints follow navLabel and
                             // content.

@@ -141,7 +141,7 @@ namespace WinOfflineReader.Epub
             // regex; each inserted backslash shifts later indices, hence the offset.
             string pattern = @"\p{Sc}";
 
-            MatchCollection mc = Regex.Matches(SearchTerm, pattern, RegexOptions.IgnoreCase);
+            MatchCollection currencyMatches = Regex.Matches(SearchTerm, pattern, RegexOptions.IgnoreCase);
 
 
 
@@ -149,11 +149,11 @@ namespace WinOfflineReader.Epub
 
             int OffsetCounter = 0;
 
-            foreach (Match mitem in mc)
+            foreach (Match currencyMatch in currencyMatches)
 
             {
 
-                Builder.Insert(mitem.Index + OffsetCounter, "\\");
+                Builder.Insert(currencyMatch.Index + OffsetCounter, "\\");
 
                 OffsetCounter++;
 

@@ -61,8 +61,7 @@ namespace PDFPrintClass
                 pd.DocumentName = pdfdoc.GetFileName();
                 pd.PrinterSettings = this.printSett.PageSet.PrinterSettings;
                 // StandardPrintController prints without showing a status dialog.
-                PrintController pc = new StandardPrintController();
-                pd.PrintController = pc;
+                pd.PrintController = new StandardPrintController();
                 pd.PrintPage += new PrintPageEventHandler(this.PrintPage);
 
                 pd.Print();

@@ -169,10 +169,10 @@ namespace WinOfflineReader.Pdf
                             chapter = chapterSearch(itemChild, result.PageNumber, lstHeader);
                             chapterNo = lstHeader.Count;
                         }
-                        var str = result.AmbientString;
-                        if (str.Trim() == "")
+                        var ambientText = result.AmbientString;
+                        if (ambientText.Trim() == "")
                         {
-                            str = SearchTerm;
+                            ambientText = SearchTerm;
                         }
                         searchList.Add(new PDFSearchModel()
                         {
