@@ -61,16 +61,16 @@ namespace WinOfflineReader.View
         }
 
         ObservableCollection<FixlayoutThumb> val;
-        private ObservableCollection<FixlayoutThumb> loadBookmarkThumb(ObservableCollection<Bookmark> s)
+        private ObservableCollection<FixlayoutThumb> loadBookmarkThumb(ObservableCollection<Bookmark> bookmarks)
         {
             val = new ObservableCollection<FixlayoutThumb>();
-            FixlayoutThumb fbd;
-            foreach (Bookmark r in s)
+            FixlayoutThumb thumb;
+            foreach (Bookmark bookmark in bookmarks)
             {
                 // A thumbnail covers a two-page spread, so a bookmark matches if its chapter is on
                 // either side; with no match, null is added and the row stays empty.
-                fbd = EPUBModel.Instance.EpubThumbListColl.Where(x => x.LeftNum == r.chapter_number || x.RightNum  == r.chapter_number).FirstOrDefault();
-                val.Add(fbd);
+                thumb = EPUBModel.Instance.EpubThumbListColl.Where(x => x.LeftNum == bookmark.chapter_number || x.RightNum  == bookmark.chapter_number).FirstOrDefault();
+                val.Add(thumb);
             }
             return val;
         }

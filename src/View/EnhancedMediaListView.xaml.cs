@@ -50,7 +50,7 @@ namespace WinOfflineReader.View
                     Ncatlist = new ObservableCollection<Model.ThumbList>();
 
                     var categoryVal = CategoryList[i].ToString();
-                    var myString = "Algorithm";
+                    var algorithmType = "Algorithm";
                     var CategoryThumb = TocThumbList.Where(x => x.MediaType == (categoryVal));
 
                     // For the publisher branding, items of type "Algorithm" are counted under
@@ -68,7 +68,7 @@ namespace WinOfflineReader.View
                             {
                                 CategoryThumb = null;
 
-                                CategoryThumb = TocThumbList.Where(x => x.MediaType == (CategoryList[i]) || x.MediaType == myString);
+                                CategoryThumb = TocThumbList.Where(x => x.MediaType == (CategoryList[i]) || x.MediaType == algorithmType);
                             }
                         }
                         else if (CategoryList[i].ToString() == "Algorithms")
@@ -76,7 +76,7 @@ namespace WinOfflineReader.View
                             categoryVal = Properties.Resources.algorithm;
                             CategoryThumb = null;
 
-                            CategoryThumb = TocThumbList.Where(x => x.MediaType == (myString));
+                            CategoryThumb = TocThumbList.Where(x => x.MediaType == (algorithmType));
                         }
                         else
                         {

@@ -172,7 +172,7 @@ namespace WinOfflineReader.View
                     dp.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                     dp.MaxWidth = width;
                     dp.Height = 37;
-                    dp.Width = width - (double)10;
+                    dp.Width = width - 10;
                     dp.Margin = new Thickness(0, -10, 0, 0);
                     dp.Background = System.Windows.Media.Brushes.Transparent;
 
@@ -382,7 +382,7 @@ namespace WinOfflineReader.View
         /// </summary>
         private bool TOCSearch(List<NavPoint> item, ItemCollection nodes, string search)
         {
-            bool flag = false;
+            bool leafMatched = false;
             for (int i = 0; i < item.Count; i++)
             {
                 double w = 0.0;
@@ -403,7 +403,7 @@ namespace WinOfflineReader.View
                     dp.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                     dp.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                     dp.MaxWidth = width;
-                    dp.Width = width - (double)10;
+                    dp.Width = width - 10;
                     dp.Height = 37;
                     dp.Margin = new Thickness(0, -10, 0, 0);
                     dp.Background = System.Windows.Media.Brushes.Transparent;
@@ -601,7 +601,7 @@ namespace WinOfflineReader.View
                     }
                     else
                     {
-                        flag = true;
+                        leafMatched = true;
                     }
 
                 }
@@ -611,7 +611,7 @@ namespace WinOfflineReader.View
             // whole tree.
             NoEpupSearchResult.Visibility = nodes.Count == 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             NoEpupTOCResult.Visibility = System.Windows.Visibility.Hidden;
-            return flag;
+            return leafMatched;
         }
         /// <summary>
         /// Keeps track of the current and previous rows, moves the Read button to the new row in

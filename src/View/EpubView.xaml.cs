@@ -138,17 +138,17 @@ namespace WinOfflineReader.View
 
         }
 
-        private void tocDataCom(string t)
+        private void tocDataCom(string tocResult)
         {
 
             // An empty string from tocCallBack means the book has no table of contents.
-            if (t == "")
+            if (tocResult == "")
                 Model.EPUBModel.Instance.IsToc = false;
             else
             {
                 Model.EPUBModel.Instance.IsToc = true;
                 Commands.TocParserCommand cmd = new Commands.TocParserCommand();
-                cmd.tocResultObj = t;
+                cmd.tocResultObj = tocResult;
                 cmd.CompleteEvent += tocCommand_CompleteEvent;
                 cmd.ErrorEvent += tocCommand_ErrorEvent;
                 cmd.execute();
@@ -210,11 +210,11 @@ namespace WinOfflineReader.View
             }
         }
 
-        private void bookParseCompeleted(string v)
+        private void bookParseCompeleted(string message)
         {
 
             // Only this exact message triggers the book data fetch; any other text is ignored.
-            if (v == "Initialized ready to call APIs")
+            if (message == "Initialized ready to call APIs")
             {
                 getBookdata();
             }
@@ -250,10 +250,9 @@ namespace WinOfflineReader.View
             {
                 using (var context = new Gecko.AutoJSContext(browser.Window))
                 {
-                    Gecko.JsVal OperacionResult = context.EvaluateScript("spineFL()", browser.Window.DomWindow);
-                    Gecko.JsVal tpm = OperacionResult;
-                    Console.WriteLine(tpm.ToString());
-                    result = OperacionResult.ToString();
+                    Gecko.JsVal spineResult = context.EvaluateScript("spineFL()", browser.Window.DomWindow);
+                    Console.WriteLine(spineResult.ToString());
+                    result = spineResult.ToString();
                 }
             }
             catch (Exception ex)
@@ -294,31 +293,31 @@ namespace WinOfflineReader.View
         /// stripped, so "/C:/book/a.html" becomes "C:/book/a.html". The path must contain a letter,
         /// or the scan runs past the end.
         /// </summary>
-        private void initLoadEvent(string s)
+        private void initLoadEvent(string filePath)
         {
 
-            if (s != "")
+            if (filePath != "")
             {
 
-                string fileName = Path.GetFileName(s);
+                string fileName = Path.GetFileName(filePath);
 
                 int index = 0;
-                while (!Char.IsLetter(s[index]))
+                while (!Char.IsLetter(filePath[index]))
                 {
                     index++;
                 }
 
                 if (index > 0)
                 {
-                    s = s.Remove(0, index);
+                    filePath = filePath.Remove(0, index);
                 }
                 if (!parseCompeleted)
                 {
-                    bookParser(s);
+                    bookParser(filePath);
                 }
                 else
                 {
-                    contentLoaded(s);
+                    contentLoaded(filePath);
                 }
             }
 
@@ -329,14 +328,14 @@ namespace WinOfflineReader.View
         /// the book folder is decrypted from disk. Any remaining file inside the folder is read as
         /// plain text.
         /// </summary>
-        private void contentLoaded(string s)
+        private void contentLoaded(string filePath)
         {
-            fileExtesion = System.IO.Path.GetExtension(s);
+            fileExtesion = System.IO.Path.GetExtension(filePath);
             content = "";
             if (fileExtesion == ".html" || fileExtesion == ".xhtml" || fileExtesion == ".htm")
             {
 
-                string file = Path.GetFileName(s);
+                string file = Path.GetFileName(filePath);
                 string item = getSpineItem(file);
                 if (item != "")
                 {
@@ -359,9 +358,9 @@ namespace WinOfflineReader.View
                     }
                     removeSpinner();
                 }
-                else if (isInBookDirectory(s))
+                else if (isInBookDirectory(filePath))
                 {
-                    var memoryStream = Utils.SymetricDEncrypt.DecryptMemoryStream(s, true);
+                    var memoryStream = Utils.SymetricDEncrypt.DecryptMemoryStream(filePath, true);
                     memoryStream.Position = 0;
                     var r = new StreamReader(memoryStream);
                     content = encode(r.ReadToEnd());
@@ -369,12 +368,12 @@ namespace WinOfflineReader.View
             }
 
             // Fallback for files the branches above left empty, including non-HTML resources.
-            if (System.IO.File.Exists(s) && content == "" && isInBookDirectory(s))
+            if (System.IO.File.Exists(filePath) && content == "" && isInBookDirectory(filePath))
             {
-                content = encode(readFile(s));
+                content = encode(readFile(filePath));
             }
 
-            Console.WriteLine(Path.GetFileName(s) + " $$$ " + content.Length);
+            Console.WriteLine(Path.GetFileName(filePath) + " $$$ " + content.Length);
             Gecko.GeckoPreferences.User["security.fileuri.strict_origin_policy"] = false;
             try
             {
@@ -452,23 +451,23 @@ namespace WinOfflineReader.View
         /// Before parsing completes, HTML is only queued. Other resources inside the book folder
         /// are sent straight to the page.
         /// </summary>
-        private void bookParser(string s)
+        private void bookParser(string filePath)
         {
-            fileExtesion = System.IO.Path.GetExtension(s);
-            Console.WriteLine("bookParser :: " + s);
+            fileExtesion = System.IO.Path.GetExtension(filePath);
+            Console.WriteLine("bookParser :: " + filePath);
             if (fileExtesion == ".html" || fileExtesion == ".xhtml" || fileExtesion == ".htm")
             {
-                Console.WriteLine("jsRequestArr added file :: " + Path.GetFileName(s));
-                jsRequestArr.Add(s);
+                Console.WriteLine("jsRequestArr added file :: " + Path.GetFileName(filePath));
+                jsRequestArr.Add(filePath);
             }
             else
             {
 
-                if (System.IO.File.Exists(s) && isInBookDirectory(s))
+                if (System.IO.File.Exists(filePath) && isInBookDirectory(filePath))
                 {
-                    content = encode(readFile(s));
+                    content = encode(readFile(filePath));
                 }
-                Console.WriteLine(Path.GetFileName(s) + " $$$ " + content.Length);
+                Console.WriteLine(Path.GetFileName(filePath) + " $$$ " + content.Length);
                 try
                 {
                     using (var context = new Gecko.AutoJSContext(browser.Window))
@@ -513,8 +512,7 @@ namespace WinOfflineReader.View
         public static string encode(string text)
         {
             byte[] textAsBytes = System.Text.Encoding.UTF8.GetBytes(text);
-            string base64 = Convert.ToBase64String(textAsBytes);
-            return base64;
+            return Convert.ToBase64String(textAsBytes);
         }
 
         private static string escapeJs(string value)
@@ -584,14 +582,14 @@ namespace WinOfflineReader.View
                 {
                     using (var context = new Gecko.AutoJSContext(browser.Window))
                     {
-                        Gecko.JsVal str = context.EvaluateScript(data_attr, browser.Window.DomWindow);
-                        if (str.ToString() != "undefined")
+                        Gecko.JsVal zoomValue = context.EvaluateScript(data_attr, browser.Window.DomWindow);
+                        if (zoomValue.ToString() != "undefined")
                         {
                             // Convert.ToInt32 rounds half to even, so 112.5 becomes 112.
-                            if (str.IsDouble)
-                                Model.EPUBModel.Instance.epubZoomValue = Convert.ToInt32(str.AsDouble);
+                            if (zoomValue.IsDouble)
+                                Model.EPUBModel.Instance.epubZoomValue = Convert.ToInt32(zoomValue.AsDouble);
                             else
-                                Model.EPUBModel.Instance.epubZoomValue = Convert.ToInt32(str.ToString());
+                                Model.EPUBModel.Instance.epubZoomValue = Convert.ToInt32(zoomValue.ToString());
                         }
                     }
                 }
@@ -617,16 +615,16 @@ namespace WinOfflineReader.View
             {
                 using (var context = new Gecko.AutoJSContext(browser.Window))
                 {
-                    Gecko.JsVal str = context.EvaluateScript("zoomCurrentVal()", browser.Window.DomWindow);
-                    if (str.ToString() != "undefined")
+                    Gecko.JsVal zoomValue = context.EvaluateScript("zoomCurrentVal()", browser.Window.DomWindow);
+                    if (zoomValue.ToString() != "undefined")
                     {
-                        if (str.IsDouble)
-                            if (!Double.IsNaN(str.AsDouble))
-                                Model.EPUBModel.Instance.epubZoomValue = Convert.ToInt32(str.AsDouble);
+                        if (zoomValue.IsDouble)
+                            if (!Double.IsNaN(zoomValue.AsDouble))
+                                Model.EPUBModel.Instance.epubZoomValue = Convert.ToInt32(zoomValue.AsDouble);
                             else
                                 Model.EPUBModel.Instance.epubZoomValue = 0;
                         else
-                            Model.EPUBModel.Instance.epubZoomValue = Convert.ToInt32(str.ToString());
+                            Model.EPUBModel.Instance.epubZoomValue = Convert.ToInt32(zoomValue.ToString());
                     }
                 }
             }

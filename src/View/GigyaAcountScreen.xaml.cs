@@ -127,8 +127,8 @@ namespace WinOfflineReader.View
                 {
                     // Site ids are compared as strings against pub_SiteId, and only NORMAL
                     // accounts match.
-                    AccountModel acm = BookShelfViewModel.Instance.AccountsNor.FirstOrDefault(i => i.site_id.ToString() == OfflineModel.Instance.pub_SiteId && i.usertype == AccountType.NORMAL.Value);
-                    userid = acm != null ? acm.user_id.ToString() : OfflineModel.Instance.currentUserID;
+                    AccountModel account = BookShelfViewModel.Instance.AccountsNor.FirstOrDefault(i => i.site_id.ToString() == OfflineModel.Instance.pub_SiteId && i.usertype == AccountType.NORMAL.Value);
+                    userid = account != null ? account.user_id.ToString() : OfflineModel.Instance.currentUserID;
                 }
                 LogoutCommand logoutUserCommand = new LogoutCommand();
                 logoutUserCommand.site_id = OfflineModel.Instance.pub_SiteId;

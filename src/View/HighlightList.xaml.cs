@@ -58,18 +58,18 @@ namespace WinOfflineReader.View
             highlightData = new ObservableCollection<EpubHighlightModel>();
             // This first query keeps only type "H" entries. One of the two branches below always
             // replaces it.
-            var isFiltered = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.type.Equals("H"));
+            var filteredHighlights = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.type.Equals("H"));
             if (color_code == "nocolor")
-                isFiltered = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.highlightText.ToLower().IndexOf(SearchHighlight.Text.Trim().ToLower(), StringComparison.OrdinalIgnoreCase) >= 0 & x.type.Equals("H"));
+                filteredHighlights = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.highlightText.ToLower().IndexOf(SearchHighlight.Text.Trim().ToLower(), StringComparison.OrdinalIgnoreCase) >= 0 & x.type.Equals("H"));
             else
-                isFiltered = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.type.Equals("H") & x.highlight_color.ToLower().Equals(color_code.ToLower()));
+                filteredHighlights = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.type.Equals("H") & x.highlight_color.ToLower().Equals(color_code.ToLower()));
             // Index 0 is "Sort by Date", which puts the highest highlightId first. Index 1 sorts
             // by pageNum in ascending order.
             if (HighlightSort.SelectedIndex == 0)
-                isFiltered = isFiltered.OrderByDescending(c => c.highlightId);
+                filteredHighlights = filteredHighlights.OrderByDescending(c => c.highlightId);
             else
-                isFiltered = isFiltered.OrderBy(c => c.pageNum);
-            foreach (EpubHighlightModel result in isFiltered)
+                filteredHighlights = filteredHighlights.OrderBy(c => c.pageNum);
+            foreach (EpubHighlightModel result in filteredHighlights)
                 highlightData.Add(result);
             // The list is filled above on the calling thread. Visibility, row colours and the
             // binding are then applied on the UI dispatcher, because this method also runs from
@@ -421,16 +421,16 @@ namespace WinOfflineReader.View
             highlightData = new ObservableCollection<EpubHighlightModel>();
             // The filter and sort here follow the same rules as loadHighlightListData and are kept
             // in step with it.
-            var isFiltered = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.type.Equals("H"));
+            var filteredHighlights = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.type.Equals("H"));
             if (color_code == "nocolor")
-                isFiltered = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.highlightText.ToLower().IndexOf(SearchHighlight.Text.Trim().ToLower(), StringComparison.OrdinalIgnoreCase) >= 0 & x.type.Equals("H"));
+                filteredHighlights = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.highlightText.ToLower().IndexOf(SearchHighlight.Text.Trim().ToLower(), StringComparison.OrdinalIgnoreCase) >= 0 & x.type.Equals("H"));
             else
-                isFiltered = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.type.Equals("H") & x.highlight_color.ToLower().Equals(color_code.ToLower()));
+                filteredHighlights = SaveHighlightViewModel.Instance.SavehighlightArrColl.Where(x => x.type.Equals("H") & x.highlight_color.ToLower().Equals(color_code.ToLower()));
             if (HighlightSort.SelectedIndex == 0)
-                isFiltered = isFiltered.OrderByDescending(c => c.highlightId);
+                filteredHighlights = filteredHighlights.OrderByDescending(c => c.highlightId);
             else
-                isFiltered = isFiltered.OrderBy(c => c.pageNum);
-            foreach (EpubHighlightModel result in isFiltered)
+                filteredHighlights = filteredHighlights.OrderBy(c => c.pageNum);
+            foreach (EpubHighlightModel result in filteredHighlights)
                 highlightData.Add(result);
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate
             {

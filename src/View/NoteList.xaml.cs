@@ -207,22 +207,22 @@ namespace WinOfflineReader.View
         /// </summary>
         private void Clicked(object sender, RoutedEventArgs e)
         {
-            Button k = sender as Button;
-            DependencyObject a = findParentTreeItem(k, typeof(ListViewItem));
-            if (a != null)
+            Button button = sender as Button;
+            DependencyObject parentTreeItem = findParentTreeItem(button, typeof(ListViewItem));
+            if (parentTreeItem != null)
             {
-                ListViewItem item = a as ListViewItem;
+                ListViewItem item = parentTreeItem as ListViewItem;
                 item.IsSelected = true;
             }
             if (NoteClickedEvent != null)
             {
-                NoteClickedEvent(listSelectedObj, e, k.Name);
+                NoteClickedEvent(listSelectedObj, e, button.Name);
 
                     // Usage events are recorded only for this publisher branding. An empty name or
                     // "gotoPage" counts as opening a note, and any other name counts as a delete.
                     if (OfflineModel.Instance.publisher_branding == Properties.Resources.Ixbetor_eBooks)
                     {
-                        if (k.Name == "" || k.Name == "gotoPage")
+                        if (button.Name == "" || button.Name == "gotoPage")
 						{
 							NoteItemInsightCall();
 						}
@@ -537,21 +537,21 @@ namespace WinOfflineReader.View
         /// </summary>
         private void desc_grid_Loaded(object sender, RoutedEventArgs e)
         {
-            Grid a = sender as Grid;
-            StackPanel b = a.Parent as StackPanel;
-            Grid c = b.Children[1] as Grid;
-            TextBlock tb = (TextBlock)a.Children[0];
+            Grid descGrid = sender as Grid;
+            StackPanel parentPanel = descGrid.Parent as StackPanel;
+            Grid linkGrid = parentPanel.Children[1] as Grid;
+            TextBlock tb = (TextBlock)descGrid.Children[0];
             // ActualHeight is read when the row loads, so it reflects the height of the text after
             // wrapping.
             if (tb.ActualHeight > 50)
             {
-                c.Children[0].Visibility = Visibility.Visible;
-                c.Children[1].Visibility = Visibility.Collapsed;
+                linkGrid.Children[0].Visibility = Visibility.Visible;
+                linkGrid.Children[1].Visibility = Visibility.Collapsed;
             }
             else
             {
-                c.Children[0].Visibility = Visibility.Collapsed;
-                c.Children[1].Visibility = Visibility.Collapsed;
+                linkGrid.Children[0].Visibility = Visibility.Collapsed;
+                linkGrid.Children[1].Visibility = Visibility.Collapsed;
             }
         }
         /// <summary>
@@ -562,14 +562,14 @@ namespace WinOfflineReader.View
         private void noteScroll_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
         {
             noteScroll.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
-            ScrollViewer w = sender as ScrollViewer;
+            ScrollViewer scrollViewer = sender as ScrollViewer;
             if (e.Delta > 0)
             {
-                w.LineUp();
+                scrollViewer.LineUp();
             }
             else
             {
-                w.LineDown();
+                scrollViewer.LineDown();
             }
             e.Handled = true;
         }

@@ -541,9 +541,9 @@ namespace WinOfflineReader.View
             OfflineModel.Instance.windowTop = this.Top;
             try
             {
-                GetBooksCommand gbookcomm = new GetBooksCommand();
+                GetBooksCommand getBooksCommand = new GetBooksCommand();
 
-                              if (!gbookcomm.checkPublisherLogin())
+                              if (!getBooksCommand.checkPublisherLogin())
                 {
                           
                                 try
@@ -846,7 +846,7 @@ namespace WinOfflineReader.View
         /// returns the target path. The decryption runs twice. On an exception the message text is
         /// returned in place of a path.
         /// </summary>
-        private string thumbpath(string p)
+        private string thumbpath(string encryptedPath)
         {
             string path = RandomDirectory.createRandomDirectory() + @"\thumb\";
             DirectoryInfo imgFolder = new DirectoryInfo(path);
@@ -854,13 +854,13 @@ namespace WinOfflineReader.View
             {
                 imgFolder.Create();
             }
-            path += Path.GetFileName(p);
-            bool flg = SymetricDEncrypt.DecryptImgFile(p, path, ReaderViewModel.Instance.encryptKey);
+            path += Path.GetFileName(encryptedPath);
+            bool firstDecrypted = SymetricDEncrypt.DecryptImgFile(encryptedPath, path, ReaderViewModel.Instance.encryptKey);
             try
             {
-                bool fl = SymetricDEncrypt.DecryptImgFile(p, path, ReaderViewModel.Instance.encryptKey);
+                bool decrypted = SymetricDEncrypt.DecryptImgFile(encryptedPath, path, ReaderViewModel.Instance.encryptKey);
 
-                if (fl)
+                if (decrypted)
                 {
                     return path;
                 }
@@ -868,8 +868,7 @@ namespace WinOfflineReader.View
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
-                path = ex.Message;
-                return path;
+                return ex.Message;
             }
             return path;
         }
@@ -1239,9 +1238,9 @@ namespace WinOfflineReader.View
             model.AppUUID = ReaderViewModel.Instance.encryptKey;
             model.SessionID = OfflineModel.Instance.SessionId;
             model.ChapterCount = "0";
-            ScholarInsightCommand comm = new ScholarInsightCommand();
-            comm.DataModel = model;
-            comm.SetOfflineInsight(model);
+            ScholarInsightCommand insightCommand = new ScholarInsightCommand();
+            insightCommand.DataModel = model;
+            insightCommand.SetOfflineInsight(model);
         }
     }
 }

@@ -715,10 +715,10 @@ namespace WinOfflineReader.View
             // Invoke throws NullReferenceException when no handler is subscribed to
             // bookmarkDeletedEvent.
             bookmarkDeletedEvent.Invoke();
-            ReadInitCommand obj = new ReadInitCommand();
+            ReadInitCommand readInitCommand = new ReadInitCommand();
             // The shared bookmark collection is reloaded before addBookmark runs, so the list
             // reflects the deletion.
-            obj.getPDFBookMarks();
+            readInitCommand.getPDFBookMarks();
             addBookmark();
 
             if (OfflineModel.Instance.publisher_branding == Properties.Resources.Ixbetor_eBooks)
@@ -744,10 +744,10 @@ namespace WinOfflineReader.View
             this.BookmarkList = PDFViewModel.Instance.PdfBookmarkArrColl;
             // Page order is the default. Selection index 0 ("Sort by Recent") replaces it with
             // descending bookmark id, on the basis that a higher id means a newer bookmark.
-            var Asc = BookmarkList.OrderBy(x => x.PageNo);
-            if (bkSort.SelectedIndex == 0) Asc = BookmarkList.OrderByDescending(x => x.bookmarkid);
+            var sorted = BookmarkList.OrderBy(x => x.PageNo);
+            if (bkSort.SelectedIndex == 0) sorted = BookmarkList.OrderByDescending(x => x.bookmarkid);
 
-            this.BookmarkList = new ObservableCollection<PDFBookmark>(Asc);
+            this.BookmarkList = new ObservableCollection<PDFBookmark>(sorted);
 
             for (int i = 0; i < BookmarkList.Count; i++)
             {
@@ -883,8 +883,8 @@ namespace WinOfflineReader.View
 
 
             pdfhighlightcommand.execute();
-            ReadInitCommand obj = new ReadInitCommand();
-            obj.getPDFHighlights();
+            ReadInitCommand readInitCommand = new ReadInitCommand();
+            readInitCommand.getPDFHighlights();
             // DeleteHighlight redraws with the current colour and search filters. Unlike
             // addHighlight it does not fill chapter names and does not show the "No highlights"
             // placeholder.
@@ -1056,13 +1056,13 @@ namespace WinOfflineReader.View
                                select x;
             }
 
-            // The OrderBy(false) result is never used; it only gives Asc the ordered type both
+            // The OrderBy(false) result is never used; it only gives sorted the ordered type both
             // branches assign.
-            var Asc = highlite.OrderBy(x => false);
-            if (HighlightSort.SelectedIndex == 0) Asc = highlite.OrderByDescending(x => x.highlightid);
-            else Asc = highlite.OrderBy(x => x.PageNo);
+            var sorted = highlite.OrderBy(x => false);
+            if (HighlightSort.SelectedIndex == 0) sorted = highlite.OrderByDescending(x => x.highlightid);
+            else sorted = highlite.OrderBy(x => x.PageNo);
 
-            ObservableCollection<PDFHighlight> _coll = new ObservableCollection<PDFHighlight>(Asc);
+            ObservableCollection<PDFHighlight> _coll = new ObservableCollection<PDFHighlight>(sorted);
 
             for (int i = 0; i < _coll.Count; i++)
             {
@@ -1210,13 +1210,13 @@ namespace WinOfflineReader.View
                                select x;
             }
 
-            var Asc = highlite.OrderBy(x => false);
+            var sorted = highlite.OrderBy(x => false);
             // Index 0 shows the newest first by descending highlight id; any other index sorts by
             // page ascending.
-            if (HighlightSort.SelectedIndex == 0) Asc = highlite.OrderByDescending(x => x.highlightid);
-            else Asc = highlite.OrderBy(x => x.PageNo);
+            if (HighlightSort.SelectedIndex == 0) sorted = highlite.OrderByDescending(x => x.highlightid);
+            else sorted = highlite.OrderBy(x => x.PageNo);
 
-            ObservableCollection<PDFHighlight> _coll = new ObservableCollection<PDFHighlight>(Asc);
+            ObservableCollection<PDFHighlight> _coll = new ObservableCollection<PDFHighlight>(sorted);
 
             for (int i = 0; i < _coll.Count; i++)
             {
@@ -1617,8 +1617,8 @@ namespace WinOfflineReader.View
                 _current_page.AnnotRemove(values);
             }
             _current_viewer.Update();
-            ReadInitCommand obj = new ReadInitCommand();
-            obj.getPDFNotes();
+            ReadInitCommand readInitCommand = new ReadInitCommand();
+            readInitCommand.getPDFNotes();
             DeleteNote();
             // Invoke throws NullReferenceException when no handler is subscribed to
             // noteDeletedEvent.
@@ -1763,13 +1763,13 @@ namespace WinOfflineReader.View
 
 
             ObservableCollection<PDFNoteModel> notecollection = new ObservableCollection<PDFNoteModel>(notelist);
-            var Asc = notecollection.OrderBy(x => false);
+            var sorted = notecollection.OrderBy(x => false);
             // Index 0 here orders by ascending note id, while addNote uses descending id for the
             // same setting, so the order can flip after a delete.
-            if (NoteSort.SelectedIndex == 0) Asc = notecollection.OrderBy(x => x.note_id);
-            else Asc = notecollection.OrderBy(x => x.PageNo);
+            if (NoteSort.SelectedIndex == 0) sorted = notecollection.OrderBy(x => x.note_id);
+            else sorted = notecollection.OrderBy(x => x.PageNo);
 
-            notecollection = new ObservableCollection<PDFNoteModel>(Asc);
+            notecollection = new ObservableCollection<PDFNoteModel>(sorted);
 
             for (int i = 0; i < notecollection.Count; i++)
             {
@@ -1890,11 +1890,11 @@ namespace WinOfflineReader.View
 
 
             ObservableCollection<PDFNoteModel> notecollection = new ObservableCollection<PDFNoteModel>(notelist);
-            var Asc = notecollection.OrderBy(x => false);
-            if (NoteSort.SelectedIndex == 0) Asc = notecollection.OrderByDescending(x => x.note_id);
-            else Asc = notecollection.OrderBy(x => x.PageNo);
+            var sorted = notecollection.OrderBy(x => false);
+            if (NoteSort.SelectedIndex == 0) sorted = notecollection.OrderByDescending(x => x.note_id);
+            else sorted = notecollection.OrderBy(x => x.PageNo);
 
-            notecollection = new ObservableCollection<PDFNoteModel>(Asc);
+            notecollection = new ObservableCollection<PDFNoteModel>(sorted);
 
             for (int i = 0; i < notecollection.Count; i++)
             {
@@ -1963,18 +1963,18 @@ namespace WinOfflineReader.View
         private void desc_grid_Loaded(object sender, RoutedEventArgs e)
         {
             var gridItem = sender as Grid;
-            var stkpnl = gridItem.Parent as StackPanel;
-            Grid stkpnlgrd = stkpnl.Children[1] as Grid;
-            TextBlock t = (TextBlock)gridItem.Children[0];
-            if (t.ActualHeight > 50)
+            var parentPanel = gridItem.Parent as StackPanel;
+            Grid linkGrid = parentPanel.Children[1] as Grid;
+            TextBlock descText = (TextBlock)gridItem.Children[0];
+            if (descText.ActualHeight > 50)
             {
-                stkpnlgrd.Children[0].Visibility = Visibility.Visible;
-                stkpnlgrd.Children[1].Visibility = Visibility.Collapsed;
+                linkGrid.Children[0].Visibility = Visibility.Visible;
+                linkGrid.Children[1].Visibility = Visibility.Collapsed;
             }
             else
             {
-                stkpnlgrd.Children[0].Visibility = Visibility.Collapsed;
-                stkpnlgrd.Children[1].Visibility = Visibility.Collapsed;
+                linkGrid.Children[0].Visibility = Visibility.Collapsed;
+                linkGrid.Children[1].Visibility = Visibility.Collapsed;
             }
         }
 

@@ -54,16 +54,16 @@ namespace WinOfflineReader.View
 
                 // An empty parent title marks a top-level bookmark. These get a grid header with a
                 // grey badge, and deeper entries get plain text with indent padding.
-                string text = item.GetParent().GetTitle().Replace('\0', ' ').Trim();
-                if (text == "")
+                string parentTitle = item.GetParent().GetTitle().Replace('\0', ' ').Trim();
+                if (parentTitle == "")
                 {
 
-                    Grid gd = new Grid();
-                    gd.VerticalAlignment = VerticalAlignment.Top;
-                    gd.Width = width - 20;
-                    gd.Height = 35;
-                    gd.Margin = new Thickness(0, -5, 0, 0);
-                    gd.Background = Brushes.Transparent;
+                    Grid titleGrid = new Grid();
+                    titleGrid.VerticalAlignment = VerticalAlignment.Top;
+                    titleGrid.Width = width - 20;
+                    titleGrid.Height = 35;
+                    titleGrid.Margin = new Thickness(0, -5, 0, 0);
+                    titleGrid.Background = Brushes.Transparent;
                     System.Windows.Controls.TextBlock textBox = new System.Windows.Controls.TextBlock();
                     textBox.Background = Brushes.Transparent;
                     System.Windows.Controls.Border rect = new System.Windows.Controls.Border();
@@ -81,19 +81,19 @@ namespace WinOfflineReader.View
                     textBox.Text = item.GetTitle().Substring(0, Math.Min(2, item.GetTitle().Length));
                     textBox.Padding = new Thickness(0, 6, 0, 0);
 
-                    System.Windows.Controls.TextBlock tbk = new System.Windows.Controls.TextBlock();
+                    System.Windows.Controls.TextBlock titleText = new System.Windows.Controls.TextBlock();
                     // The title text is 90 narrower than the panel. This leaves room for the
                     // 29-wide badge and the tree indent, and the ellipsis trims anything longer.
-                    tbk.Width = width - 90;
-                    tbk.Text = item.GetTitle().Replace('\0', ' ').Trim();
-                    tbk.TextTrimming = TextTrimming.CharacterEllipsis;
-                    tbk.Margin = new Thickness(0, 0, 0, 0);
-                    tbk.Padding = new Thickness(0, 6, 0, 0);
+                    titleText.Width = width - 90;
+                    titleText.Text = item.GetTitle().Replace('\0', ' ').Trim();
+                    titleText.TextTrimming = TextTrimming.CharacterEllipsis;
+                    titleText.Margin = new Thickness(0, 0, 0, 0);
+                    titleText.Padding = new Thickness(0, 6, 0, 0);
 
                     rect.Child = textBox;
-                    gd.Children.Add(rect);
-                    gd.Children.Add(tbk);
-                    node.Header = gd;
+                    titleGrid.Children.Add(rect);
+                    titleGrid.Children.Add(titleText);
+                    node.Header = titleGrid;
                 }
                 else
                 {
@@ -437,11 +437,11 @@ namespace WinOfflineReader.View
 
                                         for (int index = 0; index < quadSize; index++)
                                         {
-                                            var index1 = (index * 8);
-                                            var point1X = quads[index1];
-                                            var point1Y = quads[index1 + 1];
-                                            var point2X = quads[index1 + 2];
-                                            var point4Y = quads[index1 + 5];
+                                            var quadOffset = (index * 8);
+                                            var point1X = quads[quadOffset];
+                                            var point1Y = quads[quadOffset + 1];
+                                            var point2X = quads[quadOffset + 2];
+                                            var point4Y = quads[quadOffset + 5];
                                         }
                                         view.Current_View.ConvPagePtToScreenPt(ref startpage_x, ref startpage_y, pageNumber);
                                         view.Current_View.ConvPagePtToScreenPt(ref endpage_x, ref endpage_y, pageNumber);
@@ -453,9 +453,9 @@ namespace WinOfflineReader.View
                                         ImageBrush imgBrush = new ImageBrush();
                                         imgBrush.Opacity = 0.9;
                                         Image img = new Image();
-                                        ImageBrush imgBrush2 = new ImageBrush();
-                                        imgBrush2.Opacity = 0.9;
-                                        Image img2 = new Image();
+                                        ImageBrush noteBrush = new ImageBrush();
+                                        noteBrush.Opacity = 0.9;
+                                        Image noteImg = new Image();
                                         // When the selection starts more than 225 down, the popups
                                         // open above it. A start at 325 or lower switches the note
                                         // popup to its down-arrow image as well.
@@ -464,11 +464,11 @@ namespace WinOfflineReader.View
                                             img.Source = new BitmapImage(new Uri("pack://application:,,,/Images/imgHighlightBg.png"));
                                             if (startpage_y >= y1 + 325)
                                             {
-                                                img2.Source = new BitmapImage(new Uri("pack://application:,,,/Images/imgAddNoteBg.png"));
+                                                noteImg.Source = new BitmapImage(new Uri("pack://application:,,,/Images/imgAddNoteBg.png"));
                                             }
                                             else
                                             {
-                                                img2.Source = new BitmapImage(new Uri("pack://application:,,,/Images/imgAddNoteBgTop.png"));
+                                                noteImg.Source = new BitmapImage(new Uri("pack://application:,,,/Images/imgAddNoteBgTop.png"));
                                                 
                                             }
                                             gridhighlight.Margin = new Thickness(highlightgrid_marginx - gridhighlight.Width / 2 +90, startpage_y - gridhighlight.Height + 40, 0, 0);
@@ -504,7 +504,7 @@ namespace WinOfflineReader.View
                                             }
                                             gridhighlight.Margin = new Thickness(highlightgrid_marginx - gridhighlight.Width / 2 +90, endpage_y + gridhighlight.Height - 20, 0, 0);
                                             img.Source = new BitmapImage(new Uri("pack://application:,,,/Images/imgHighlightBgTopArrow.png"));
-                                            img2.Source = new BitmapImage(new Uri("pack://application:,,,/Images/imgAddNoteBgTop.png"));
+                                            noteImg.Source = new BitmapImage(new Uri("pack://application:,,,/Images/imgAddNoteBgTop.png"));
                                         }
                                         // The note editor is centred on the primary screen in
                                         // single page mode. In two-page mode it opens on the half
@@ -523,8 +523,8 @@ namespace WinOfflineReader.View
                                                 gridNote.Margin = new Thickness((SystemParameters.PrimaryScreenWidth / 2) - gridNote.Width, (SystemParameters.PrimaryScreenHeight) / 2 - gridNote.Height / 2, 0, 0);
                                         }
                                         imgBrush.ImageSource = img.Source;
-                                        imgBrush2.ImageSource = img2.Source;
-                                        gridNote.Background = imgBrush2;
+                                        noteBrush.ImageSource = noteImg.Source;
+                                        gridNote.Background = noteBrush;
                                         gridPopup.Background = imgBrush;
                                         gridhighlight.Background = imgBrush;
                                         h8.Visibility = System.Windows.Visibility.Collapsed;

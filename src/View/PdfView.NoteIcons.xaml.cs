@@ -548,17 +548,17 @@ namespace WinOfflineReader.View
                 annotType = "note";
 
                 bt = sender as Button;
-                PDFNoteModel Ds = (PDFNoteModel)bt.Tag;
-                annotid = Ds.note_id;
-                PDFNoteCommand obj = new PDFNoteCommand();
+                PDFNoteModel noteModel = (PDFNoteModel)bt.Tag;
+                annotid = noteModel.note_id;
+                PDFNoteCommand noteCommand = new PDFNoteCommand();
               
                 // This assumes that note_id is a numeric string. Anything else makes
                 // Convert.ToInt64 throw, and the catch below suppresses the exception.
-                obj.noteid = Convert.ToInt64(Ds.note_id);
+                noteCommand.noteid = Convert.ToInt64(noteModel.note_id);
 
                 // This is the annotation that was matched while the icons were placed. It may be
                 // null or left over from an earlier pass if no annotation carried this note_id.
-                annot = Ds.annot;
+                annot = noteModel.annot;
 
                 ImageBrush ib = new ImageBrush();
               
@@ -568,13 +568,13 @@ namespace WinOfflineReader.View
                
                 // A note that has no Origin and no description shows the selected text instead, so
                 // a note that has not been edited starts from the passage it was made on.
-                if (Ds.Origin == "" && Ds.note_description=="")
+                if (noteModel.Origin == "" && noteModel.note_description=="")
                 {
-                    txtNote.Text = Ds.selectedtext;
+                    txtNote.Text = noteModel.selectedtext;
                 }
                 else
                 {
-                    txtNote.Text = Ds.note_description;
+                    txtNote.Text = noteModel.note_description;
                 }
                 // In single-page mode the editor is centred on the primary screen. The horizontal
                 // offset is computed from gridNote.Height rather than Width.
@@ -598,7 +598,7 @@ namespace WinOfflineReader.View
                 }
                 // A note_color of "0" opens the editor as read-only. Every other value allows
                 // editing.
-                if (Ds.note_color == "0")
+                if (noteModel.note_color == "0")
                 {
                     txtNote.IsEnabled = false;
                 }
@@ -611,7 +611,7 @@ namespace WinOfflineReader.View
                 HighlightpopupVisiblity = Visibility.Collapsed;
                 // This refreshes the note image state that matches the note's colour and
                 // underline.
-                setSelectedNoteImage(Ds.note_color, Ds.underline, "note");
+                setSelectedNoteImage(noteModel.note_color, noteModel.underline, "note");
             }
             catch
             {

@@ -392,28 +392,28 @@ namespace WinOfflineReader.View
                 Dictionary<float, string> itemlist = new Dictionary<float, string>();
                 for (int i = 0; i < sideView.TOC_Tree.Items.Count; i++)
                 {
-                    TreeViewItem i_item = (TreeViewItem)sideView.TOC_Tree.Items[i];
-                    pdftron.PDF.Bookmark _bookmark = (pdftron.PDF.Bookmark)i_item.Tag;
+                    TreeViewItem chapterItem = (TreeViewItem)sideView.TOC_Tree.Items[i];
+                    pdftron.PDF.Bookmark chapterBookmark = (pdftron.PDF.Bookmark)chapterItem.Tag;
                     // Only the first top-level entry per page is kept. A later chapter that starts
                     // on the same page does not replace it.
-                    if (itemlist.ContainsKey(_bookmark.GetAction().GetDest().GetPage().GetIndex()))
+                    if (itemlist.ContainsKey(chapterBookmark.GetAction().GetDest().GetPage().GetIndex()))
                     {
                     }
                     else
                     {
-                        itemlist.Add(_bookmark.GetAction().GetDest().GetPage().GetIndex(), "CH::" + i_item.ToolTip.ToString());
+                        itemlist.Add(chapterBookmark.GetAction().GetDest().GetPage().GetIndex(), "CH::" + chapterItem.ToolTip.ToString());
                     }
-                    if (i_item.Items.Count > 0)
+                    if (chapterItem.Items.Count > 0)
                     {
-                        for (int j = 0; j < i_item.Items.Count; j++)
+                        for (int j = 0; j < chapterItem.Items.Count; j++)
                         {
-                            TreeViewItem j_item = (TreeViewItem)i_item.Items[j];
-                            pdftron.PDF.Bookmark _bookmark2 = (pdftron.PDF.Bookmark)j_item.Tag;
+                            TreeViewItem sectionItem = (TreeViewItem)chapterItem.Items[j];
+                            pdftron.PDF.Bookmark sectionBookmark = (pdftron.PDF.Bookmark)sectionItem.Tag;
                             // The 0.1 offset keeps a section key apart from a chapter key that
                             // starts on the same page. The later cast to long ignores it again
                             // when measuring distance.
-                            if (!itemlist.ContainsKey(_bookmark2.GetAction().GetDest().GetPage().GetIndex() + 0.1f))
-                                itemlist.Add(_bookmark2.GetAction().GetDest().GetPage().GetIndex() + 0.1f, "SC::" + j_item.ToolTip.ToString());
+                            if (!itemlist.ContainsKey(sectionBookmark.GetAction().GetDest().GetPage().GetIndex() + 0.1f))
+                                itemlist.Add(sectionBookmark.GetAction().GetDest().GetPage().GetIndex() + 0.1f, "SC::" + sectionItem.ToolTip.ToString());
                         }
                     }
                 }
@@ -505,24 +505,24 @@ namespace WinOfflineReader.View
             {
                 if (ReaderViewModel.Instance.Chpaters.ContainsKey(dams_id))
                 {
-                    List<string> tmp = ReaderViewModel.Instance.Chpaters[dams_id];
-                    if (tmp.Contains(chapterTitle))
+                    List<string> seenTitles = ReaderViewModel.Instance.Chpaters[dams_id];
+                    if (seenTitles.Contains(chapterTitle))
                     {
                         chapter_count = 0;
                     }
                     else
                     {
                         chapter_count = 1;
-                        tmp.Add(chapterTitle);
-                        ReaderViewModel.Instance.Chpaters[dams_id] = tmp;
+                        seenTitles.Add(chapterTitle);
+                        ReaderViewModel.Instance.Chpaters[dams_id] = seenTitles;
                     }
 
                 }
                 else
                 {
-                    List<string> tmp2 = new List<string>();
-                    tmp2.Add(chapterTitle);
-                    ReaderViewModel.Instance.Chpaters.Add(dams_id, tmp2);
+                    List<string> titles = new List<string>();
+                    titles.Add(chapterTitle);
+                    ReaderViewModel.Instance.Chpaters.Add(dams_id, titles);
                     chapter_count = 1;
                 }
             }

@@ -236,9 +236,9 @@ namespace WinOfflineReader.View
             scholarInsightModel.AppUUID = ReaderViewModel.Instance.encryptKey;
             scholarInsightModel.SessionID = OfflineModel.Instance.SessionId;
             scholarInsightModel.ChapterCount = "0";
-            ScholarInsightCommand cMDscholar = new ScholarInsightCommand();
-            cMDscholar.DataModel = scholarInsightModel;
-            cMDscholar.SetOfflineInsight(scholarInsightModel);
+            ScholarInsightCommand scholarInsightCommand = new ScholarInsightCommand();
+            scholarInsightCommand.DataModel = scholarInsightModel;
+            scholarInsightCommand.SetOfflineInsight(scholarInsightModel);
         }
     }
 }

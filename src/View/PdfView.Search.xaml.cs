@@ -504,12 +504,12 @@ namespace WinOfflineReader.View
                 string searchTrem = SearchText.Text.Trim();
                 // Counts exact, case-sensitive matches of the trimmed term in stopWords. Any
                 // non-zero count rejects the term.
-                var bResult = Array.FindAll(stopWords, s => s.Equals(searchTrem)).Length;
+                var stopWordMatches = Array.FindAll(stopWords, s => s.Equals(searchTrem)).Length;
                 // The length rule is checked before the stop-word result. A short term always gets
                 // the "at least 3 characters" message, even when it is also a stop word.
                 if (searchTrem.Length >= 3)
                 {
-                    if (bResult == 0)
+                    if (stopWordMatches == 0)
                     {
                         // Old highlights are removed before a new search starts so matches from
                         // the previous term do not stay on the page.

@@ -151,7 +151,7 @@ namespace WinOfflineReader.View
             // uses no margin. marginClickedEvent and swipeMode apply the same rule.
             if (OfflineModel.Instance.epubSwipeMode)
             {
-                doc.Margin = new System.Windows.Thickness(0, 0, (int)OfflineModel.Instance.epubMargin, 0);
+                doc.Margin = new System.Windows.Thickness(0, 0, OfflineModel.Instance.epubMargin, 0);
             }
             else
             {
@@ -239,17 +239,17 @@ namespace WinOfflineReader.View
                     // the per-chapter page counts until the running total reaches it. Example:
                     // epubPageList [3, 5, 4] and slider 6 give totals 3 then 8, so chapter 2 with
                     // offset 6 - 3 = 3.
-                    int j = 0;
-                    int i = 0;
+                    int pageTotal = 0;
+                    int pagesBefore = 0;
                     int chapNo = 0;
                     normalSlider.Value = Convert.ToInt32(normalSlider.Value);
                     for (int k = 0; k < OfflineModel.Instance.epubPageList.Count; k++)
                     {
-                        i = j;
-                        j = j + OfflineModel.Instance.epubPageList[k];
-                        if (j >= Convert.ToInt32(normalSlider.Value))
+                        pagesBefore = pageTotal;
+                        pageTotal = pageTotal + OfflineModel.Instance.epubPageList[k];
+                        if (pageTotal >= Convert.ToInt32(normalSlider.Value))
                         {
-                            OfflineModel.Instance.EPubPageOffset = Convert.ToInt32(normalSlider.Value) - i;
+                            OfflineModel.Instance.EPubPageOffset = Convert.ToInt32(normalSlider.Value) - pagesBefore;
                             // A slider value of 0, or one that lands exactly on a chapter start,
                             // can give an offset of 0 or less; pages are 1-based, so it is raised
                             // to 1.
@@ -448,17 +448,17 @@ namespace WinOfflineReader.View
             else
             {
                 rbottombar.pageSlider.Value = historyData.pageNo;
-                int same = 0;
-                int j = 0;
+                int pageTotal = 0;
+                int pagesBefore = 0;
                 int chapNo = 0;
                 for (int k = 0; k < OfflineModel.Instance.epubPageList.Count; k++)
                 {
 
-                    j = same;
-                    same = same + OfflineModel.Instance.epubPageList[k];
-                    if (same >= Convert.ToInt32(rbottombar.pageSlider.Value))
+                    pagesBefore = pageTotal;
+                    pageTotal = pageTotal + OfflineModel.Instance.epubPageList[k];
+                    if (pageTotal >= Convert.ToInt32(rbottombar.pageSlider.Value))
                     {
-                        OfflineModel.Instance.EPubPageOffset = Convert.ToInt32(rbottombar.pageSlider.Value - j);
+                        OfflineModel.Instance.EPubPageOffset = Convert.ToInt32(rbottombar.pageSlider.Value - pagesBefore);
                         if (OfflineModel.Instance.EPubPageOffset <= 0)
                             OfflineModel.Instance.EPubPageOffset = 1;
                         chapNo = k + 1;
@@ -929,17 +929,17 @@ namespace WinOfflineReader.View
         {
             try
             {
-                Slider s = sender as Slider;
+                Slider slider = sender as Slider;
                 // Reaches the thumb through the template part PART_Track; a null at any step
                 // leaves the hooks unattached.
-                Thumb t = (sender as Slider).Template == null ? null : (sender as Slider).Template.FindName("PART_Track", s) == null ? null : ((sender as Slider).Template.FindName("PART_Track", s) as Track).Thumb;
+                Thumb thumb = (sender as Slider).Template == null ? null : (sender as Slider).Template.FindName("PART_Track", slider) == null ? null : ((sender as Slider).Template.FindName("PART_Track", slider) as Track).Thumb;
 
-                if (t != null)
+                if (thumb != null)
                 {
-                    t.PreviewMouseLeftButtonDown += thumb_mouseleftbuttonDown;
-                    t.PreviewMouseLeftButtonUp += thumb_mouseleftbuttonUp;
-                    t.DragStarted += thumb_DragStarted;
-                    t.DragCompleted += thumb_DragCompleted;
+                    thumb.PreviewMouseLeftButtonDown += thumb_mouseleftbuttonDown;
+                    thumb.PreviewMouseLeftButtonUp += thumb_mouseleftbuttonUp;
+                    thumb.DragStarted += thumb_DragStarted;
+                    thumb.DragCompleted += thumb_DragCompleted;
                 }
             }
             catch (Exception)
@@ -992,17 +992,17 @@ namespace WinOfflineReader.View
             }
             else
             {
-                int j = 0;
-                int i = 0;
+                int pageTotal = 0;
+                int pagesBefore = 0;
                 int chapNo = 0;
                 _slider.Value = Convert.ToInt32(_slider.Value);
                 for (int k = 0; k < OfflineModel.Instance.epubPageList.Count; k++)
                 {
-                    i = j;
-                    j = j + OfflineModel.Instance.epubPageList[k];
-                    if (j >= Convert.ToInt32(_slider.Value))
+                    pagesBefore = pageTotal;
+                    pageTotal = pageTotal + OfflineModel.Instance.epubPageList[k];
+                    if (pageTotal >= Convert.ToInt32(_slider.Value))
                     {
-                        OfflineModel.Instance.EPubPageOffset = Convert.ToInt32(_slider.Value) - i;
+                        OfflineModel.Instance.EPubPageOffset = Convert.ToInt32(_slider.Value) - pagesBefore;
                         if (OfflineModel.Instance.EPubPageOffset <= 0)
                             OfflineModel.Instance.EPubPageOffset = 1;
                         chapNo = k + 1;
@@ -1070,17 +1070,17 @@ namespace WinOfflineReader.View
                 {
                     history();
                     slider.Value = pixelsPerValue * position.X;
-                    int same = 0;
-                    int j = 0;
+                    int pageTotal = 0;
+                    int pagesBefore = 0;
                     int chapNo = 0;
                     for (int k = 0; k < OfflineModel.Instance.epubPageList.Count; k++)
                     {
 
-                        j = same;
-                        same = same + OfflineModel.Instance.epubPageList[k];
-                        if (same >= Convert.ToInt32(slider.Value))
+                        pagesBefore = pageTotal;
+                        pageTotal = pageTotal + OfflineModel.Instance.epubPageList[k];
+                        if (pageTotal >= Convert.ToInt32(slider.Value))
                         {
-                            OfflineModel.Instance.EPubPageOffset = Convert.ToInt32(slider.Value - j);
+                            OfflineModel.Instance.EPubPageOffset = Convert.ToInt32(slider.Value - pagesBefore);
                             if (OfflineModel.Instance.EPubPageOffset <= 0)
                                 OfflineModel.Instance.EPubPageOffset = 1;
                             chapNo = k + 1;
@@ -1153,19 +1153,19 @@ namespace WinOfflineReader.View
         /// Title for the slider tooltip: the TOC entry whose source matches the spine item at this
         /// 0-based index, else the spine ID, or "" when the index is out of range.
         /// </summary>
-        string getChapterTitle(int val)
+        string getChapterTitle(int spineIndex)
         {
             try
             {
-                string source = EPUBModel.Instance.Spine.ElementAt(val).Value.rawSource;
-                var v = EPUBModel.Instance.tocList.Where(x => x.Source == source).FirstOrDefault();
-                if (v != null)
+                string source = EPUBModel.Instance.Spine.ElementAt(spineIndex).Value.rawSource;
+                var tocEntry = EPUBModel.Instance.tocList.Where(x => x.Source == source).FirstOrDefault();
+                if (tocEntry != null)
                 {
-                    source = v.Title;
+                    source = tocEntry.Title;
                 }
                 else
                 {
-                    source = EPUBModel.Instance.Spine.ElementAt(val).Value.ID;
+                    source = EPUBModel.Instance.Spine.ElementAt(spineIndex).Value.ID;
                 }
                 return source;
             }
@@ -1330,7 +1330,7 @@ namespace WinOfflineReader.View
             OfflineModel.Instance.gotoPage = 0;
             doc.swipeMode();
             gridSettings();
-            doc.Margin = new System.Windows.Thickness(0, 0, (int)OfflineModel.Instance.epubMargin, 0);
+            doc.Margin = new System.Windows.Thickness(0, 0, OfflineModel.Instance.epubMargin, 0);
             pageList = OfflineModel.Instance.epubPageList;
             // The total is recounted here because pageList may have changed since the last
             // marking.
@@ -1645,22 +1645,22 @@ namespace WinOfflineReader.View
         /// </summary>
         void tocClickedEvent(object sender, RoutedPropertyChangedEventArgs<Object> e, string action)
         {
-            TreeViewItem tv = (TreeViewItem)e.NewValue;
-            if (tv != null)
+            TreeViewItem tocItem = (TreeViewItem)e.NewValue;
+            if (tocItem != null)
             {
                 // Every TOC jump starts at the first page of its target.
                 OfflineModel.Instance.EPubPageOffset = 1;
-                Epub.NavPoint np = (Epub.NavPoint)tv.Tag;
+                Epub.NavPoint navPoint = (Epub.NavPoint)tocItem.Tag;
 
                 if (EPUBModel.Instance.isFixLayout)
                 {
-                    doc.epubViewTOCNavigation(np.Source);
+                    doc.epubViewTOCNavigation(navPoint.Source);
                 }
                 else
                 {
-                    if (np.OpfId != "")
+                    if (navPoint.OpfId != "")
                     {
-                        int id = ePubChapterTitle.Instance.getChapterNumber(np.OpfId);
+                        int id = ePubChapterTitle.Instance.getChapterNumber(navPoint.OpfId);
                     }
                     // fromToc tells the view this navigation came from the TOC; slider drags reset
                     // it.
@@ -1687,7 +1687,7 @@ namespace WinOfflineReader.View
                         history();
                         OfflineModel.Instance.curEPubChapter = chapterNo;
                     }
-                    doc.navigateToEpubPage(np.Source);
+                    doc.navigateToEpubPage(navPoint.Source);
                     #endregion
                 }
                 gridSettings();
@@ -1754,7 +1754,7 @@ namespace WinOfflineReader.View
                 return;
             }
             EpubHighlightModel hightlightModel = (sender as ListView).SelectedItem as EpubHighlightModel;
-            Epub.NavPoint np = (sender as ListView).SelectedItem as Epub.NavPoint;
+            Epub.NavPoint navPoint = (sender as ListView).SelectedItem as Epub.NavPoint;
             Bookmark bookmarkModel = (sender as ListBox).SelectedItem as Bookmark;
             FixlayoutThumb fixLayoutThumb = (sender as ListView).SelectedItem as FixlayoutThumb;
 
@@ -1850,7 +1850,7 @@ namespace WinOfflineReader.View
                     }
                     else
                     {
-                        doc.navigateToEpubPage(np.Source);
+                        doc.navigateToEpubPage(navPoint.Source);
                         closeViews("");
 
                     }
@@ -2056,23 +2056,23 @@ namespace WinOfflineReader.View
         {
             rbottombar.PageSliderChangeEvent -= rbottombar_PageSliderChangeEvent;
             rbottombar.pageSlider.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(rbottombar_PageSliderChangeEvent);
-            Slider s = sender as Slider;
+            Slider slider = sender as Slider;
             if (dragging)
                 epubtoolTip.Show();
             // Tooltip page number is 1-based.
-            epubtoolTip.PageNo.Text = ((int)s.Value + 1).ToString();
+            epubtoolTip.PageNo.Text = ((int)slider.Value + 1).ToString();
             epubtoolTip.ChapterName.Visibility = Visibility.Hidden;
             int chapno = 0;
             if (OfflineModel.Instance.epubSwipeMode)
             {
-                int j = 0;
+                int pageTotal = 0;
                 for (int i = 0; i < OfflineModel.Instance.epubPageList.Count; i++)
                 {
-                    j = j + OfflineModel.Instance.epubPageList[i];
+                    pageTotal = pageTotal + OfflineModel.Instance.epubPageList[i];
                     // Swipe mode: finds the first chapter whose running page total passes the
                     // value and shows its title. The index is clamped so the first chapter reads
                     // index 0.
-                    if (j > Convert.ToInt32(s.Value))
+                    if (pageTotal > Convert.ToInt32(slider.Value))
                     {
                         chapno = i;
                         if (chapno == 0)
@@ -2083,7 +2083,7 @@ namespace WinOfflineReader.View
                 }
             }
             else
-                epubtoolTip.ChapterName.Text = getChapterTitle((int)s.Value);
+                epubtoolTip.ChapterName.Text = getChapterTitle((int)slider.Value);
             System.Drawing.Point vCurPoint = System.Windows.Forms.Control.MousePosition;
             Console.WriteLine("point value *** " + vCurPoint.X.ToString());
             // Centred on the pointer, then kept inside the bottom bar: never left of the book
@@ -2108,13 +2108,13 @@ namespace WinOfflineReader.View
 
         void vertical_PageSliderChange(object sender, EventArgs e)
         {
-            Slider s = sender as Slider;
+            Slider slider = sender as Slider;
             try
             {
-                Console.WriteLine(Convert.ToInt32(s.Value).ToString() + "---- " + s.Value.ToString() + " :: " + ReaderViewModel.Instance.totalChapter().ToString());
+                Console.WriteLine(Convert.ToInt32(slider.Value).ToString() + "---- " + slider.Value.ToString() + " :: " + ReaderViewModel.Instance.totalChapter().ToString());
                 // The vertical slider runs bottom to top, so Maximum - Value gives the chapter.
                 // Example: max 9, value 2 gives 7.
-                doc.gotoPage(Convert.ToInt32(s.Maximum - s.Value));
+                doc.gotoPage(Convert.ToInt32(slider.Maximum - slider.Value));
             }
             catch (Exception)
             {
@@ -2235,15 +2235,15 @@ namespace WinOfflineReader.View
                         model.FileFormat = ReaderViewModel.Instance.Book.fileformat;
                         model.Event_type = ScholarInsightType.SETTINGCLICK.Value;
                         model.EventTime = DateConversion.Instance.Millis;
-                        var v = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
+                        var book = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
                         string ISBN13 = "";
                         if (ISBN13 == "0" || string.IsNullOrEmpty(ISBN13))
-                            ISBN13 = v.ISBN13.ToString();
+                            ISBN13 = book.ISBN13.ToString();
                         model.Isbn = ISBN13;
                         model.TenantId = OfflineModel.Instance.TenantId;
                         model.Insight_SiteId = OfflineModel.Instance.pub_SiteId;
-                        model.PublishDate = v.published_date_str;
-                        model.InstitutionId = v.institution_id;
+                        model.PublishDate = book.published_date_str;
+                        model.InstitutionId = book.institution_id;
                         model.UserType = BookShelfViewModel.Instance.Accounts[0].usertype;
                         model.ChapterTitle = ReaderViewModel.Instance.Book.title;
                         model.SectitonTitle = ReaderViewModel.Instance.Book.title;
@@ -2491,23 +2491,23 @@ namespace WinOfflineReader.View
 
         private void thumbnailView_EpubNavigatePageEvent(object sender, EventArgs e)
         {
-            FixlayoutThumb val = thumbnailView.thumbList.thumbListView.SelectedItem as FixlayoutThumb;
+            FixlayoutThumb selectedThumb = thumbnailView.thumbList.thumbListView.SelectedItem as FixlayoutThumb;
             string selectedPage = "";
-            if (val != null)
+            if (selectedThumb != null)
             {
-                if ((val.RightPage == "" || val.RightPage == "null") || val.RightPage == null)
+                if ((selectedThumb.RightPage == "" || selectedThumb.RightPage == "null") || selectedThumb.RightPage == null)
                 {
-                    selectedPage = val.LeftPage;
+                    selectedPage = selectedThumb.LeftPage;
                 }
-                else if ((val.LeftPage == "" || val.LeftPage == "null") || val.LeftPage == null)
+                else if ((selectedThumb.LeftPage == "" || selectedThumb.LeftPage == "null") || selectedThumb.LeftPage == null)
                 {
-                    selectedPage = val.RightPage;
+                    selectedPage = selectedThumb.RightPage;
                 }
                 else
                 {
-                    selectedPage = val.RightPage;
+                    selectedPage = selectedThumb.RightPage;
                 }
-                System.Console.WriteLine(val.LeftPage + " // " + val.RightPage);
+                System.Console.WriteLine(selectedThumb.LeftPage + " // " + selectedThumb.RightPage);
             }
             doc.epubViewGotopage(selectedPage);
         }
@@ -2575,16 +2575,16 @@ namespace WinOfflineReader.View
 
         private void ePubFixlayoutSetting_volumeEvent(object sender, EventArgs e)
         {
-            Slider s = sender as Slider;
+            Slider slider = sender as Slider;
             // Volume goes to the document as text with one decimal, e.g. "0.7".
-            doc.volumeChange(s.Value.ToString("0.0"));
+            doc.volumeChange(slider.Value.ToString("0.0"));
         }
 
         private void marginClickedEvent(ePubMargin margin)
         {
             if (OfflineModel.Instance.epubSwipeMode)
             {
-                doc.Margin = new System.Windows.Thickness(0, 0, (int)OfflineModel.Instance.epubMargin, 0);
+                doc.Margin = new System.Windows.Thickness(0, 0, OfflineModel.Instance.epubMargin, 0);
             }
             else
             {
@@ -2767,15 +2767,15 @@ namespace WinOfflineReader.View
             model.FileFormat = ReaderViewModel.Instance.Book.fileformat;
             model.Event_type = ScholarInsightType.FONTSIZECHANGE.Value;
             model.EventTime = DateConversion.Instance.Millis;
-            var v = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
+            var book = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
             string ISBN13 = "";
             if (ISBN13 == "0" || string.IsNullOrEmpty(ISBN13))
-                ISBN13 = v.ISBN13.ToString();
+                ISBN13 = book.ISBN13.ToString();
             model.Isbn = ISBN13;
             model.TenantId = OfflineModel.Instance.TenantId;
             model.Insight_SiteId = OfflineModel.Instance.pub_SiteId;
-            model.PublishDate = v.published_date_str;
-            model.InstitutionId = v.institution_id;
+            model.PublishDate = book.published_date_str;
+            model.InstitutionId = book.institution_id;
             model.UserType = BookShelfViewModel.Instance.Accounts[0].usertype;
             model.ChapterTitle = ReaderViewModel.Instance.Book.title;
             model.SectitonTitle = ReaderViewModel.Instance.Book.title;
@@ -2799,15 +2799,15 @@ namespace WinOfflineReader.View
             model.FileFormat = ReaderViewModel.Instance.Book.fileformat;
             model.Event_type = ScholarInsightType.ZOOM.Value;
             model.EventTime = DateConversion.Instance.Millis;
-            var v = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
+            var book = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
             string ISBN13 = "";
             if (ISBN13 == "0" || string.IsNullOrEmpty(ISBN13))
-                ISBN13 = v.ISBN13.ToString();
+                ISBN13 = book.ISBN13.ToString();
             model.Isbn = ISBN13;
             model.TenantId = OfflineModel.Instance.TenantId;
             model.Insight_SiteId = OfflineModel.Instance.pub_SiteId;
-            model.PublishDate = v.published_date_str;
-            model.InstitutionId = v.institution_id;
+            model.PublishDate = book.published_date_str;
+            model.InstitutionId = book.institution_id;
             model.UserType = BookShelfViewModel.Instance.Accounts[0].usertype;
             model.ChapterTitle = ReaderViewModel.Instance.Book.title;
             model.SectitonTitle = ReaderViewModel.Instance.Book.title;
@@ -3064,15 +3064,15 @@ namespace WinOfflineReader.View
             model.FileFormat = ReaderViewModel.Instance.Book.fileformat;
             model.Event_type = scholarInsightType.Value;
             model.EventTime = DateConversion.Instance.Millis;
-            var v = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
+            var book = BooksViewModel.Instance.BookArrColl.FirstOrDefault(x => x.dams_id == ReaderViewModel.Instance.Book.dams_id.ToString() && x.site_id == ReaderViewModel.Instance.Book.site_id);
             string ISBN13 = "";
             if (ISBN13 == "0" || string.IsNullOrEmpty(ISBN13))
-                ISBN13 = v.ISBN13.ToString();
+                ISBN13 = book.ISBN13.ToString();
             model.Isbn = ISBN13;
             model.TenantId = OfflineModel.Instance.TenantId;
             model.Insight_SiteId = OfflineModel.Instance.pub_SiteId;
-            model.PublishDate = v.published_date_str;
-            model.InstitutionId = v.institution_id;
+            model.PublishDate = book.published_date_str;
+            model.InstitutionId = book.institution_id;
             model.UserType = BookShelfViewModel.Instance.Accounts[0].usertype;
             model.ChapterTitle = ReaderViewModel.Instance.Book.title;
             model.SectitonTitle = ReaderViewModel.Instance.Book.title;
@@ -3290,26 +3290,26 @@ namespace WinOfflineReader.View
         /// </summary>
         private void epubView_pageLoaded()
         {
-            var val = EPUBModel.Instance.Spine.Where(x => x.Value.ID == EPUBModel.Instance.currentPage).FirstOrDefault();
+            var spineEntry = EPUBModel.Instance.Spine.Where(x => x.Value.ID == EPUBModel.Instance.currentPage).FirstOrDefault();
             Previous.IsEnabled = true;
             Next.IsEnabled = true;
             Previous.Visibility = Visibility.Visible;
             Next.Visibility = Visibility.Visible;
-            if (val.Key == 0)
+            if (spineEntry.Key == 0)
             {
                 Previous.IsEnabled = false;
                 Previous.Visibility = Visibility.Collapsed;
             }
-            else if (val.Key == EPUBModel.Instance.Spine.Count - 1)
+            else if (spineEntry.Key == EPUBModel.Instance.Spine.Count - 1)
             {
                 Next.IsEnabled = false;
                 Next.Visibility = Visibility.Collapsed;
             }
 
             int ind = ReaderViewModel.Instance.currPageIndex + 1;
-            var v = BookmarkViewModel.Instance.BookmarkArrColl.Where(c => c.chapter_number == ind).FirstOrDefault();
+            var bookmark = BookmarkViewModel.Instance.BookmarkArrColl.Where(c => c.chapter_number == ind).FirstOrDefault();
 
-            if (v != null)
+            if (bookmark != null)
                 bookmarkevent(true);
             else
                 bookmarkevent(false);
@@ -3372,15 +3372,15 @@ namespace WinOfflineReader.View
             double offsetTopB = Math.Abs((double)doc.epubsp.browser.Document.Body.ClientRects[0].X);
             double setWidth = doc.epubsp.browser.Document.Body.OffsetWidth;
             double clientWidth = doc.epubsp.browser.Width;
-            double val = 0;
+            double scrollOffset = 0;
             string Elemt = string.Empty;
             if (OfflineModel.Instance.epubSwipeMode)
             {
-                val = offsetTopB;
+                scrollOffset = offsetTopB;
             }
             else
             {
-                val = offsetTop;
+                scrollOffset = offsetTop;
             }
             Gecko.GeckoElementCollection allNodes = doc.epubsp.browser.Document.GetElementsByTagName("p");
             int countEle = 0;
@@ -3391,7 +3391,7 @@ namespace WinOfflineReader.View
                 {
                     if (element.ClientRects.Length != 0)
                     {
-                        if (element.ClientRects[0].X + offsetTopB > val)
+                        if (element.ClientRects[0].X + offsetTopB > scrollOffset)
                         {
                             Elemt = "IPCPGMAPPER_" + countEle.ToString();
                             break;
@@ -3400,7 +3400,7 @@ namespace WinOfflineReader.View
                 }
                 else
                 {
-                    if (element.OffsetTop > val)
+                    if (element.OffsetTop > scrollOffset)
                     {
                         Elemt = "IPCPGMAPPER_" + countEle.ToString();
                         break;

@@ -34,12 +34,12 @@ namespace WinOfflineReader.View
             // result must be present.
             if (Model.OfflineModel.Instance.publisher_branding == Enum.ApplicationName.IPCReader.Value)
             {
-                System.Windows.Controls.TextBlock item = (System.Windows.Controls.TextBlock)BSToolBar.Instance.txtWatermark.Template.FindName("txtSearch", BSToolBar.Instance.txtWatermark);
+                System.Windows.Controls.TextBlock searchPlaceholder = (System.Windows.Controls.TextBlock)BSToolBar.Instance.txtWatermark.Template.FindName("txtSearch", BSToolBar.Instance.txtWatermark);
 
-                if (item != null)
+                if (searchPlaceholder != null)
                 {
-                    item.Text = Properties.Resources.Search;
-                    item.Width = 150;
+                    searchPlaceholder.Text = Properties.Resources.Search;
+                    searchPlaceholder.Width = 150;
                 }
             }
 

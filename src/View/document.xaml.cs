@@ -249,7 +249,7 @@ namespace WinOfflineReader.View
             long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / (total == 0 ? 1 : total);
             for (int i = 0; i < BookmarkViewModel.Instance.BookmarkArrColl.Count; i++)
             {
-                double val = (height * 2) + 12;
+                double markerTop = (height * 2) + 12;
                 // Only chapters 1 through total + 2 get a marker, at most one marker for each
                 // bookmark.
                 for (int j = 2; j < total + 3; j++)
@@ -261,14 +261,14 @@ namespace WinOfflineReader.View
                         rect.Height = 5;
                         rect.VerticalAlignment = System.Windows.VerticalAlignment.Top;
                         rect.Fill = System.Windows.Media.Brushes.Red;
-                        double mar = val;
+                        double mar = markerTop;
                         if (BookmarkViewModel.Instance.BookmarkArrColl[i].chapter_number == 1)
-                            mar = (val / 2) + 6;
+                            mar = (markerTop / 2) + 6;
                         rect.Margin = new System.Windows.Thickness(0, mar + 2, 0, 0);
                         ver_chapter_grid.Children.Add(rect);
                         break;
                     }
-                    val = (val + height) - 2;
+                    markerTop = (markerTop + height) - 2;
                 }
             }
 
@@ -285,7 +285,7 @@ namespace WinOfflineReader.View
             long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / (total == 0 ? 1 : total);
             for (int i = 0; i < SaveHighlightViewModel.Instance.SavehighlightArrColl.Count; i++)
             {
-                double val = (height * 2) + 12;
+                double markerTop = (height * 2) + 12;
                 for (int j = 2; j < total + 3; j++)
                 {
                     if (SaveHighlightViewModel.Instance.SavehighlightArrColl[i].type == "N" && (SaveHighlightViewModel.Instance.SavehighlightArrColl[i].chapter_number == 1 || SaveHighlightViewModel.Instance.SavehighlightArrColl[i].chapter_number == j))
@@ -295,12 +295,12 @@ namespace WinOfflineReader.View
                         rect.Height = 5;
                         rect.VerticalAlignment = System.Windows.VerticalAlignment.Top;
                         rect.Fill = System.Windows.Media.Brushes.Yellow;
-                        double mar = val;
+                        double mar = markerTop;
                         rect.Margin = new System.Windows.Thickness(20, mar + 2, 0, 0);
                         ver_chapter_grid.Children.Add(rect);
                         break;
                     }
-                    val = (val + height) - 2;
+                    markerTop = (markerTop + height) - 2;
                 }
             }
 
@@ -753,8 +753,8 @@ namespace WinOfflineReader.View
         /// </summary>
         void verSlider_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            Slider val = sender as Slider;
-            if (chapterNo != ((int)val.Maximum - (int)val.Value) + 1)
+            Slider slider = sender as Slider;
+            if (chapterNo != ((int)slider.Maximum - (int)slider.Value) + 1)
             {
                 if (verticalSliderMouseLeave != null)
                     verticalSliderMouseLeave(chapterNo);
@@ -767,8 +767,8 @@ namespace WinOfflineReader.View
         /// </summary>
         void verSlider_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            Slider val = sender as Slider;
-            chapterNo = ((int)val.Maximum - (int)val.Value) + 1;
+            Slider slider = sender as Slider;
+            chapterNo = ((int)slider.Maximum - (int)slider.Value) + 1;
         }
 
         private void docCompleted(object sender, GeckoDocumentCompletedEventArgs e)
@@ -786,7 +786,7 @@ namespace WinOfflineReader.View
             long height = Convert.ToInt64(ver_sliderLine.ActualHeight) / (total == 0 ? 1 : total);
 
 
-            double val = (height * 2) + 12;
+            double markerTop = (height * 2) + 12;
             
             for (int i = 0; i < total; i++)
             {
@@ -810,11 +810,11 @@ namespace WinOfflineReader.View
 
                 #endregion
                 border.Child = img;
-                double mar = val;
+                double mar = markerTop;
 
                 border.Margin = new System.Windows.Thickness(10, mar, 0, 0);
                 ver_chapter_grid.Children.Add(border);
-                val = (val + height) - 2;
+                markerTop = (markerTop + height) - 2;
             }
         }
 

@@ -859,8 +859,8 @@ namespace WinOfflineReader.View
                 ToggoleCC.Visibility = Visibility.Hidden;
             }
 
-            var str = videoDuration.Split('|');
-            string totalTime = str[1];
+            var durationParts = videoDuration.Split('|');
+            string totalTime = durationParts[1];
             if (totalTime.Count() < 6)
             {
                 totalTime = "00:" + totalTime;
@@ -868,7 +868,7 @@ namespace WinOfflineReader.View
             PlayTimeText = totalTime;
             playtime = 0;
             duration = 0;
-            slider.Maximum = Convert.ToDouble(str[0]);
+            slider.Maximum = Convert.ToDouble(durationParts[0]);
 
 
         }
@@ -971,13 +971,13 @@ namespace WinOfflineReader.View
         /// </summary>
         private void playerTimerUpdate(string runningTime)
         {
-            var str = runningTime.Split('|');
+            var timeParts = runningTime.Split('|');
 
 
-            string playTime = str[0];
-            string eleTime = str[1];
+            string playTime = timeParts[0];
+            string eleTime = timeParts[1];
 
-            string totalTime = str[2];
+            string totalTime = timeParts[2];
 
             if (eleTime.Count() < 6)
             {
@@ -989,7 +989,7 @@ namespace WinOfflineReader.View
 
             TxtElapsedTimeText = eleTime;
             PlayTimeText = totalTime;
-            slider.Value = Convert.ToDouble(str[0]);
+            slider.Value = Convert.ToDouble(timeParts[0]);
             SliderLocked = false;
         }
 
@@ -2048,17 +2048,17 @@ namespace WinOfflineReader.View
             {
                 if (!OfflineModel.Instance.downloadButtonsClicked)
                 {
-                    var x = sender as ListViewItem;
-                    var ex = x.DataContext as ePubMediaItemView;
-                    if (ex != null)
+                    var listItem = sender as ListViewItem;
+                    var itemView = listItem.DataContext as ePubMediaItemView;
+                    if (itemView != null)
                     {
-                        Console.WriteLine("Media Name " + ex);
-                        var item = ex.DataContext as ePubMediaModel;
+                        Console.WriteLine("Media Name " + itemView);
+                        var item = itemView.DataContext as ePubMediaModel;
                         if (OfflineModel.Instance.curVidID != null)
                         {
                             if (item.id != OfflineModel.Instance.curVidID)
                             {
-                                ex.Background = Brushes.Transparent;
+                                itemView.Background = Brushes.Transparent;
                             }
                         }
                     }
@@ -2479,8 +2479,7 @@ namespace WinOfflineReader.View
                     using (FileStream fileStream = File.OpenRead(srtFile))
                     {
                         SubtitlesFormat format = subParser.GetMostLikelyFormat(name);
-                        List<SubtitleItem> items = subParser.ParseStream(fileStream, Encoding.UTF8, format);
-                        return items;
+                        return subParser.ParseStream(fileStream, Encoding.UTF8, format);
                     }
                 }
                 catch (Exception ex)
@@ -2494,8 +2493,7 @@ namespace WinOfflineReader.View
                     using (FileStream fileStream = File.OpenRead(Path.Combine(Path.GetDirectoryName(srtFile), "temp.srt")))
                     {
                         SubtitlesFormat format = subParser.GetMostLikelyFormat("temp.srt");
-                        List<SubtitleItem> items = subParser.ParseStream(fileStream, Encoding.UTF8, format);
-                        return items;
+                        return subParser.ParseStream(fileStream, Encoding.UTF8, format);
                     }
                 }
             }
@@ -2666,16 +2664,16 @@ namespace WinOfflineReader.View
                                                   where playtime >= x.StartTime && playtime <= x.EndTime
                                                   select x;
 
-                                    List<SubtitleItem> sc = new List<SubtitleItem>(Matches);
+                                    List<SubtitleItem> activeCues = new List<SubtitleItem>(Matches);
 
-                                    if (sc.Count > 0)
+                                    if (activeCues.Count > 0)
                                     {
-                                        for (int i = 0; i < sc[0].Lines.Count; i++)
+                                        for (int i = 0; i < activeCues[0].Lines.Count; i++)
                                         {
                                             if (string.IsNullOrEmpty(srtText.Text))
-                                                srtText.Text = srtText.Text + sc[0].Lines[i].ToString();
+                                                srtText.Text = srtText.Text + activeCues[0].Lines[i].ToString();
                                             else
-                                                srtText.Text += Environment.NewLine + sc[0].Lines[i].ToString();
+                                                srtText.Text += Environment.NewLine + activeCues[0].Lines[i].ToString();
 
                                             // This lifts the subtitle above the control bar. In
                                             // full screen with the bar shown, the offset is -(50 +

@@ -154,13 +154,13 @@ namespace WinOfflineReader.View
                     }
                     if (bEndSemicolon)
                     {
-                        string str = input.Substring(item.Index, 1 + endIndex - item.Index);
+                        string entity = input.Substring(item.Index, 1 + endIndex - item.Index);
                         // If the span holds another '&' (as in "&x &amp;" without spaces it would
                         // not, but "&&amp;" does), only the part after the last '&' is removed, so
                         // a bare '&' before it survives and is skipped on the next pass.
-                        string[] arr = str.Split('&');
-                        string str1 = "&" + arr[arr.Count() - 1];
-                        input = input.Replace(str1, " ");
+                        string[] entityParts = entity.Split('&');
+                        string lastEntity = "&" + entityParts[entityParts.Count() - 1];
+                        input = input.Replace(lastEntity, " ");
                         bReplaced = true;
                         // Restart the scan after each replacement; the loop ends only when a full
                         // pass replaces nothing, so input with no "&...;" run costs one pass.
@@ -450,10 +450,10 @@ namespace WinOfflineReader.View
         {
             if (e.Key == Key.Return)
             {
-                ListBox item = sender as ListBox;
-                if (item != null)
+                ListBox resultList = sender as ListBox;
+                if (resultList != null)
                 {
-                    ePubSearchModel model = item.SelectedItem as ePubSearchModel;
+                    ePubSearchModel model = resultList.SelectedItem as ePubSearchModel;
                     if (model != null)
                     {
                         this.GotoChapter(model.SearchIndex, model.source);
@@ -479,8 +479,7 @@ namespace WinOfflineReader.View
             if (firstChar == ".")
             {
                 //Remove .
-                var str = text.Substring(1, text.Length - 1);
-                text = str;
+                text = text.Substring(1, text.Length - 1);
             }
 
             return text;
@@ -499,10 +498,10 @@ namespace WinOfflineReader.View
             {
                 string searchTrem = GetSearchText();
                 // Stop words are matched exactly, with case and after trimming.
-                var ret = Array.FindAll(stopWords, s => s.Equals(searchTrem));
+                var stopWordMatches = Array.FindAll(stopWords, s => s.Equals(searchTrem));
                 if (searchTrem.Length >= 3)
                 {
-                    if (ret.Length == 0)
+                    if (stopWordMatches.Length == 0)
                     {
                         ///Set the LoadingPane visible
                         progressRing.IsActive = true;
@@ -584,8 +583,8 @@ namespace WinOfflineReader.View
 
         private void ListViewItem_GotFocus(object sender, RoutedEventArgs e)
         {
-            ListViewItem t = sender as ListViewItem;
-            if (t != null)
+            ListViewItem listItem = sender as ListViewItem;
+            if (listItem != null)
             {
 
             }
@@ -593,8 +592,8 @@ namespace WinOfflineReader.View
 
         private void ListViewItem_LostFocus(object sender, RoutedEventArgs e)
         {
-            ListViewItem t = sender as ListViewItem;
-            if (t != null)
+            ListViewItem listItem = sender as ListViewItem;
+            if (listItem != null)
             {
 
             }

@@ -969,13 +969,12 @@ namespace WinOfflineReader.View
                         if (floatCalx % (Convert.ToDouble(browserWidth) / 2) == 0)
                         {
                             marginVal = Convert.ToInt32(floatCalx);
-                            int t = (marginVal + ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width) / ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width;
-                            OfflineModel.Instance.gotoPage = t;
-                            BooksDetailsCommand c1 = new BooksDetailsCommand();
+                            OfflineModel.Instance.gotoPage = (marginVal + ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width) / ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width;
+                            BooksDetailsCommand detailsCommand = new BooksDetailsCommand();
 
 
                             OfflineModel.Instance.EPubPageOffset = OfflineModel.Instance.gotoPage;
-                            c1.UpdateLastReadPage(OfflineModel.Instance.EPubPageOffset, OfflineModel.Instance.curEPubChapter);
+                            detailsCommand.UpdateLastReadPage(OfflineModel.Instance.EPubPageOffset, OfflineModel.Instance.curEPubChapter);
 
                             scrollValue = OfflineModel.Instance.gotoPage - 1;
                             gotoPage(OfflineModel.Instance.gotoPage - 1);
@@ -1198,8 +1197,8 @@ namespace WinOfflineReader.View
             }
 
             Console.WriteLine(OfflineModel.Instance.gotoPage);
-            BooksDetailsCommand c = new BooksDetailsCommand();
-            c.UpdateLastReadPage(0, OfflineModel.Instance.curEPubChapter);
+            BooksDetailsCommand detailsCommand = new BooksDetailsCommand();
+            detailsCommand.UpdateLastReadPage(0, OfflineModel.Instance.curEPubChapter);
             dispatcherTimer.Start();
 
 
@@ -1561,10 +1560,10 @@ namespace WinOfflineReader.View
                         {
                             // The element's left edge is turned into a 1-based page number: left =
                             // 2500 with a 1200 px browser gives (2500 + 1200) / 1200 = 3.
-                            int t = (temScrollPos + ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width) / ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width;
+                            int pageNumber = (temScrollPos + ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width) / ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width;
 
-                            OfflineModel.Instance.EPubPageOffset = t;
-                            scrollValue = t;
+                            OfflineModel.Instance.EPubPageOffset = pageNumber;
+                            scrollValue = pageNumber;
                             // The scroll is snapped back to the start of the page that holds the
                             // element: 2500 - 2500 % 1200 = 2400.
                             browser.Window.ScrollTo(temScrollPos - (temScrollPos % browser.Width), 0);
@@ -1657,9 +1656,7 @@ namespace WinOfflineReader.View
                             temScrollPos = Convert.ToInt32(floatVal);
                             try
                             {
-                                int t = (temScrollPos + ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width) / ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width;
-
-                                OfflineModel.Instance.gotoPage = t;
+                                OfflineModel.Instance.gotoPage = (temScrollPos + ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width) / ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width;
                             }
                             catch
                             {
@@ -1684,8 +1681,8 @@ namespace WinOfflineReader.View
                     prevClicked = false;
                     OfflineModel.Instance.gotoPage = 0;
                     OfflineModel.Instance.EPubPageOffset = pages;
-                    BooksDetailsCommand c1 = new BooksDetailsCommand();
-                    c1.UpdateLastReadPage(OfflineModel.Instance.EPubPageOffset, OfflineModel.Instance.curEPubChapter);
+                    BooksDetailsCommand detailsCommand = new BooksDetailsCommand();
+                    detailsCommand.UpdateLastReadPage(OfflineModel.Instance.EPubPageOffset, OfflineModel.Instance.curEPubChapter);
                     lastPage();
                     if (LastPageEvent != null)
                         LastPageEvent();
@@ -1694,9 +1691,9 @@ namespace WinOfflineReader.View
                 // then scrolls to page n.
                 if (OfflineModel.Instance.gotoPage > 0)
                 {
-                    BooksDetailsCommand c1 = new BooksDetailsCommand();
+                    BooksDetailsCommand detailsCommand = new BooksDetailsCommand();
                     OfflineModel.Instance.EPubPageOffset = OfflineModel.Instance.gotoPage;
-                    c1.UpdateLastReadPage(OfflineModel.Instance.EPubPageOffset, OfflineModel.Instance.curEPubChapter);
+                    detailsCommand.UpdateLastReadPage(OfflineModel.Instance.EPubPageOffset, OfflineModel.Instance.curEPubChapter);
                     scrollValue = OfflineModel.Instance.gotoPage - 1;
                     gotoPage(OfflineModel.Instance.gotoPage - 1);
                 }
@@ -1947,15 +1944,15 @@ namespace WinOfflineReader.View
                     {
                         // Page n + 1 starts at n browser widths: with scrollValue 2 and a width of
                         // 1200 the view moves to x = 2400, and scrollValue becomes 3.
-                        double d2 = ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width * (scrollValue);
-                        browser.Window.ScrollTo(Convert.ToInt32(d2), 0);
+                        double scrollX = ((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width * (scrollValue);
+                        browser.Window.ScrollTo(Convert.ToInt32(scrollX), 0);
                         scrollValue++;
 
 
                         // The start and end offsets are fractions of the chapter's scroll width,
                         // clamped at 1. Each page is counted as the browser width plus the margin.
-                        double d3 = (((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width + OfflineModel.Instance.epubMargin) * (scrollValue);
-                        OfflineModel.Instance.startOffset = d3 / ((GeckoDomDocument)(browser.Document)).DocumentElement.ScrollWidth;
+                        double startPosition = (((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width + OfflineModel.Instance.epubMargin) * (scrollValue);
+                        OfflineModel.Instance.startOffset = startPosition / ((GeckoDomDocument)(browser.Document)).DocumentElement.ScrollWidth;
                         if (OfflineModel.Instance.startOffset >= 1)
                         {
                             OfflineModel.Instance.endOffset = 1;
@@ -1963,8 +1960,8 @@ namespace WinOfflineReader.View
                         }
                         else
                         {
-                            double d4 = (((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width + OfflineModel.Instance.epubMargin) * (scrollValue + 1);
-                            OfflineModel.Instance.endOffset = d4 / ((GeckoDomDocument)(browser.Document)).DocumentElement.ScrollWidth;
+                            double endPosition = (((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width + OfflineModel.Instance.epubMargin) * (scrollValue + 1);
+                            OfflineModel.Instance.endOffset = endPosition / ((GeckoDomDocument)(browser.Document)).DocumentElement.ScrollWidth;
                         }
                     }
                 }
@@ -1972,7 +1969,7 @@ namespace WinOfflineReader.View
                 {
                     // Scroll mode adds the fractional offset kept from a paragraph bookmark. The
                     // result is converted to a 32-bit integer.
-                    browser.Window.ScrollTo(0, (int)Convert.ToInt32(browser.Height * (scrollValue + scrollFloatValue)));
+                    browser.Window.ScrollTo(0, Convert.ToInt32(browser.Height * (scrollValue + scrollFloatValue)));
                     scrollValue++;
                 }
                 return false;
@@ -2011,8 +2008,8 @@ namespace WinOfflineReader.View
 
 
 
-                    double d3 = (((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width + OfflineModel.Instance.epubMargin) * (scrollValue - 1);
-                    OfflineModel.Instance.startOffset = d3 / ((GeckoDomDocument)(browser.Document)).DocumentElement.ScrollWidth;
+                    double startPosition = (((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width + OfflineModel.Instance.epubMargin) * (scrollValue - 1);
+                    OfflineModel.Instance.startOffset = startPosition / ((GeckoDomDocument)(browser.Document)).DocumentElement.ScrollWidth;
                     if (OfflineModel.Instance.startOffset >= 1)
                     {
                         OfflineModel.Instance.endOffset = 1;
@@ -2020,8 +2017,8 @@ namespace WinOfflineReader.View
                     }
                     else
                     {
-                        double d4 = (((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width + OfflineModel.Instance.epubMargin) * scrollValue;
-                        OfflineModel.Instance.endOffset = d4 / ((GeckoDomDocument)(browser.Document)).DocumentElement.ScrollWidth;
+                        double endPosition = (((ReaderView)((Offline)System.Windows.Application.Current.MainWindow).ViewGrid.Children[0]).doc.epubsp.browser.Width + OfflineModel.Instance.epubMargin) * scrollValue;
+                        OfflineModel.Instance.endOffset = endPosition / ((GeckoDomDocument)(browser.Document)).DocumentElement.ScrollWidth;
                     }
                 }
                 else
@@ -2471,8 +2468,7 @@ namespace WinOfflineReader.View
                 End = strSource.IndexOf(strEnd, Start);
                 SourceBetween = strSource.Substring(Start, End - Start);
                 Length = End - Start;
-                string str1 = "";
-                return str1;
+                return "";
             }
             else
                 return string.Empty;
@@ -2698,8 +2694,7 @@ namespace WinOfflineReader.View
                     double CalcX = Math.Abs(browser.Document.Body.ClientRects[0].X - 58);
                     double height = browser.Document.Body.OffsetWidth;
                     double percentage = (CalcX / height) * 100;
-                    int page = Convert.ToInt32(pages * (percentage / 100));
-                    return page;
+                    return Convert.ToInt32(pages * (percentage / 100));
                 }
                 else
                 {

@@ -403,7 +403,7 @@ namespace WinOfflineReader.View
                     pdftron.PDF.Bookmark tbookmark = (pdftron.PDF.Bookmark)item.Tag;
                     if (tbookmark.GetTitle().Trim().ToLower() == "contents")
                     {
-                        OfflineModel.Instance.gotoPage = (int)tbookmark.GetAction().GetDest().GetPage().GetIndex();
+                        OfflineModel.Instance.gotoPage = tbookmark.GetAction().GetDest().GetPage().GetIndex();
                         sliderValue = OfflineModel.Instance.gotoPage;
                         break;
                     }
@@ -423,7 +423,7 @@ namespace WinOfflineReader.View
                         {
                             TreeViewItem nextitem = Current_Main.sideView.TOC_Tree.Items[i + 1] as TreeViewItem;
                             pdftron.PDF.Bookmark nexttbookmark = (pdftron.PDF.Bookmark)nextitem.Tag;
-                            OfflineModel.Instance.gotoPage = (int)nexttbookmark.GetAction().GetDest().GetPage().GetIndex();
+                            OfflineModel.Instance.gotoPage = nexttbookmark.GetAction().GetDest().GetPage().GetIndex();
                             sliderValue = OfflineModel.Instance.gotoPage;
                             break;
                         }
@@ -653,9 +653,9 @@ namespace WinOfflineReader.View
         {
             if (e.Key == Key.Return && !String.IsNullOrWhiteSpace(Current_Main.txtbox_pagenum.Text))
             {
-                int num;
-                if (int.TryParse(Current_Main.txtbox_pagenum.Text, out num))
-                    Current_View.SetCurrentPage(num);
+                int pageNumber;
+                if (int.TryParse(Current_Main.txtbox_pagenum.Text, out pageNumber))
+                    Current_View.SetCurrentPage(pageNumber);
             }
         }
 
@@ -663,9 +663,9 @@ namespace WinOfflineReader.View
         {
             if (e.Key == Key.Return && !String.IsNullOrWhiteSpace(Current_Main.txtbox_zoom.Text))
             {
-                int num;
-                if (int.TryParse(Current_Main.txtbox_zoom.Text, out num))
-                    Current_View.SetZoom((double)num / 100);
+                int zoomPercent;
+                if (int.TryParse(Current_Main.txtbox_zoom.Text, out zoomPercent))
+                    Current_View.SetZoom((double)zoomPercent / 100);
             }
         }
 
@@ -769,7 +769,7 @@ namespace WinOfflineReader.View
                     try
                     {
                         Page pg = _pdfdoc.GetPage(Convert.ToInt32(PDFViewModel.Instance.PdfHighlightArrColl[i].PageNo));
-                        var num = pg.GetNumAnnots();
+                        var annotCount = pg.GetNumAnnots();
                         SolidColorBrush HighLightColor = null;
                     // An underline entry gets no brush, so colorPt1 stays null. The underline
                     // annotations made below take no colour.
@@ -814,7 +814,7 @@ namespace WinOfflineReader.View
                             quadRect.y1 = Convert.ToDouble(quads[(j * 8) - 7]);
                             quadRect.y2 = Convert.ToDouble(quads[(j * 8) - 1]);
                             PdfHighlight hignLighter = new PdfHighlight();
-                            num++;
+                            annotCount++;
                             if (PDFViewModel.Instance.PdfHighlightArrColl[i].underline == ColorCode.underline.Value)
                             {
                                 // The tag "highlight#<id>" ties each rebuilt annotation to its
@@ -866,20 +866,20 @@ namespace WinOfflineReader.View
 
                 // Notes are rebuilt the same way as highlights. They also get a second selection
                 // on NextPageNo for the part of the note that carries onto the following page.
-                int add = 0;
-                while (add < PDFViewModel.Instance.PdfNoteArrColl.Count)
+                int noteIndex = 0;
+                while (noteIndex < PDFViewModel.Instance.PdfNoteArrColl.Count)
                 {
                     try
                     {
-                        Page pg = _pdfdoc.GetPage(Convert.ToInt32(PDFViewModel.Instance.PdfNoteArrColl[add].PageNo));
-                        var num = pg.GetNumAnnots();
+                        Page pg = _pdfdoc.GetPage(Convert.ToInt32(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].PageNo));
+                        var annotCount = pg.GetNumAnnots();
                         SolidColorBrush HighLightColor = null;
-                        HighLightColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString(PDFViewModel.Instance.PdfNoteArrColl[add].note_color));
+                        HighLightColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].note_color));
                         ColorPt colorPt1 = new ColorPt(HighLightColor.Color.R / 255.0, HighLightColor.Color.G / 255.0, HighLightColor.Color.B / 255.0);
-                        double x1 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[add].x1);
-                        double x2 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[add].x2);
-                        double y1 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[add].y1);
-                        double y2 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[add].y2);
+                        double x1 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].x1);
+                        double x2 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].x2);
+                        double y1 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].y1);
+                        double y2 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].y2);
 
                         double nx1 = 0;
                         double nx2 = 0;
@@ -890,20 +890,20 @@ namespace WinOfflineReader.View
                         // are kept.
                         try
                         {
-                            if (!String.IsNullOrEmpty(PDFViewModel.Instance.PdfNoteArrColl[add].Page2_X1)) {
-                                nx1 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[add].Page2_X1);
+                            if (!String.IsNullOrEmpty(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].Page2_X1)) {
+                                nx1 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].Page2_X1);
                             }
-                            if (!String.IsNullOrEmpty(PDFViewModel.Instance.PdfNoteArrColl[add].Page2_x2))
+                            if (!String.IsNullOrEmpty(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].Page2_x2))
                             {
-                                nx2 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[add].Page2_x2);
+                                nx2 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].Page2_x2);
                             }
-                            if (!String.IsNullOrEmpty(PDFViewModel.Instance.PdfNoteArrColl[add].Page2_y1))
+                            if (!String.IsNullOrEmpty(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].Page2_y1))
                             {
-                                ny1 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[add].Page2_y1);
+                                ny1 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].Page2_y1);
                             }
-                            if (!String.IsNullOrEmpty(PDFViewModel.Instance.PdfNoteArrColl[add].Page2_y2))
+                            if (!String.IsNullOrEmpty(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].Page2_y2))
                             {
-                                ny2 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[add].Page2_y2);
+                                ny2 = Convert.ToDouble(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].Page2_y2);
                             }
                         }
                         catch (Exception ex)
@@ -912,8 +912,8 @@ namespace WinOfflineReader.View
                         }
                         int pageNumber;
                         int nextpageNumber;
-                        pageNumber = Convert.ToInt32(PDFViewModel.Instance.PdfNoteArrColl[add].PageNo);
-                        nextpageNumber = Convert.ToInt32(PDFViewModel.Instance.PdfNoteArrColl[add].NextPageNo);
+                        pageNumber = Convert.ToInt32(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].PageNo);
+                        nextpageNumber = Convert.ToInt32(PDFViewModel.Instance.PdfNoteArrColl[noteIndex].NextPageNo);
                         Current_View.ClearSelection();
                         if (Current_View.Select(x1, y1, pageNumber, x2, y2, pageNumber))
                         {
@@ -931,14 +931,14 @@ namespace WinOfflineReader.View
                                 quadRect.y1 = Convert.ToDouble(quads[(j * 8) - 7]);
                                 quadRect.y2 = Convert.ToDouble(quads[(j * 8) - 1]);
                                 PdfHighlight hignLighter = new PdfHighlight();
-                                num++;
-                                if (PDFViewModel.Instance.PdfNoteArrColl[add].underline == ColorCode.underline.Value)
+                                annotCount++;
+                                if (PDFViewModel.Instance.PdfNoteArrColl[noteIndex].underline == ColorCode.underline.Value)
                                 {
-                                    pg.AnnotPushBack(hignLighter.CreateUnderLineAnnot(_pdfdoc, quadRect, "note#" + PDFViewModel.Instance.PdfNoteArrColl[add].note_id));
+                                    pg.AnnotPushBack(hignLighter.CreateUnderLineAnnot(_pdfdoc, quadRect, "note#" + PDFViewModel.Instance.PdfNoteArrColl[noteIndex].note_id));
                                 }
                                 else
                                 {
-                                    pg.AnnotPushBack(hignLighter.CreateHighlightAnnot(_pdfdoc, quadRect, colorPt1, "note#" + PDFViewModel.Instance.PdfNoteArrColl[add].note_id));
+                                    pg.AnnotPushBack(hignLighter.CreateHighlightAnnot(_pdfdoc, quadRect, colorPt1, "note#" + PDFViewModel.Instance.PdfNoteArrColl[noteIndex].note_id));
                                 }
                             }
                         }
@@ -965,13 +965,13 @@ namespace WinOfflineReader.View
                                 quadRect.y1 = Convert.ToDouble(quads[(j * 8) - 7]);
                                 quadRect.y2 = Convert.ToDouble(quads[(j * 8) - 1]);
                                 PdfHighlight hignLighter = new PdfHighlight();
-                                if (PDFViewModel.Instance.PdfNoteArrColl[add].underline == ColorCode.underline.Value)
+                                if (PDFViewModel.Instance.PdfNoteArrColl[noteIndex].underline == ColorCode.underline.Value)
                                 {
-                                    nextpg.AnnotPushBack(hignLighter.CreateUnderLineAnnot(_pdfdoc, quadRect, "note#" + PDFViewModel.Instance.PdfNoteArrColl[add].note_id));
+                                    nextpg.AnnotPushBack(hignLighter.CreateUnderLineAnnot(_pdfdoc, quadRect, "note#" + PDFViewModel.Instance.PdfNoteArrColl[noteIndex].note_id));
                                 }
                                 else
                                 {
-                                    nextpg.AnnotPushBack(hignLighter.CreateHighlightAnnot(_pdfdoc, quadRect, colorPt1, "note#" + PDFViewModel.Instance.PdfNoteArrColl[add].note_id));
+                                    nextpg.AnnotPushBack(hignLighter.CreateHighlightAnnot(_pdfdoc, quadRect, colorPt1, "note#" + PDFViewModel.Instance.PdfNoteArrColl[noteIndex].note_id));
                                 }
                             }
                         }
@@ -984,7 +984,7 @@ namespace WinOfflineReader.View
                     catch (Exception ex)
                     {
                     }
-                    add++;
+                    noteIndex++;
                 }
             }
             catch (pdftron.Common.PDFNetException ex)
@@ -1393,7 +1393,7 @@ namespace WinOfflineReader.View
             // Annot_ed is read here even when only annotid was given. A call with a null
             // annotation and an id therefore throws at this point.
             Page page1 = Annot_ed.GetPage();
-            int num = page1.GetNumAnnots();
+            int annotCount = page1.GetNumAnnots();
             List<Annot> UnderlineAnnots = new List<Annot>();
             List<Page> notePages = note == null ? new List<Page> { page1 } : PagesOfRecord(page1, note.PageNo, note.NextPageNo);
             // Matches are collected first and removed afterwards, because removing while indexing
@@ -1444,7 +1444,7 @@ namespace WinOfflineReader.View
             else
                 cmd.action = PDFHighlightEvents.EditHighlight.Value;
             Page page1 = Annot_ed.GetPage();
-            int num = page1.GetNumAnnots();
+            int annotCount = page1.GetNumAnnots();
             List<Annot> HighlightAnnots = new List<Annot>();
             List<Page> highlightPages = highlight == null ? new List<Page> { page1 } : PagesOfRecord(page1, highlight.PageNo, highlight.NextPageNo);
             foreach (Page scanPage in highlightPages)
@@ -1564,9 +1564,9 @@ namespace WinOfflineReader.View
                 string tempdata = "highlight#" + cmd.getLastInsertedID();
                 ColorPt colorPt1 = new ColorPt(HighLightColor.Color.R / 255.0, HighLightColor.Color.G / 255.0, HighLightColor.Color.B / 255.0);
                 Page pg = _pdfdoc.GetPage(cmd.page_no);
-                var num = pg.GetNumAnnots();
+                var annotCount = pg.GetNumAnnots();
 
-                for (int i = 0; i < num; ++i)
+                for (int i = 0; i < annotCount; ++i)
                 {
                     Annot annot1 = pg.GetAnnot(i);
                     if (!(annot1.IsValid() && !annot1.GetFlag(Annot.Flag.e_hidden) && annot1.GetType() != Annot.Type.e_Link && annot1.GetType() != Annot.Type.e_Widget && annot1.GetType() != Annot.Type.e_Popup) || (annot1.GetType() == Annot.Type.e_3D))
@@ -1598,10 +1598,10 @@ namespace WinOfflineReader.View
                 {
 
                     Page pg1 = _pdfdoc.GetPage(cmd.nextpage_no);
-                    num = pg1.GetNumAnnots();
+                    annotCount = pg1.GetNumAnnots();
 
 
-                    for (int i = 0; i < num; ++i)
+                    for (int i = 0; i < annotCount; ++i)
                     {
                         Annot annot1 = pg1.GetAnnot(i);
                         if (!(annot1.IsValid() && !annot1.GetFlag(Annot.Flag.e_hidden) && annot1.GetType() != Annot.Type.e_Link && annot1.GetType() != Annot.Type.e_Widget && annot1.GetType() != Annot.Type.e_Popup) || (annot1.GetType() == Annot.Type.e_3D))
@@ -1673,7 +1673,7 @@ namespace WinOfflineReader.View
                 Page pg = _pdfdoc.GetPage(pgno);
                 if (annot != null)
                 {
-                   int num = annot.GetPage().GetIndex();
+                   int pageIndex = annot.GetPage().GetIndex();
                 }
                 pdftron.PDFNet.Initialize("YOUR_PDFNET_LICENSE_KEY");
                 PdfHighlight hignLighter = new PdfHighlight();
@@ -1715,7 +1715,7 @@ namespace WinOfflineReader.View
                 {
 
                     string[] data = annot.GetContents().Split('#');
-                    int num = annot.GetPage().GetNumAnnots();
+                    int annotCount = annot.GetPage().GetNumAnnots();
 
                     int pageno = annot.GetPage().GetIndex();
                     ObservableCollection<AnnotListToAdd> AnnotToAdd = new ObservableCollection<AnnotListToAdd>();
@@ -1815,9 +1815,9 @@ namespace WinOfflineReader.View
         public void EditHighlight(int pageNo, string[] data, ObservableCollection<AnnotListToAdd> annotlisttoadd, ObservableCollection<AnnotListToRemove> annotlisttoremove, PDFHighlightCommand hcmd, ColorPt highlight_color)
         {
             Page pg = _pdfdoc.GetPage(pageNo);
-            int num = pg.GetNumAnnots();
+            int annotCount = pg.GetNumAnnots();
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < annotCount; ++i)
             {
                 Annot annot = pg.GetAnnot(i);
                 if (!annot.IsValid())
@@ -2066,7 +2066,7 @@ namespace WinOfflineReader.View
 
                 ColorPt colorPt1 = new ColorPt(HighLightColor.Color.R / 255.0, HighLightColor.Color.G / 255.0, HighLightColor.Color.B / 255.0);
                 Page pg = _pdfdoc.GetPage(ncmd.page_no);
-                var num = pg.GetNumAnnots();
+                var annotCount = pg.GetNumAnnots();
 
                 ObservableCollection<AnnotListToAdd> AnnotToAdd = new ObservableCollection<AnnotListToAdd>();
                 ObservableCollection<AnnotListToRemove> AnnotToRemove = new ObservableCollection<AnnotListToRemove>();
@@ -2076,7 +2076,7 @@ namespace WinOfflineReader.View
                 if (annot.GetType() == Annot.Type.e_Underline || note_color == 6)
                 {
 
-                    for (int i = 0; i < num; ++i)
+                    for (int i = 0; i < annotCount; ++i)
                     {
                         Annot annot1 = pg.GetAnnot(i);
                         if (!(annot1.IsValid() && !annot1.GetFlag(Annot.Flag.e_hidden) && annot1.GetType() != Annot.Type.e_Link && annot1.GetType() != Annot.Type.e_Widget && annot1.GetType() != Annot.Type.e_Popup) || (annot1.GetType() == Annot.Type.e_3D))
@@ -2128,7 +2128,7 @@ namespace WinOfflineReader.View
                 }
                 else
                 {
-                    for (int i = 0; i < num; ++i)
+                    for (int i = 0; i < annotCount; ++i)
                     {
                         Annot annot1 = pg.GetAnnot(i);
                         if (!(annot1.IsValid() && !annot1.GetFlag(Annot.Flag.e_hidden) && annot1.GetType() != Annot.Type.e_Link && annot1.GetType() != Annot.Type.e_Widget && annot1.GetType() != Annot.Type.e_Popup) || (annot1.GetType() == Annot.Type.e_3D))
@@ -2262,7 +2262,7 @@ namespace WinOfflineReader.View
                 {
 
                     string[] data = annot.GetContents().Split('#');
-                    int num = annot.GetPage().GetNumAnnots();
+                    int annotCount = annot.GetPage().GetNumAnnots();
 
 
                     ObservableCollection<AnnotListToAdd> AnnotToAdd = new ObservableCollection<AnnotListToAdd>();
@@ -2357,9 +2357,9 @@ namespace WinOfflineReader.View
         public void EditNote(int pageNo,string[] data, ObservableCollection<AnnotListToAdd> annotlisttoadd, ObservableCollection<AnnotListToRemove> annotlisttoremove, PDFNoteCommand NCmd, ColorPt highlight_color)
         {
             Page pg = _pdfdoc.GetPage(pageNo);
-            int num = pg.GetNumAnnots();
+            int annotCount = pg.GetNumAnnots();
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < annotCount; ++i)
             {
                 Annot annot = pg.GetAnnot(i);
                 if (!annot.IsValid())
@@ -3505,8 +3505,7 @@ namespace WinOfflineReader.View
         }
         public string getCopyText(int PageNo)
         {
-            string CopyText = Current_View.GetSelection(PageNo).GetAsUnicode();
-            return CopyText;
+            return Current_View.GetSelection(PageNo).GetAsUnicode();
         }
 
         void LastreadInsightCall()
