@@ -547,8 +547,8 @@ namespace WinOfflineReader.View
                 annotEdit = true;
                 annotType = "note";
 
-                bt = sender as Button;
-                PDFNoteModel noteModel = (PDFNoteModel)bt.Tag;
+                clickedNoteButton = sender as Button;
+                PDFNoteModel noteModel = (PDFNoteModel)clickedNoteButton.Tag;
                 annotid = noteModel.note_id;
                 PDFNoteCommand noteCommand = new PDFNoteCommand();
               
@@ -587,7 +587,7 @@ namespace WinOfflineReader.View
                     // In facing modes, an icon on the right half of the screen opens the editor on
                     // the right half, starting at the screen centre. Any other icon opens it
                     // immediately to the left of the centre, so the editor sits beside the spread.
-                    if (Convert.ToDouble(bt.Margin.Left) > SystemParameters.PrimaryScreenWidth / 2)
+                    if (Convert.ToDouble(clickedNoteButton.Margin.Left) > SystemParameters.PrimaryScreenWidth / 2)
                     {
                         gridNote.Margin = new Thickness(SystemParameters.PrimaryScreenWidth / 2, SystemParameters.PrimaryScreenHeight / 2 - (gridNote.Height / 2), 0, 0);
                     }

@@ -35,7 +35,7 @@ namespace WinOfflineReader.View
         }
         bool dragged = false;
         TimeSpan clicktime;
-        Button bt;
+        Button clickedNoteButton;
         private PDFViewWPF.Selection _currentSearchSelection;
         bool overlapped = false;
         bool popoutClicked = false;
