@@ -1393,7 +1393,6 @@ namespace WinOfflineReader.View
             // Annot_ed is read here even when only annotid was given. A call with a null
             // annotation and an id therefore throws at this point.
             Page page1 = Annot_ed.GetPage();
-            int annotCount = page1.GetNumAnnots();
             List<Annot> UnderlineAnnots = new List<Annot>();
             List<Page> notePages = note == null ? new List<Page> { page1 } : PagesOfRecord(page1, note.PageNo, note.NextPageNo);
             // Matches are collected first and removed afterwards, because removing while indexing
@@ -1444,7 +1443,6 @@ namespace WinOfflineReader.View
             else
                 cmd.action = PDFHighlightEvents.EditHighlight.Value;
             Page page1 = Annot_ed.GetPage();
-            int annotCount = page1.GetNumAnnots();
             List<Annot> HighlightAnnots = new List<Annot>();
             List<Page> highlightPages = highlight == null ? new List<Page> { page1 } : PagesOfRecord(page1, highlight.PageNo, highlight.NextPageNo);
             foreach (Page scanPage in highlightPages)
