@@ -180,6 +180,8 @@ namespace WinOfflineReader.Epub
                     }
                     else
                     {
+                        // An entry that matches no spine item gets no OPF id.
+                        opfId = string.Empty;
                         for (int i = 0; i < EPUBModel.Instance.Spine.Count; i++)
                         {
                             // The match compares the full src, fragment included, with rawSource;
