@@ -281,7 +281,7 @@ namespace WinOfflineReader.Epub
             try
             {
                 string destFolder = "";
-                if (EPUBModel.Instance.HtmlImages.Count > 0)
+                if (EPUBModel.Instance.HtmlImages.Count > 0 || EPUBModel.Instance.enhAssestsList?.Count > 0)
                 {
                     for (int i = 0; i < EPUBModel.Instance.HtmlImages.Count; i++)
                     {
