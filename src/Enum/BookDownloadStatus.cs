@@ -3,7 +3,7 @@ namespace WinOfflineReader.Enum
     /// <summary>
     /// Download states, stored in ioffline_site_user_book.download_status and held on book and video
     /// models. OFFLINE is the "Offline" that ePubMediaCommand gives downloaded videos; REMOVED is the
-    /// 'removed' the shelf count leaves out.
+    /// 'removed' an expired copy-protected book is given.
     /// </summary>
     public class BookDownloadStatus
     {
