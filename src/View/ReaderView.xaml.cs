@@ -1660,7 +1660,7 @@ namespace WinOfflineReader.View
                 {
                     if (navPoint.OpfId != "")
                     {
-                        int id = ePubChapterTitle.Instance.getChapterNumber(navPoint.OpfId);
+                        chapterNo = ePubChapterTitle.Instance.getChapterNumber(navPoint.OpfId);
                     }
                     // fromToc tells the view this navigation came from the TOC; slider drags reset
                     // it.
@@ -1668,7 +1668,8 @@ namespace WinOfflineReader.View
                 #region backtobookmark
                     if (!OfflineModel.Instance.epubSwipeMode)
                     {
-                        // chapterNo here is the value last set from the vertical slider.
+                        // chapterNo here is the picked entry's chapter; an entry with no OPF id
+                        // keeps the last value.
                         if (rbottombar.pageSlider != null)
                             rbottombar.pageSlider.Value = chapterNo - 1;
                         if (chapterNo.ToString() != rbottombar.TxtChapterOf)
@@ -1732,6 +1733,7 @@ namespace WinOfflineReader.View
             {
                 List<string> chap = new List<string>();
                 chap.Add(opfId);
+                ReaderViewModel.Instance.Chpaters = new Dictionary<string, List<string>>();
                 ReaderViewModel.Instance.Chpaters.Add(dams_id, chap);
                 res = 1;
             }
