@@ -530,6 +530,7 @@ namespace WinOfflineReader.View
             {
                 List<string> init_list = new List<string>();
                 init_list.Add(chapterTitle);
+                ReaderViewModel.Instance.Chpaters = new Dictionary<string, List<string>>();
                 ReaderViewModel.Instance.Chpaters.Add(dams_id, init_list);
                 chapter_count = 1;
             }
