@@ -191,7 +191,7 @@ namespace WinOfflineReader.View
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
             // Stops on the first tick, so each timer runs the query once.
-            dispatcherTimer.Stop();
+            ((DispatcherTimer)sender).Stop();
             DBQueryManager.Instance.bsGetSearchAllBooks();
             Console.WriteLine("Its Called . bsGetSearchAllBooks");
         }
