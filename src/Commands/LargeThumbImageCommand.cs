@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data;
 using System.Linq;
 using System.Windows;
@@ -19,12 +20,11 @@ namespace WinOfflineReader.Commands
     class LargeThumbImageCommand : AbstractCommand
     {
         public RoutedEventArgs RoutedEventArgs { get; set; }
-        private SyncBookShelfParser response;
         /// <summary>
-        /// These fields are shared by every account in the loop. The response handler reads siteId
-        /// and userId after the loop has moved on, so they hold the last account's values.
+        /// These fields are shared by every account in the loop. The response handler and the
+        /// worker take the account's ids from pendingAccounts instead.
         /// </summary>
-        int leng = 0, records;
+        int leng = 0;
         string userId = "";
         string siteURL = "";
         String coverTypt = "";
@@ -33,7 +33,11 @@ namespace WinOfflineReader.Commands
         /// Always "0", so the server is asked for the whole shelf.
         /// </summary>
         String lastUpdate = "0";
-        Boolean resReceived = false;
+        /// <summary>
+        /// The ids of each request sent, in order. The reply carries no account, so each reply
+        /// takes the oldest account still waiting.
+        /// </summary>
+        ConcurrentQueue<(long siteId, string userId)> pendingAccounts = new ConcurrentQueue<(long siteId, string userId)>();
         public override void execute()
         {
             DataTable coverTypeDT = DBQueryManager.Instance.getCoverType();
@@ -54,9 +58,6 @@ namespace WinOfflineReader.Commands
         {
             try
             {
-                // Reset for each request. Since one instance handles all accounts, a later account
-                // can reset the flag before an earlier response arrives.
-                resReceived = false;
                 StringBuilder endPointUrl = new StringBuilder();
                 endPointUrl.Append(site_url);
 
@@ -78,6 +79,9 @@ namespace WinOfflineReader.Commands
                     endPointUrl.Append("mybookshelf");
                 }
                 String[] syncBookshelfPara = { user_id.ToString(), WinOfflineReader.ViewModel.ReaderViewModel.Instance.physicalKey, "en_IN", "1", lastUpdate };
+                pendingAccounts.Enqueue((site_id, user_id));
+                // One subscription for all accounts, so each reply is handled once.
+                RESTService.Instance.SyncCompletedEvent -= Instance_SyncCompletedEvent;
                 RESTService.Instance.SyncCompletedEvent += Instance_SyncCompletedEvent;
                 RESTService.Instance.HttpPostSyncBookshelf(endPointUrl.ToString(), APIsConstants.APIsSyncBookShelfParaName, syncBookshelfPara);
             }
@@ -91,9 +95,8 @@ namespace WinOfflineReader.Commands
         {
             try
             { 
-                // The handler is never detached, so later responses are ignored only through this
-                // flag.
-                if (resReceived==false)
+                // The handler is never detached; a reply with no account waiting is ignored.
+                if (pendingAccounts.TryDequeue(out var account))
                 {
                     if (res.S == "1")
                     {
@@ -101,17 +104,17 @@ namespace WinOfflineReader.Commands
                         // caught below, without any completion or error being raised.
                         if (string.IsNullOrEmpty(res.Data[0].LargeImageURL) || res.Data[0].LargeImageURL == "" || res.Data[0].LargeImageURL == null)
                         {
-                            notifyComplete(this, RoutedEventArgs);
+                            if (pendingAccounts.IsEmpty)
+                                notifyComplete(this, RoutedEventArgs);
                         }
                         else
                         {
-                            this.response = res;
                             // TotalRecords is used as the loop bound, capped at the number of
                             // items returned in Data.
-                            records = Math.Min(Convert.ToInt32(response.TotalRecords), response.Data.Count());
+                            int records = Math.Min(Convert.ToInt32(res.TotalRecords), res.Data.Count());
                             BackgroundWorker backgroundworker = new BackgroundWorker();
                             backgroundworker.WorkerReportsProgress = true;
-                            backgroundworker.DoWork += worker_DoWork;
+                            backgroundworker.DoWork += (s, args) => worker_DoWork(res, records, account.siteId, account.userId);
                             backgroundworker.RunWorkerCompleted += worker_RunWorkerCompleted;
                             backgroundworker.RunWorkerAsync();
                         }
@@ -120,7 +123,6 @@ namespace WinOfflineReader.Commands
                     {
                         notifyError(res.E);
                     }
-                    resReceived = true;
                 }
             }
             catch (Exception e)
@@ -131,12 +133,14 @@ namespace WinOfflineReader.Commands
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Completion is raised on the UI thread, because the worker completes on the thread
-            // that started it, and that thread may not be the dispatcher.
+            // that started it, and that thread may not be the dispatcher. It is raised once, when
+            // no account is still waiting for its reply.
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
             {
                 try
                 {
-                    notifyComplete(this, RoutedEventArgs);
+                    if (pendingAccounts.IsEmpty)
+                        notifyComplete(this, RoutedEventArgs);
                 }
                 catch (Exception ex)
                 {
@@ -144,7 +148,7 @@ namespace WinOfflineReader.Commands
                 }
            }));
         }
-        private void worker_DoWork(object sender, DoWorkEventArgs e)
+        private void worker_DoWork(SyncBookShelfParser response, int records, long siteId, string userId)
         {
             for (int i = 0; i < records; i++)
             {
