@@ -28,8 +28,8 @@ namespace WinOfflineReader.Commands
         {
             BookmarkCommand bookmarkCommand = new BookmarkCommand();
             bookmarkCommand.action = BookmarkEvent.GETALLBOOKMARK.Value;
-            // The next step is chained on the completion event; the error handlers are empty, so a
-            // failure stops the chain without a completion event.
+            // The next step is chained on the completion event; a failure stops the chain and is
+            // passed on through ErrorEvent.
             bookmarkCommand.CompleteEvent += new AbstractCommand.Complete(bookmarkCommand_CompleteEvent);
             bookmarkCommand.ErrorEvent += new AbstractCommand.Error(bookmarkCommand_ErrorEvent);
             bookmarkCommand.execute();
@@ -57,6 +57,7 @@ namespace WinOfflineReader.Commands
         }
         private void bookmarkCommand_ErrorEvent(string msg)
         {
+            notifyError(msg);
         }
 
         private void bookmarkCommand_CompleteEvent(object sender, EventArgs e)
@@ -71,6 +72,7 @@ namespace WinOfflineReader.Commands
 
         private void saveHighlightCommand_ErrorEvent(string msg)
         {
+            notifyError(msg);
         }
 
         private void saveHighlightCommand_CompleteEvent(object sender, EventArgs e)
