@@ -94,10 +94,15 @@ namespace WinOfflineReader.Commands
                     }
                     else
                     {
-                        // A replayed event is removed from storage only after Kinesis accepts it.
+                        // A replayed event is removed from storage only after Kinesis accepts it;
+                        // a new event completes here.
                         if (insight.SeverSynced == ScholarInsightType.OFFLINE_SYNC.Value)
                         {
                             DBQueryManager.Instance.deleteScholarOfflineInsightRecord(insight.EventTime);
+                        }
+                        else
+                        {
+                            notifyComplete(this, RoutedEventArgs);
                         }
                     }
                     System.Console.WriteLine("Successfully sent record to Kinesis. Sequence number: {0}", response.SequenceNumber);
