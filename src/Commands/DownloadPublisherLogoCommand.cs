@@ -61,7 +61,9 @@ namespace WinOfflineReader.Commands
 
         private void DownloadPublisherLogoImageCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            DBQueryManager.Instance.bsDownloadPublisherLogoImageCompleted(pubLogo, site_id.ToString());
+            // Only a finished download records the file name; a failed one leaves the URL.
+            if (e.Error == null)
+                DBQueryManager.Instance.bsDownloadPublisherLogoImageCompleted(pubLogo, site_id.ToString());
         }
                 
     }
