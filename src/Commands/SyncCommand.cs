@@ -187,6 +187,9 @@ namespace WinOfflineReader.Commands
                             DeleteBookmarks(epubBookmarkIdList);
 
 
+                            // Stays true only while the server confirms each insert and update below.
+                            bool uploaded = true;
+
                             // With false this fetches annotations created offline, which are sent
                             // as inserts. The call with true further down fetches edited ones,
                             // which are sent as updates keyed by their server id.
@@ -198,7 +201,7 @@ namespace WinOfflineReader.Commands
                                 foreach (Json.RootObject item in jsonObjectEpubAnnotations)
                                 {
                                     String epubAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(item);
-                                    RESTService.Instance.SyncAnnotationsData(epubAnnotationJson);
+                                    uploaded &= RESTService.Instance.SyncAnnotationsData(epubAnnotationJson);
                                 }
                             }
 
@@ -213,7 +216,7 @@ namespace WinOfflineReader.Commands
                                 foreach (Utils.PdfBookMarkObject item in jsonObjectofPdfBookmark)
                                 {
                                     var pdfBookmarkJson = Newtonsoft.Json.JsonConvert.SerializeObject(item);
-                                    RESTService.Instance.InsertBookmarkData(pdfBookmarkJson);
+                                    uploaded &= RESTService.Instance.InsertBookmarkData(pdfBookmarkJson);
 
                                 }
 
@@ -227,7 +230,7 @@ namespace WinOfflineReader.Commands
                                 foreach (Model.EpubBookmarkRoot item in jsonObjectofEpubBookmark)
                                 {
                                     var pdfBookmarkJson = Newtonsoft.Json.JsonConvert.SerializeObject(item);
-                                    RESTService.Instance.InsertBookmarkData(pdfBookmarkJson);
+                                    uploaded &= RESTService.Instance.InsertBookmarkData(pdfBookmarkJson);
 
                                 }
                             }
@@ -242,7 +245,7 @@ namespace WinOfflineReader.Commands
                                     // the note argument stays null.
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.X1, item.Y2, "", "H", highlightModel: item);
                                     var pdfHighlightAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
-                                    RESTService.Instance.SyncAnnotationsData(pdfHighlightAnnotationJson);
+                                    uploaded &= RESTService.Instance.SyncAnnotationsData(pdfHighlightAnnotationJson);
                                 }
                             }
 
@@ -258,7 +261,7 @@ namespace WinOfflineReader.Commands
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.x1, item.y2, item.note_description, "N", noteModel: item);
                                     var pdfNoteAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
                                     Console.WriteLine("pdf Notes :"+ pdfNoteAnnotationJson);
-                                    RESTService.Instance.SyncAnnotationsData(pdfNoteAnnotationJson);
+                                    uploaded &= RESTService.Instance.SyncAnnotationsData(pdfNoteAnnotationJson);
 
                                 }
                             }
@@ -275,7 +278,7 @@ namespace WinOfflineReader.Commands
                                     // The server id is read from the mapped object, which copies
                                     // serverSaveHighlightId. An updated record therefore has to
                                     // carry a server id, or the update has no target.
-                                    RESTService.Instance.UpdateAnnotationDataToServer(epubAnnotationJson, item.Highlight.Id);
+                                    uploaded &= RESTService.Instance.UpdateAnnotationDataToServer(epubAnnotationJson, item.Highlight.Id);
                                 }
                             }
 
@@ -290,7 +293,7 @@ namespace WinOfflineReader.Commands
                                     Console.WriteLine("Offline PDF Data pdfUpdatedHighlights::" + pdfHighlightAnnotationJson);
                                     // For PDF updates the id comes from serverhighlightid on the
                                     // model, which the mapper puts into highlight.id.
-                                    RESTService.Instance.UpdateAnnotationDataToServer(pdfHighlightAnnotationJson, jsonObject.highlight.id);
+                                    uploaded &= RESTService.Instance.UpdateAnnotationDataToServer(pdfHighlightAnnotationJson, jsonObject.highlight.id);
                                 }
                             }
 
@@ -305,13 +308,17 @@ namespace WinOfflineReader.Commands
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.x1, item.y2, item.note_description, "N", null, item);
                                     var pdfNoteAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
                                     Console.WriteLine("PDF Post Data Json Object ::" + pdfNoteAnnotationJson);
-                                    RESTService.Instance.UpdateAnnotationDataToServer(pdfNoteAnnotationJson, jsonObject.highlight.id);
+                                    uploaded &= RESTService.Instance.UpdateAnnotationDataToServer(pdfNoteAnnotationJson, jsonObject.highlight.id);
                                 }
                             }
 
                             // The local annotation and bookmark tables for this user are emptied
-                            // only after every upload request has been issued. The server copies
-                            // fetched next become the new local state.
+                            // only after the server has confirmed every upload. The server copies
+                            // fetched next become the new local state. If an upload failed, the
+                            // offline rows are kept for the next sync and nothing is fetched over
+                            // them.
+                            if (!uploaded)
+                                break;
                             DBQueryManager.Instance.DeleteAllEpubAnnotations(uid);
                             DBQueryManager.Instance.DeleteAllPdfAnnotations(uid);
                             DBQueryManager.Instance.DeleteAllPdfBookmarks(uid);

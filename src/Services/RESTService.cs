@@ -323,10 +323,34 @@ namespace WinOfflineReader.Services
             }
         }
 
+        /// <summary>
+        /// Ends a request begun with BeginGetResponse. An HTTP error status such as 401 or 500, or a
+        /// lost connection, makes EndGetResponse throw on the pool thread, where nothing catches it;
+        /// here the error response is closed and null returned, and each finisher reports a failed
+        /// reply to its subscribers.
+        /// </summary>
+        private HttpWebResponse EndResponse(IAsyncResult result)
+        {
+            try
+            {
+                return (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse;
+            }
+            catch (WebException ex)
+            {
+                if (ex.Response != null) ex.Response.Close();
+                return null;
+            }
+        }
+
         private void FinishUserInfoRequest(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != UserInfoCompletedEvent) UserInfoCompletedEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -491,8 +515,20 @@ namespace WinOfflineReader.Services
 
         private void FinishWebAuthRequest(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (OfflineModel.Instance.publisher_branding == Resources.BRIVILIO && OfflineModel.Instance.Login)
+                    {
+                        if (null != AuthCompletedEvent_BRIVILIO) AuthCompletedEvent_BRIVILIO(null);
+                    }
+                    else
+                    {
+                        if (null != AuthCompletedEvent) AuthCompletedEvent(null);
+                    }
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -546,8 +582,13 @@ namespace WinOfflineReader.Services
         }
         private void FinishWebSyncRequest(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncCompletedEvent) SyncCompletedEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -572,8 +613,14 @@ namespace WinOfflineReader.Services
 
         private void FinishTokenRequest(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                // A failed refresh raises nothing, as HttpTokenAPI's catch does: the subscriber
+                // takes no null reply.
+                if (response == null)
+                {
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -597,8 +644,13 @@ namespace WinOfflineReader.Services
 
         private void FinishWebResetpasswordRequest(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != ResetPasswordCompletedEvent_BRIVILIO) ResetPasswordCompletedEvent_BRIVILIO(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -859,8 +911,13 @@ namespace WinOfflineReader.Services
 
         private void epubofflineNoteResponse(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncEpubOfflineNoteEvent) SyncEpubOfflineNoteEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -881,8 +938,13 @@ namespace WinOfflineReader.Services
 
         private void epubBookmarkResponse(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncEpubOfflineBookmarkEvent) SyncEpubOfflineBookmarkEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -926,8 +988,6 @@ namespace WinOfflineReader.Services
                     char c = '"';
 
                     finalStr.Append(c.ToString() + "insertRecord" + c.ToString() +":[");
-                    PDFSyncHighlightList[0].dataStatus = SyncdataStatus.OFF.Value;
-                    PDFSyncHighlightList[1].dataStatus = SyncdataStatus.OFF.Value;
                     var PDFSyncHighlightSelectedToInsert = from x in PDFSyncHighlightList
                                                          where x.dataStatus == SyncdataStatus.OFF.Value
                                                             select x;
@@ -1120,8 +1180,13 @@ namespace WinOfflineReader.Services
         }
         private void PDFOfflineSyncCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncPDFofflineNoteEvent) SyncPDFofflineNoteEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -1142,8 +1207,13 @@ namespace WinOfflineReader.Services
         }
         private void SyncAddCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncPDFBookmarkEvent) SyncPDFBookmarkEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -1309,8 +1379,13 @@ namespace WinOfflineReader.Services
 
         private void SyncHighlightCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncPDFHighlightEvent) SyncPDFHighlightEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -1404,8 +1479,13 @@ namespace WinOfflineReader.Services
         
         private void SyncEpubBookmarkCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncEPUBBookmarkEvent) SyncEPUBBookmarkEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -1499,8 +1579,13 @@ namespace WinOfflineReader.Services
         
         private void SyncepubNoteCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncEPUBNoteEvent) SyncEPUBNoteEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -1594,8 +1679,13 @@ namespace WinOfflineReader.Services
         
         private void SyncNoteCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncPDFNoteEvent) SyncPDFNoteEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -1615,8 +1705,13 @@ namespace WinOfflineReader.Services
         }
         private void SyncCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncPDFBookmarkCompletedEvent) SyncPDFBookmarkCompletedEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -1718,8 +1813,13 @@ namespace WinOfflineReader.Services
 
         private void SiteConfigurationCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SiteConfigurationResponseEvent) SiteConfigurationResponseEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -2241,8 +2341,13 @@ namespace WinOfflineReader.Services
 
         private void BookDownloadResponseCompleted(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != BookDownloadResponseEvent) BookDownloadResponseEvent(new DownloadBookParser() { S = "0", E = Resources.Error });
+                    return;
+                }
                 DataContractJsonSerializer mydataContractJsonSerializer = new DataContractJsonSerializer(typeof(DownloadBookParser));
                 object ob = mydataContractJsonSerializer.ReadObject(response.GetResponseStream());
                 DownloadBookParser downloadResult = ob as DownloadBookParser;
@@ -2739,8 +2844,13 @@ namespace WinOfflineReader.Services
 
         private void FinishWebSyncInstRequest(IAsyncResult result)
         {
-            using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+            using (HttpWebResponse response = EndResponse(result))
             {
+                if (response == null)
+                {
+                    if (null != SyncInstCompletedEvent) SyncInstCompletedEvent(null);
+                    return;
+                }
                 StreamReader sr = new StreamReader(response.GetResponseStream());
                 string responseJson = sr.ReadToEnd();
 
@@ -2806,7 +2916,7 @@ namespace WinOfflineReader.Services
             }
         }
 
-        public void SyncAnnotationsData(string serializedData)
+        public bool SyncAnnotationsData(string serializedData)
         {
             while (true)
             {
@@ -2833,6 +2943,7 @@ namespace WinOfflineReader.Services
                         requestStream.Write(bytePost, 0, bytePost.Length);
                     }
                     request.GetResponse().Close();
+                    return true;
 
                 }
 
@@ -2861,6 +2972,7 @@ namespace WinOfflineReader.Services
                 }
                 break;
             }
+            return false;
         }
 
         public void DeleteAnnotationsFromServer(int serverId)
@@ -2891,7 +3003,7 @@ namespace WinOfflineReader.Services
             }
         }
 
-        public void UpdateAnnotationDataToServer(String epubHighlightData,int serverId)
+        public bool UpdateAnnotationDataToServer(String epubHighlightData,int serverId)
         {
             try
             {
@@ -2917,6 +3029,7 @@ namespace WinOfflineReader.Services
                     requestStream.Write(bytePost, 0, bytePost.Length);
                 }
                 request.GetResponse().Close();
+                return true;
 
             }
 
@@ -2924,6 +3037,7 @@ namespace WinOfflineReader.Services
             {
                 System.Console.WriteLine("Error In UpdateAnnotationDataToServer::" + ex.ToString());
             }
+            return false;
         }
         public void FetchBookmarkData(string url, int pageNumber)
         {
@@ -2991,7 +3105,7 @@ namespace WinOfflineReader.Services
             }
         }
 
-        public void InsertBookmarkData(string data)
+        public bool InsertBookmarkData(string data)
         {
             while (true)
             {
@@ -3018,6 +3132,7 @@ namespace WinOfflineReader.Services
                         requestStream.Write(bytePost, 0, bytePost.Length);
                     }
                     request.GetResponse().Close();
+                    return true;
 
                 }
 
@@ -3046,6 +3161,7 @@ namespace WinOfflineReader.Services
                 }
                 break;
             }
+            return false;
         }
 
         internal PreEntitlementParser HttpGetPreEntitlement(string endPointUrl, String paramz)

@@ -1,9 +1,14 @@
 // Job: sync annotations (highlights, notes and bookmarks posted and pulled back, XFDF read as SyncCommand reads it).
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using WinOfflineReader.Json;
 using WinOfflineReader.Model;
+using WinOfflineReader.Services;
 using WinOfflineReader.Utils;
 using Xunit;
 
@@ -122,6 +127,52 @@ namespace WinOfflineReader.Tests
             JToken pulledNote = JArray.Parse(pdfPull.Data.insertRecord.ToString())[0];
             Assert.Equal("40", pulledNote["noteXcoordinate"].ToString());
             Assert.Equal("500", pulledNote["noteYcoordinate"].ToString());
+        }
+
+        // PDFOfflineSyncBookmark hands the server's reply to SyncAddCompleted on a pool thread, and
+        // syncOfflineBookmarkCompleted reports a null reply as an error. PDFOfflineSyncBookmark
+        // itself reads OfflineModel, so the finisher is called here with the ended request.
+        [Fact]
+        public void ServerErrorOnABookmarkPushComesBackAsAFailedReply()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var server = new Thread(() =>
+            {
+                try
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    context.Response.StatusCode = 500;
+                    context.Response.Close();
+                }
+                catch (Exception) { }
+            }) { IsBackground = true };
+            server.Start();
+
+            var service = new RESTService();
+            bool raised = false;
+            SyncPDFBookmarkResponseParser reply = new SyncPDFBookmarkResponseParser();
+            service.SyncPDFBookmarkEvent += r => { raised = true; reply = r; };
+            try
+            {
+                var request = (HttpWebRequest)WebRequest.Create(url + "webcall/syncofflineuserbookmarks");
+                IAsyncResult ended = request.BeginGetResponse(null, request);
+                ended.AsyncWaitHandle.WaitOne(5000);
+                typeof(RESTService).GetMethod("SyncAddCompleted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { ended });
+            }
+            finally
+            {
+                listener.Close();
+                server.Join(5000);
+            }
+
+            Assert.True(raised);
+            Assert.Null(reply);
         }
     }
 }
