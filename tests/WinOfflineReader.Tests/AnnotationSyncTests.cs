@@ -1,7 +1,6 @@
 // Job: sync annotations (highlights, notes and bookmarks posted and pulled back, XFDF read as SyncCommand reads it).
 using System;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json;
@@ -135,24 +134,7 @@ namespace WinOfflineReader.Tests
         [Fact]
         public void ServerErrorOnABookmarkPushComesBackAsAFailedReply()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            var server = new Thread(() =>
-            {
-                try
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    context.Response.StatusCode = 500;
-                    context.Response.Close();
-                }
-                catch (Exception) { }
-            }) { IsBackground = true };
-            server.Start();
+            var listener = TokenLoginTests.ServeOnce(HttpStatusCode.InternalServerError, "", out string url, out Thread server);
 
             var service = new RESTService();
             bool raised = false;

@@ -95,27 +95,7 @@ namespace WinOfflineReader.Tests
         // Serves one reply on 127.0.0.1 and returns what HttpGetToken raised for it.
         static AuthResponse_ScholarJParser FetchToken(HttpStatusCode status, string body)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            var server = new Thread(() =>
-            {
-                try
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    byte[] bytes = Encoding.UTF8.GetBytes(body);
-                    context.Response.StatusCode = (int)status;
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-                catch (Exception) { }
-            }) { IsBackground = true };
-            server.Start();
+            var listener = ServeOnce(status, body, out string url, out Thread server);
 
             AuthResponse_ScholarJParser reply = null;
             RESTService.GetTokenCompletedEvent_Scholar handler = r => reply = r;
@@ -131,6 +111,33 @@ namespace WinOfflineReader.Tests
                 server.Join(5000);
             }
             return reply;
+        }
+
+        // Answers one request on a free port of 127.0.0.1 with the status and body; url is the listener's root.
+        internal static HttpListener ServeOnce(HttpStatusCode status, string body, out string url, out Thread server)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            url = "http://127.0.0.1:" + port + "/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            server = new Thread(() =>
+            {
+                try
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    byte[] bytes = Encoding.UTF8.GetBytes(body);
+                    context.Response.StatusCode = (int)status;
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+                catch (Exception) { }
+            }) { IsBackground = true };
+            server.Start();
+            return listener;
         }
     }
 }
