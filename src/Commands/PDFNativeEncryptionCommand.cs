@@ -99,6 +99,8 @@ namespace WinOfflineReader.Commands
                     doc.SetSecurityHandler(newHandler);
 
                     doc.Save(save_path, default(SDFDoc.SaveOptions));
+                    // Closed first, so the source file is free to be overwritten.
+                    doc.Close();
 
                     if (System.IO.File.Exists(save_path))
                     {
@@ -106,7 +108,6 @@ namespace WinOfflineReader.Commands
                         // failed save leaves the source book in place.
                         System.IO.File.Copy(save_path, path, true);
                     }
-                    doc.Close();
                     System.IO.File.Delete(save_path);
                 }
             }

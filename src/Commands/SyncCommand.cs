@@ -212,6 +212,8 @@ namespace WinOfflineReader.Commands
                             if (pdfOfflineBookmarklist != null && pdfOfflineBookmarklist.Count > 0)
                             {
                                 var jsonObjectofPdfBookmark = MapPdfBookmarkData(pdfOfflineBookmarklist);
+                                // A bookmark left unmapped is not uploaded, so the local rows are kept.
+                                uploaded &= jsonObjectofPdfBookmark.Count == pdfOfflineBookmarklist.Count;
 
                                 foreach (Utils.PdfBookMarkObject item in jsonObjectofPdfBookmark)
                                 {
@@ -226,6 +228,7 @@ namespace WinOfflineReader.Commands
                             if (epubBookmarklist != null && epubBookmarklist.Count > 0)
                             {
                                 var jsonObjectofEpubBookmark = MapEpubBookmarkData(epubBookmarklist);
+                                uploaded &= jsonObjectofEpubBookmark.Count == epubBookmarklist.Count;
 
                                 foreach (Model.EpubBookmarkRoot item in jsonObjectofEpubBookmark)
                                 {
@@ -245,7 +248,7 @@ namespace WinOfflineReader.Commands
                                     // the note argument stays null.
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.X1, item.Y2, "", "H", highlightModel: item);
                                     var pdfHighlightAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
-                                    uploaded &= RESTService.Instance.SyncAnnotationsData(pdfHighlightAnnotationJson);
+                                    uploaded &= jsonObject != null && RESTService.Instance.SyncAnnotationsData(pdfHighlightAnnotationJson);
                                 }
                             }
 
@@ -256,12 +259,11 @@ namespace WinOfflineReader.Commands
                                 {
                                     // The "N" type makes MapPdfAnnotationsData read noteModel.
                                     // Passing a note with "H", or the reverse, would hit a null
-                                    // model, and the catch there would leave the payload
-                                    // incomplete.
+                                    // model, and the catch there would return no payload.
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.x1, item.y2, item.note_description, "N", noteModel: item);
                                     var pdfNoteAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
                                     Console.WriteLine("pdf Notes :"+ pdfNoteAnnotationJson);
-                                    uploaded &= RESTService.Instance.SyncAnnotationsData(pdfNoteAnnotationJson);
+                                    uploaded &= jsonObject != null && RESTService.Instance.SyncAnnotationsData(pdfNoteAnnotationJson);
 
                                 }
                             }
@@ -293,7 +295,7 @@ namespace WinOfflineReader.Commands
                                     Console.WriteLine("Offline PDF Data pdfUpdatedHighlights::" + pdfHighlightAnnotationJson);
                                     // For PDF updates the id comes from serverhighlightid on the
                                     // model, which the mapper puts into highlight.id.
-                                    uploaded &= RESTService.Instance.UpdateAnnotationDataToServer(pdfHighlightAnnotationJson, jsonObject.highlight.id);
+                                    uploaded &= jsonObject != null && RESTService.Instance.UpdateAnnotationDataToServer(pdfHighlightAnnotationJson, jsonObject.highlight.id);
                                 }
                             }
 
@@ -308,7 +310,7 @@ namespace WinOfflineReader.Commands
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.x1, item.y2, item.note_description, "N", null, item);
                                     var pdfNoteAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
                                     Console.WriteLine("PDF Post Data Json Object ::" + pdfNoteAnnotationJson);
-                                    uploaded &= RESTService.Instance.UpdateAnnotationDataToServer(pdfNoteAnnotationJson, jsonObject.highlight.id);
+                                    uploaded &= jsonObject != null && RESTService.Instance.UpdateAnnotationDataToServer(pdfNoteAnnotationJson, jsonObject.highlight.id);
                                 }
                             }
 
@@ -339,7 +341,8 @@ namespace WinOfflineReader.Commands
                         {
                             // In the non-Scholar path, online sync (pulling server changes) and
                             // offline sync (pushing local changes) are both issued for each kind
-                            // of record, and their responses are handled independently.
+                            // of record, and their responses are handled independently. Each
+                            // handler detaches itself on its first call.
                             sb.Append("synconlineuserbookmarks");//post
 
                             //post - Sync Bookmarks - Online
@@ -601,7 +604,7 @@ namespace WinOfflineReader.Commands
         public List<PdfBookMarkObject> MapPdfBookmarkData(ObservableCollection<PDFBookmark> pDFBookmarks)
         {
             // Any record that throws, for example on a non-numeric page or id, ends the loop. The
-            // records mapped before it are still returned.
+            // records mapped before it are still returned, and the caller counts them.
             var pdfBookmarkList = new List<PdfBookMarkObject>();
             try
             {
@@ -637,8 +640,7 @@ namespace WinOfflineReader.Commands
         public Json.PdfRootObject MapPdfAnnotationsData(long pageNumber, string damsId, string selectedText, string x, string y, string noteData, string annotationType, PDFHighlight highlightModel = null, PDFNoteModel noteModel = null)
         {
             // Builds one PDF highlight ("H") or sticky note (any other type) payload. When a step
-            // throws, the partly filled object is still returned, with the exception only written
-            // to the console.
+            // throws, the exception is written to the console and null is returned.
             var pdfAnnotationsList = new List<Json.PdfRootObject>();
             var jsonObject = new Json.PdfRootObject();
             XfdfParser xfdfParser = new XfdfParser();
@@ -670,7 +672,7 @@ namespace WinOfflineReader.Commands
                 jsonObject.highlight.data.productType = "eBook";
                 jsonObject.highlight.data.type = annotationType;
                 // x and y are parsed with the current culture. A stored value with a different
-                // decimal separator throws here and leaves the rest of the payload unset.
+                // decimal separator throws here, and no payload is returned.
                 jsonObject.highlight.data.x = double.Parse(x);
                 jsonObject.highlight.data.xpath = "";
                 jsonObject.highlight.data.y = double.Parse(y);
@@ -693,7 +695,7 @@ namespace WinOfflineReader.Commands
                     {
                         jsonObject.highlight.id = highlightModel.serverhighlightid;
                         jsonObject.highlight.data.id = highlightModel.serverhighlighttitle;
-                        jsonObject.highlight.data.xfdx = xfdfParser.GetHighlightXfdfString(highlightModel, id, pageNum - 1);
+                        jsonObject.highlight.data.xfdx = xfdfParser.GetHighlightXfdfString(highlightModel, highlightModel.serverhighlighttitle, pageNum - 1);
                     }
                     jsonObject.highlight.data.type = "H";
                     jsonObject.highlight.data.note = "";
@@ -729,7 +731,7 @@ namespace WinOfflineReader.Commands
                 }
 
                 // Alpha is always 1. R, G and B come from HexToColor, and if that produced fewer
-                // than three values the catch leaves the color as set earlier.
+                // than three values no payload is returned.
                 jsonObject.highlight.data.colorname = new Json.Colorname()
                 {
                     A = 1,
@@ -742,6 +744,7 @@ namespace WinOfflineReader.Commands
             catch (Exception ex)
             {
                 Console.WriteLine("Message :-8-: " + ex.ToString());
+                return null;
             }
             return jsonObject;
         }
@@ -753,7 +756,7 @@ namespace WinOfflineReader.Commands
         public List<EpubBookmarkRoot> MapEpubBookmarkData(ObservableCollection<Bookmark> epubBookmarks)
         {
             // Maps local EPUB bookmarks to the server shape. As with the PDF mapper, an exception
-            // stops the loop and keeps the bookmarks already added.
+            // stops the loop and keeps the bookmarks already added, and the caller counts them.
             var bookmarks = new List<EpubBookmarkRoot>();
             try
             {
@@ -1007,6 +1010,14 @@ namespace WinOfflineReader.Commands
                                 DBQueryManager.Instance.epubAddBookmark(bm);
                             }
                         }
+                        // As for annotations, the next page is requested while the server reports
+                        // more pages than pageCount.
+                        if (response.data.Pagination.PageNumber > pageCount)
+                        {
+                            pageCount++;
+                            RESTService.Instance.EpubBookmarkPersonalizationEvent += EpubBookmarkPersonalizationDataHandler;
+                            RESTService.Instance.FetchBookmarkData(GetURL(pageCount, "bookmark"), pageCount);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -1041,6 +1052,7 @@ namespace WinOfflineReader.Commands
         /// <param name="results"></param>
         private void epubOfflineHighlightCompleted(Json.SyncEpubNoteResponseParser results)
         {
+            RESTService.Instance.SyncEpubOfflineNoteEvent -= epubOfflineHighlightCompleted;
             if (results != null)
             {
                 if (results.status == "1")
@@ -1152,6 +1164,7 @@ namespace WinOfflineReader.Commands
 
         private void EpubNoteResponseHandler(Json.SyncEpubNoteParser response)
         {
+            RESTService.Instance.SyncEPUBNoteEvent -= EpubNoteResponseHandler;
             if (response != null)
             {
                 if (response.S == "1")
@@ -1228,6 +1241,7 @@ namespace WinOfflineReader.Commands
 
         private void epubOfflineBookmarkCompleted(Json.SyncEpubBookmarkResponseParser results)
         {
+            RESTService.Instance.SyncEpubOfflineBookmarkEvent -= epubOfflineBookmarkCompleted;
             if (results != null)
             {
                 if (results.status == "1")
@@ -1342,6 +1356,7 @@ namespace WinOfflineReader.Commands
 
         private void OnlineEpubBookmarkCompleted(Json.SyncEpubBookmarkParser response)
         {
+            RESTService.Instance.SyncEPUBBookmarkEvent -= OnlineEpubBookmarkCompleted;
             if (response != null)
             {
                 if (response.S == "1")
@@ -1591,6 +1606,7 @@ namespace WinOfflineReader.Commands
 
         private void SyncPDFofflineNoteCompleted(Json.SyncPDFNoteResponseParser results)
         {
+            RESTService.Instance.SyncPDFofflineNoteEvent -= SyncPDFofflineNoteCompleted;
             if (results != null)
             {
                 if (results.S == "1")
@@ -1705,6 +1721,7 @@ namespace WinOfflineReader.Commands
         /// <param name="response"></param>
         private void NoteResponseHandler(Json.SyncNoteParser response)
         {
+            RESTService.Instance.SyncPDFNoteEvent -= NoteResponseHandler;
             if (response != null)
             {
                 if (response.S == "1")
@@ -1850,6 +1867,7 @@ namespace WinOfflineReader.Commands
 
         private void syncOfflineBookmarkCompleted(Json.SyncPDFBookmarkResponseParser results)
         {
+            RESTService.Instance.SyncPDFBookmarkEvent -= syncOfflineBookmarkCompleted;
 
             if (results != null)
             {
@@ -1940,6 +1958,7 @@ namespace WinOfflineReader.Commands
 
         private void resultHandler(Json.SyncPDFBookmarkParser response)
         {
+            RESTService.Instance.SyncPDFBookmarkCompletedEvent -= resultHandler;
             if (response != null)
             {
                 if (response.S == "1")

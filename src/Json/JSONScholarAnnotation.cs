@@ -138,6 +138,9 @@ namespace WinOfflineReader.Json
     {
         [DataMember(Name = "bookmarks")]
         public List<JsonEpubBookmarkParser> bookmarks { get; set; }
+
+        [DataMember(Name = "pagination")]
+        public AnnotationPagination Pagination { get; set; }
     }
 
     /// <summary>

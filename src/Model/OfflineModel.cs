@@ -105,11 +105,11 @@ namespace WinOfflineReader.Model
         public String InsightSecretKey = HT["InsightSecretKey"].ToString();
         
         /// <summary>
-        /// The stored object must be a RegionEndpoint. Any other type throws InvalidCastException
-        /// here during construction, while an absent key just gives null. The key is spelled
-        /// "KinesisRegionEngPoint" and has to match that spelling where it is added.
+        /// A case with no insight stream stores "" here, which gives null, as an absent key does.
+        /// The key is spelled "KinesisRegionEngPoint" and has to match that spelling where it is
+        /// added.
         /// </summary>
-        public RegionEndpoint KinesisRegionEndPoint = (RegionEndpoint)HT["KinesisRegionEngPoint"];
+        public RegionEndpoint KinesisRegionEndPoint = HT["KinesisRegionEngPoint"] as RegionEndpoint;
         /// <summary>
         /// Scholar goes through ToString first, so a boxed true becomes "True" and
         /// Convert.ToBoolean(string) parses it back. Unlike the flags read with
