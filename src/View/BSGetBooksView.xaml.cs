@@ -260,6 +260,8 @@ namespace WinOfflineReader.View
 
             if (msg == "Success")
             {
+                // Banners 2 to 4 are filled only while empty; emptied here so the reload sets their sign-in icons again.
+                banner2.Source = banner3.Source = banner4.Source = null;
                 UserControl_Loaded(null, null);
             }
 
@@ -332,7 +334,7 @@ namespace WinOfflineReader.View
                         break;
                     case "1":
                         // Filled only while Source is null, so a later reload or a second type "1"
-                        // entry leaves banners 2 to 4 as first set, including their sign-in icons.
+                        // entry leaves banners 2 to 4 as first set. A sign-in empties them first.
                         if (banner2.Source == null)
                         {
                             if (GetBooksViewModel.Instance.BannerList[1].bannerURLLandscape == "" || GetBooksViewModel.Instance.BannerList[1].bannerURLLandscape == null ||

@@ -285,12 +285,10 @@ namespace WinOfflineReader.View
                 string numi = "";
                 if (OfflineModel.Instance.Scholar)
                 {
-                    // Scholar mode syncs the site of the first account, while user and site ids
-                    // for the config command below come from indx. These two sources match only
-                    // when indx is 0.
-                    siteUrl = BookShelfViewModel.Instance.Accounts[0].site_url.ToString();
-                    uid = BookShelfViewModel.Instance.Accounts[0].user_id.ToString();
-                    numi = BookShelfViewModel.Instance.Accounts[0].site_id.ToString();
+                    // Scholar mode lists every account, so the row's indx picks it in Accounts.
+                    siteUrl = BookShelfViewModel.Instance.Accounts[indx].site_url.ToString();
+                    uid = BookShelfViewModel.Instance.Accounts[indx].user_id.ToString();
+                    numi = BookShelfViewModel.Instance.Accounts[indx].site_id.ToString();
                 }
                 else
                 {
@@ -315,7 +313,7 @@ namespace WinOfflineReader.View
 
                     if (OfflineModel.Instance.Scholar)
                     {
-                        siteConfigCommand.siteUrl = BookShelfViewModel.Instance.Accounts[0].site_url.ToString();
+                        siteConfigCommand.siteUrl = BookShelfViewModel.Instance.Accounts[indx].site_url.ToString();
                         siteConfigCommand.uid = BookShelfViewModel.Instance.Accounts[indx].user_id.ToString();
                         siteConfigCommand.userID = BookShelfViewModel.Instance.Accounts[indx].user_id.ToString();
                         siteConfigCommand.siteID = BookShelfViewModel.Instance.Accounts[indx].site_id;
@@ -346,9 +344,9 @@ namespace WinOfflineReader.View
                     SyncBookshelfCommand syncBookDetails = new SyncBookshelfCommand();
                     if (OfflineModel.Instance.Scholar)
                     {
-                        Title.Text = BookShelfViewModel.Instance.Accounts[0].username.ToString();
-                        syncBookDetails.uid = BookShelfViewModel.Instance.Accounts[0].user_id.ToString();
-                        syncBookDetails.siteID = Convert.ToInt32(BookShelfViewModel.Instance.Accounts[0].site_id);
+                        Title.Text = BookShelfViewModel.Instance.Accounts[indx].username.ToString();
+                        syncBookDetails.uid = BookShelfViewModel.Instance.Accounts[indx].user_id.ToString();
+                        syncBookDetails.siteID = Convert.ToInt32(BookShelfViewModel.Instance.Accounts[indx].site_id);
                         OfflineModel.Instance.currentSiteID = syncBookDetails.siteID.ToString();
                         syncBookDetails.siteUrl = siteUrl;
                         syncBookDetails.userID = uid;
@@ -486,9 +484,9 @@ namespace WinOfflineReader.View
             string siteid = "";
             if (OfflineModel.Instance.Scholar)
             {
-                siteUrl = BookShelfViewModel.Instance.Accounts[0].site_url.ToString();
-                uid = BookShelfViewModel.Instance.Accounts[0].user_id.ToString();
-                siteid = BookShelfViewModel.Instance.Accounts[0].site_id.ToString();
+                siteUrl = BookShelfViewModel.Instance.Accounts[indx].site_url.ToString();
+                uid = BookShelfViewModel.Instance.Accounts[indx].user_id.ToString();
+                siteid = BookShelfViewModel.Instance.Accounts[indx].site_id.ToString();
             }
             else
             {

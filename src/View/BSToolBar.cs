@@ -792,7 +792,8 @@ namespace WinOfflineReader.View
                     WinOfflineReader.Model.OfflineModel.Instance.SearchContent = "";
                     // Focus leaves the box so the LostFocus handler can restore the watermark.
                     Keyboard.ClearFocus();
-                    var pageFilter = lstBooks.Skip(0).Take(20);
+                    // With no search made, or after the box was cleared, the snapshot is empty.
+                    var pageFilter = (lstBooks.Count > 0 ? lstBooks : ViewModel.BooksViewModel.Instance.SearchBooksColl.ToList()).Skip(0).Take(20);
                     ObservableCollection<BSBookModel> pageLst = new ObservableCollection<BSBookModel>(pageFilter);
                     ViewModel.BooksViewModel.instance.BookArrColl = pageLst;
 

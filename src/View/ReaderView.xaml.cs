@@ -438,11 +438,11 @@ namespace WinOfflineReader.View
                 OfflineModel.Instance.curEPubChapter = historyData.chapterNo;
                 // The slider is 0-based over chapters.
                 rbottombar.pageSlider.Value = historyData.chapterNo - 1;
-                if (ReaderViewModel.Instance.totalChapter() - Convert.ToInt16(historyData.chapterNo) - 1 > 0)
-                    rbottombar.leftchapter.Text = (ReaderViewModel.Instance.totalChapter() - Convert.ToInt16(historyData.chapterNo) - 1).ToString();
+                if (ReaderViewModel.Instance.totalChapter() - Convert.ToInt16(historyData.chapterNo) > 0)
+                    rbottombar.leftchapter.Text = (ReaderViewModel.Instance.totalChapter() - Convert.ToInt16(historyData.chapterNo)).ToString();
                 else
                     rbottombar.leftchapter.Text = "0";
-                rbottombar.TxtChapterOf = (Convert.ToInt32(historyData.chapterNo) + 1).ToString();
+                rbottombar.TxtChapterOf = historyData.chapterNo.ToString();
                 doc.gotoPage(historyData.chapterNo);
             }
             else
@@ -813,10 +813,7 @@ namespace WinOfflineReader.View
                 {
                     if (OfflineModel.Instance.curEPubChapter == 1)
                     {
-                        if (OfflineModel.Instance.epubPageList[0] > 1)
-                            totalPages += OfflineModel.Instance.epubPageList[0];
-                        else
-                            totalPages = 0;
+                        totalPages = 0;
                     }
                     for (int i = 0; i < OfflineModel.Instance.curEPubChapter - 1; i++)
                     {
@@ -1280,11 +1277,10 @@ namespace WinOfflineReader.View
         {
             if (rbottombar.hor_chapter_grid.Children.Count != 3)
             {
-                // Removing while indexing forward skips the element after each removal, so the
-                // sweep runs three times to catch those.
+                // Each sweep walks backward, so a removal skips no element.
                 for (int i = 0; i < 3; i++)
                 {
-                    for (int j = 0; j < rbottombar.hor_chapter_grid.Children.Count; j++)
+                    for (int j = rbottombar.hor_chapter_grid.Children.Count - 1; j >= 0; j--)
                     {
                         UIElement element = rbottombar.hor_chapter_grid.Children[j];
                         if (element.GetType() != typeof(System.Windows.Controls.Button) && element.GetType() != typeof(System.Windows.Shapes.Line) && element.GetType() != typeof(System.Windows.Controls.DockPanel))
@@ -1899,10 +1895,7 @@ namespace WinOfflineReader.View
                 {
                     if (OfflineModel.Instance.curEPubChapter == 1)
                     {
-                        if (OfflineModel.Instance.epubPageList[0] > 1)
-                            totalPages += OfflineModel.Instance.epubPageList[0];
-                        else
-                            totalPages = 0;
+                        totalPages = 0;
                     }
                     for (int i = 0; i < OfflineModel.Instance.curEPubChapter - 1; i++)
                     {
@@ -2020,10 +2013,7 @@ namespace WinOfflineReader.View
                     {
                         if (OfflineModel.Instance.curEPubChapter == 1)
                         {
-                            if (OfflineModel.Instance.epubPageList[0] > 1)
-                                totalPages += OfflineModel.Instance.epubPageList[0];
-                            else
-                                totalPages = 0;
+                            totalPages = 0;
                         }
                         for (int i = 0; i < OfflineModel.Instance.curEPubChapter - 1; i++)
                         {
