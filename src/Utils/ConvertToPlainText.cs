@@ -39,8 +39,8 @@ namespace WinOfflineReader.Utils
                 // Remove step-formatting
                 result = Regex.Replace(result, @"( )+", " ");
 
-                // Remove all HTMLnbsp-entities
-                result = Regex.Replace(result, "&nbsp;", "");
+                // Replace all HTMLnbsp-entities with spaces
+                result = Regex.Replace(result, "&nbsp;", " ");
 
                 // Remove all tags that are starting with <!--*
                 result = Regex.Replace(result, "<!--.*?-->", string.Empty, RegexOptions.Singleline);
@@ -82,10 +82,10 @@ namespace WinOfflineReader.Utils
                 result = Regex.Replace(result, "<[^>]*>", string.Empty, RegexOptions.IgnoreCase);
 
                 // replace special characters:
-                result = Regex.Replace(result, "&#8211;", "_", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&#8211;", "–", RegexOptions.IgnoreCase);
                 // IgnoreCase has no letters to act on in a decimal code, so these match exactly,
                 // ';' included. "&#8212;" does not match inside "&#82120;".
-                result = Regex.Replace(result, "&#8212;", "__", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&#8212;", "—", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&#8216;", "‘", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&#8217;", "’", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&#8218;", "‚", RegexOptions.IgnoreCase);
@@ -302,14 +302,15 @@ namespace WinOfflineReader.Utils
                 result = RepalceChars(result, "&#253;", "ý", false);
                 result = RepalceChars(result, "&#254;", "þ", false);
                 result = RepalceChars(result, "&#255;", "ÿ", false);
-                result = RepalceChars(result, "&#338;", "?", false);
-                result = RepalceChars(result, "&#339;", "?", false);
-                result = RepalceChars(result, "&#352;", "?", false);
-                result = RepalceChars(result, "&#353;", "?", false);
-                result = RepalceChars(result, "&#376;", "", false);
-                result = RepalceChars(result, "&#402;", "", false);
+                result = RepalceChars(result, "&#338;", "Œ", false);
+                result = RepalceChars(result, "&#339;", "œ", false);
+                result = RepalceChars(result, "&#352;", "Š", false);
+                result = RepalceChars(result, "&#353;", "š", false);
+                result = RepalceChars(result, "&#376;", "Ÿ", false);
+                result = RepalceChars(result, "&#402;", "ƒ", false);
                 // From here the named entities use IgnoreCase, so "&QUOT;" and "&Quot;" match as
-                // well as "&quot;".
+                // well as "&quot;". A small accented letter with a capital pair matches only as
+                // written, so "&Aacute;" is left for its own line.
                 result = Regex.Replace(result, "&ndash;", "–", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&mdash;", "—", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&iexcl;", "¡", RegexOptions.IgnoreCase);
@@ -321,9 +322,9 @@ namespace WinOfflineReader.Utils
                 result = Regex.Replace(result, "&rsquo;", "’", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&laquo;", "«", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&raquo;", "»", RegexOptions.IgnoreCase);
-                // The earlier "&nbsp;" step deleted the lower-case spelling outright and had no
-                // IgnoreCase. So only other casings, such as "&NBSP;", reach this line and become
-                // a space.
+                // The earlier "&nbsp;" step already turned the lower-case spelling into a space and
+                // had no IgnoreCase. So only other casings, such as "&NBSP;", reach this line and
+                // become a space.
                 result = Regex.Replace(result, "&nbsp;", " ", RegexOptions.IgnoreCase);
                 // "&amp;" is decoded before "&gt;" and "&lt;", so "&amp;lt;" ends up as "<" rather
                 // than as the text "&lt;".
@@ -346,62 +347,62 @@ namespace WinOfflineReader.Utils
                 result = Regex.Replace(result, "&trade;", "™", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&yen;", "¥", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&deg;", "°", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&aacute;", "á", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&aacute;", "á");
                 result = Regex.Replace(result, "&Aacute;", "Á", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&agrave;", "à", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&agrave;", "à");
                 result = Regex.Replace(result, "&Agrave;", "À", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&acirc;", "â", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&acirc;", "â");
                 result = Regex.Replace(result, "&Acirc;", "Â", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&aring;", "å", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&aring;", "å");
                 result = Regex.Replace(result, "&Aring;", "Å", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&atilde;", "ã", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&atilde;", "ã");
                 result = Regex.Replace(result, "&Atilde;", "Ã", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&auml;", "ä", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&auml;", "ä");
                 result = Regex.Replace(result, "&Auml;", "Ä", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&aelig;", "æ", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&aelig;", "æ");
                 result = Regex.Replace(result, "&AElig;", "Æ", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&ccedil;", "ç", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&ccedil;", "ç");
                 result = Regex.Replace(result, "&Ccedil;", "Ç", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&eacute;", "é", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&eacute;", "é");
                 result = Regex.Replace(result, "&Eacute;", "É", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&egrave;", "è", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&egrave;", "è");
                 result = Regex.Replace(result, "&Egrave;", "È", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&ecirc;", "ê", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&ecirc;", "ê");
                 result = Regex.Replace(result, "&Ecirc;", "Ê", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&euml;", "ë", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&euml;", "ë");
                 result = Regex.Replace(result, "&Euml;", "Ë", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&iacute;", "í", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&Iacute;", "Í\t", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&igrave;", "ì", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&iacute;", "í");
+                result = Regex.Replace(result, "&Iacute;", "Í", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&igrave;", "ì");
                 result = Regex.Replace(result, "&Igrave;", "Ì", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&icirc;", "î", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&icirc;", "î");
                 result = Regex.Replace(result, "&Icirc;", "Î", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&iuml;", "ï", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&iuml;", "ï");
                 result = Regex.Replace(result, "&Iuml;", "Ï", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&ntilde;", "ñ", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&ntilde;", "ñ");
                 result = Regex.Replace(result, "&Ntilde;", "Ñ", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&oacute;", "ó", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&oacute;", "ó");
                 result = Regex.Replace(result, "&Oacute;", "Ó", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&ograve;", "ò", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&ograve;", "ò");
                 result = Regex.Replace(result, "&Ograve;", "Ò", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&ocirc;", "ô", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&ocirc;", "ô");
                 result = Regex.Replace(result, "&Ocirc;", "Ô", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&oslash;", "ø", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&oslash;", "ø");
                 result = Regex.Replace(result, "&Oslash;", "Ø", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&otilde;", "õ", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&otilde;", "õ");
                 result = Regex.Replace(result, "&Otilde;", "Õ", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&ouml;", "ö", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&ouml;", "ö");
                 result = Regex.Replace(result, "&Ouml;", "Ö", RegexOptions.IgnoreCase);
                 result = Regex.Replace(result, "&szlig;", "ß", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&uacute;", "ú", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&uacute;", "ú");
                 result = Regex.Replace(result, "&Uacute;", "Ú", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&ugrave;", "ù", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&ugrave;", "ù");
                 result = Regex.Replace(result, "&Ugrave;", "Ù", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&ucirc;", "û", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&ucirc;", "û");
                 result = Regex.Replace(result, "&Ucirc;", "Û", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&uuml;", "ü", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&uuml;", "ü");
                 result = Regex.Replace(result, "&Uuml;", "Ü", RegexOptions.IgnoreCase);
-                result = Regex.Replace(result, "&yuml;", "ÿ", RegexOptions.IgnoreCase);
+                result = Regex.Replace(result, "&yuml;", "ÿ");
                 // IgnoreCase lets "&#X2022;" with a capital X match here, and lets "&#x03b2;" with
                 // a small b match on the next line.
                 result = Regex.Replace(result, "&#x2022;", "•", RegexOptions.IgnoreCase);
@@ -895,9 +896,9 @@ namespace WinOfflineReader.Utils
                 result = RepalceChars(result, "&#62", ">", false);
                 result = RepalceChars(result, "&#x003E", ">", false);
                 result = RepalceChars(result, "&gt", ">", false);
-                result = RepalceChars(result, "&#160", "", false);
-                result = RepalceChars(result, "&#x00A0", "", false);
-                result = RepalceChars(result, "&nbsp", "", false);
+                result = RepalceChars(result, "&#160", " ", false);
+                result = RepalceChars(result, "&#x00A0", " ", false);
+                result = RepalceChars(result, "&nbsp", " ", false);
                 result = RepalceChars(result, "&#161", "¡", false);
                 result = RepalceChars(result, "&#x00A1", "¡", false);
                 result = RepalceChars(result, "&iexcl", "¡", false);
@@ -1374,15 +1375,15 @@ namespace WinOfflineReader.Utils
                 result = RepalceChars(result, "&#x03D6", "ϖ", false);
                 // Likewise "&pi;" above left "&piv;" untouched for this line.
                 result = RepalceChars(result, "&piv", "ϖ", false);
-                result = RepalceChars(result, "&#8194", "", false);
-                result = RepalceChars(result, "&#x2002", "", false);
-                result = RepalceChars(result, "&ensp", "", false);
-                result = RepalceChars(result, "&#8195", "", false);
-                result = RepalceChars(result, "&#x2003", "", false);
-                result = RepalceChars(result, "&emsp", "", false);
-                result = RepalceChars(result, "&#8201", "", false);
-                result = RepalceChars(result, "&#x2009", "", false);
-                result = RepalceChars(result, "&thinsp", "", false);
+                result = RepalceChars(result, "&#8194", " ", false);
+                result = RepalceChars(result, "&#x2002", " ", false);
+                result = RepalceChars(result, "&ensp", " ", false);
+                result = RepalceChars(result, "&#8195", " ", false);
+                result = RepalceChars(result, "&#x2003", " ", false);
+                result = RepalceChars(result, "&emsp", " ", false);
+                result = RepalceChars(result, "&#8201", " ", false);
+                result = RepalceChars(result, "&#x2009", " ", false);
+                result = RepalceChars(result, "&thinsp", " ", false);
                 result = RepalceChars(result, "&#8204", "\u200C", false);
                 result = RepalceChars(result, "&#x200C", "\u200C", false);
                 result = RepalceChars(result, "&zwnj", "\u200C", false);

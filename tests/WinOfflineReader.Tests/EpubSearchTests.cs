@@ -55,6 +55,10 @@ namespace WinOfflineReader.Tests
         [InlineData("&#8220;Hi&#8221;", "\u201cHi\u201d")]
         [InlineData("1&#43;1", "1+1")]
         [InlineData("caf&#233;", "caf\u00e9")]
+        [InlineData("&Eacute;cole &Iacute;ndice", "\u00c9cole \u00cdndice")]
+        [InlineData("&#352;koda &#338;uvre", "\u0160koda \u0152uvre")]
+        [InlineData("two&nbsp;words", "two words")]
+        [InlineData("9&#8211;5&#x00A0;daily&emsp;now", "9\u20135 daily now")]
         public void StripHtmlDecodesEntities(string html, string text)
         {
             Assert.Equal(text, ConvertToPlainText.StripHTML(html));
