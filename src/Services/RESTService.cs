@@ -143,6 +143,7 @@ namespace WinOfflineReader.Services
 
         public string HttpGet(string url)
         {
+            bool retried = false;
             while (true)
             {
                 try
@@ -164,8 +165,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException error)
                 {
-                    if (error.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (error.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     break;
@@ -184,6 +186,7 @@ namespace WinOfflineReader.Services
                 }
                 catch (Exception ex) { }
             }
+            bool retried = false;
             while (true)
             {
                 try
@@ -227,8 +230,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
 
@@ -377,6 +381,7 @@ namespace WinOfflineReader.Services
                 }
                 catch (Exception ex) { }
             }
+            bool retried = false;
             while (true)
             {
                 try
@@ -443,12 +448,13 @@ namespace WinOfflineReader.Services
                 catch (WebException ex)
                 {
 
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
 
-                    if (OfflineModel.Instance.publisher_branding == Resources.BRIVILIO)
+                    if (ex.Response != null && OfflineModel.Instance.publisher_branding == Resources.BRIVILIO)
                     {
                         HttpWebResponse errorResponse = (HttpWebResponse)ex.Response;
                         Console.WriteLine("Error code: {0}", errorResponse.StatusCode);
@@ -470,7 +476,7 @@ namespace WinOfflineReader.Services
 
                         }
                     }
-                    else if (OfflineModel.Instance.Scholar)
+                    else if (ex.Response != null && OfflineModel.Instance.Scholar)
                     {
                         var errorResponse = (HttpWebResponse)ex.Response;
                         Console.WriteLine("Error code: {0}", errorResponse.StatusCode);
@@ -685,6 +691,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncPDFBookmarkResponseParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -734,8 +741,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -762,6 +770,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncEpubBookmarkResponseParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -810,8 +819,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -838,6 +848,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncEpubBookmarkResponseParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -892,8 +903,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -974,6 +986,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncHighlightParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1082,8 +1095,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1110,6 +1124,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncNoteParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1162,8 +1177,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1243,6 +1259,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncPDFBookmarkParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1288,8 +1305,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1315,6 +1333,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncHighlightParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1360,8 +1379,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1415,6 +1435,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncEpubBookmarkParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1460,8 +1481,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1515,6 +1537,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncEpubNoteParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1560,8 +1583,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1615,6 +1639,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncNoteParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1660,8 +1685,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1746,6 +1772,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SiteConfigurationParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1794,8 +1821,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1853,6 +1881,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncBookShelfParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1934,8 +1963,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -1964,6 +1994,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             JSONGetbookParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -1975,8 +2006,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -2125,6 +2157,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             JSONPrintParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -2187,8 +2220,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -2214,6 +2248,7 @@ namespace WinOfflineReader.Services
                 }
                 catch (Exception ex) { }
             }
+            bool retried = false;
             while (true)
             {
                 try
@@ -2296,8 +2331,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (OfflineModel.Instance.Scholar)
@@ -2367,6 +2403,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             AppRegisterResponse authResult = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -2421,8 +2458,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -2449,6 +2487,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             AppRegisterResponse authResult = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -2502,8 +2541,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -2530,6 +2570,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             GetEntitlementFileResponse authResult = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -2671,8 +2712,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -2778,6 +2820,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncInstBookShelfParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -2824,8 +2867,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -2918,6 +2962,7 @@ namespace WinOfflineReader.Services
 
         public bool SyncAnnotationsData(string serializedData)
         {
+            bool retried = false;
             while (true)
             {
                 try
@@ -2949,8 +2994,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (OfflineModel.Instance.Scholar)
@@ -2994,11 +3040,12 @@ namespace WinOfflineReader.Services
                 request.Headers.Add("X-Jwt-Token", OfflineModel.Instance.Token);
 
                 // Get the response.
-                HttpWebResponse notesDeletionResponse = (HttpWebResponse)request.GetResponse();
+                request.GetResponse().Close();
                 
             }
             catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Close();
                 System.Console.WriteLine("Message  ::--307--::  " + ex.ToString());
             }
         }
@@ -3096,17 +3143,19 @@ namespace WinOfflineReader.Services
                 request.Headers.Add("X-Jwt-Token", OfflineModel.Instance.Token);
 
                 // Get the response.
-                HttpWebResponse bookDeletionResponse = (HttpWebResponse)request.GetResponse();
+                request.GetResponse().Close();
                 
             }
             catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Close();
                 System.Console.WriteLine("Message :-42-: " + ex.ToString());
             }
         }
 
         public bool InsertBookmarkData(string data)
         {
+            bool retried = false;
             while (true)
             {
                 try
@@ -3138,8 +3187,9 @@ namespace WinOfflineReader.Services
 
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (OfflineModel.Instance.Scholar)
@@ -3175,6 +3225,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             PreEntitlementParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -3205,8 +3256,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -3260,6 +3312,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             DecryptionResponse authResult = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -3311,8 +3364,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -3400,6 +3454,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncBookShelfParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -3460,8 +3515,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -3489,6 +3545,7 @@ namespace WinOfflineReader.Services
                 catch (Exception ex) { }
             }
             SyncBookShelfParser p = null;
+            bool retried = false;
             while (true)
             {
                 try
@@ -3550,8 +3607,9 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException ex)
                 {
-                    if (ex.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (ex.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     if (ex.Response != null)
@@ -3612,6 +3670,7 @@ namespace WinOfflineReader.Services
 
         public string HttpGetToken(string URL)
         {
+            bool retried = false;
             while (true)
             {
                 try
@@ -3639,11 +3698,21 @@ namespace WinOfflineReader.Services
                 }
                 catch (WebException error)
                 {
-                    if (error.Status == WebExceptionStatus.SecureChannelFailure)
+                    if (error.Status == WebExceptionStatus.SecureChannelFailure && !retried)
                     {
+                        retried = true;
                         continue;
                     }
                     HttpWebResponse errorResponse = (HttpWebResponse)error.Response;
+                    // With no reply at all, such as a timeout, the failure carries the exception's message.
+                    if (errorResponse == null)
+                    {
+                        if (null != GetTokenCompletedEventScholar)
+                        {
+                            GetTokenCompletedEventScholar(new AuthResponse_ScholarJParser { STATUS = "0", Error = new Error { Message = error.Message } });
+                        }
+                        break;
+                    }
                     Console.WriteLine("Error code: {0}", errorResponse.StatusCode);
                     using (Stream data = errorResponse.GetResponseStream())
                     using (var reader = new StreamReader(data))

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using WinOfflineReader.Enum;
 using WinOfflineReader.Json;
@@ -80,6 +81,36 @@ namespace WinOfflineReader.Tests
         public void KeyWithoutSegmentsDecodesToNothing()
         {
             Assert.Equal("", UserTokenParser.Instance.ParseUserInfoFromToken("opaque-session-key"));
+        }
+
+        // A server that refuses every TLS handshake gives no reply at all: the login must end as a
+        // failure with the exception's message, not loop or throw.
+        [Fact]
+        public void HandshakeThatKeepsFailingComesBackAsStatusZero()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                try { while (true) listener.AcceptTcpClient().Close(); }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                AuthResponse_ScholarJParser reply = null;
+                RESTService.GetTokenCompletedEvent_Scholar handler = r => reply = r;
+                RESTService.Instance.GetTokenCompletedEventScholar += handler;
+                var get = Task.Run(() => RESTService.Instance.HttpGetToken("https://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/account/v1/launchToken/n1"));
+                Assert.True(get.Wait(10000));
+                RESTService.Instance.GetTokenCompletedEventScholar -= handler;
+                Assert.Equal("", get.Result);
+                Assert.Equal("0", reply.STATUS);
+                Assert.False(string.IsNullOrEmpty(reply.Error.Message));
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         static string Base64Url(string text)
