@@ -212,8 +212,6 @@ namespace WinOfflineReader.Commands
                             if (pdfOfflineBookmarklist != null && pdfOfflineBookmarklist.Count > 0)
                             {
                                 var jsonObjectofPdfBookmark = MapPdfBookmarkData(pdfOfflineBookmarklist);
-                                // A bookmark left unmapped is not uploaded, so the local rows are kept.
-                                uploaded &= jsonObjectofPdfBookmark.Count == pdfOfflineBookmarklist.Count;
 
                                 foreach (Utils.PdfBookMarkObject item in jsonObjectofPdfBookmark)
                                 {
@@ -228,7 +226,6 @@ namespace WinOfflineReader.Commands
                             if (epubBookmarklist != null && epubBookmarklist.Count > 0)
                             {
                                 var jsonObjectofEpubBookmark = MapEpubBookmarkData(epubBookmarklist);
-                                uploaded &= jsonObjectofEpubBookmark.Count == epubBookmarklist.Count;
 
                                 foreach (Model.EpubBookmarkRoot item in jsonObjectofEpubBookmark)
                                 {
@@ -247,8 +244,10 @@ namespace WinOfflineReader.Commands
                                     // highlightModel, so the highlight must be passed by name and
                                     // the note argument stays null.
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.X1, item.Y2, "", "H", highlightModel: item);
+                                    if (jsonObject == null)
+                                        continue;
                                     var pdfHighlightAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
-                                    uploaded &= jsonObject != null && RESTService.Instance.SyncAnnotationsData(pdfHighlightAnnotationJson);
+                                    uploaded &= RESTService.Instance.SyncAnnotationsData(pdfHighlightAnnotationJson);
                                 }
                             }
 
@@ -261,9 +260,11 @@ namespace WinOfflineReader.Commands
                                     // Passing a note with "H", or the reverse, would hit a null
                                     // model, and the catch there would return no payload.
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.x1, item.y2, item.note_description, "N", noteModel: item);
+                                    if (jsonObject == null)
+                                        continue;
                                     var pdfNoteAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
                                     Console.WriteLine("pdf Notes :"+ pdfNoteAnnotationJson);
-                                    uploaded &= jsonObject != null && RESTService.Instance.SyncAnnotationsData(pdfNoteAnnotationJson);
+                                    uploaded &= RESTService.Instance.SyncAnnotationsData(pdfNoteAnnotationJson);
 
                                 }
                             }
@@ -291,11 +292,13 @@ namespace WinOfflineReader.Commands
                                 foreach (var item in pdfUpdatedHighlights)
                                 {
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.X1, item.Y2, "", "H", highlightModel: item);
+                                    if (jsonObject == null)
+                                        continue;
                                     var pdfHighlightAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
                                     Console.WriteLine("Offline PDF Data pdfUpdatedHighlights::" + pdfHighlightAnnotationJson);
                                     // For PDF updates the id comes from serverhighlightid on the
                                     // model, which the mapper puts into highlight.id.
-                                    uploaded &= jsonObject != null && RESTService.Instance.UpdateAnnotationDataToServer(pdfHighlightAnnotationJson, jsonObject.highlight.id);
+                                    uploaded &= RESTService.Instance.UpdateAnnotationDataToServer(pdfHighlightAnnotationJson, jsonObject.highlight.id);
                                 }
                             }
 
@@ -308,9 +311,11 @@ namespace WinOfflineReader.Commands
                                     // the same note mapping as above, written without named
                                     // arguments.
                                     var jsonObject = MapPdfAnnotationsData(item.PageNo, item.dams_id, item.selectedtext, item.x1, item.y2, item.note_description, "N", null, item);
+                                    if (jsonObject == null)
+                                        continue;
                                     var pdfNoteAnnotationJson = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObject);
                                     Console.WriteLine("PDF Post Data Json Object ::" + pdfNoteAnnotationJson);
-                                    uploaded &= jsonObject != null && RESTService.Instance.UpdateAnnotationDataToServer(pdfNoteAnnotationJson, jsonObject.highlight.id);
+                                    uploaded &= RESTService.Instance.UpdateAnnotationDataToServer(pdfNoteAnnotationJson, jsonObject.highlight.id);
                                 }
                             }
 
@@ -318,7 +323,7 @@ namespace WinOfflineReader.Commands
                             // only after the server has confirmed every upload. The server copies
                             // fetched next become the new local state. If an upload failed, the
                             // offline rows are kept for the next sync and nothing is fetched over
-                            // them.
+                            // them. A record that can't be mapped is never sent and goes with the wipe.
                             if (!uploaded)
                                 break;
                             DBQueryManager.Instance.DeleteAllEpubAnnotations(uid);
@@ -341,8 +346,7 @@ namespace WinOfflineReader.Commands
                         {
                             // In the non-Scholar path, online sync (pulling server changes) and
                             // offline sync (pushing local changes) are both issued for each kind
-                            // of record, and their responses are handled independently. Each
-                            // handler detaches itself on its first call.
+                            // of record, and their responses are handled independently.
                             sb.Append("synconlineuserbookmarks");//post
 
                             //post - Sync Bookmarks - Online
@@ -603,12 +607,12 @@ namespace WinOfflineReader.Commands
         /// <returns></returns>
         public List<PdfBookMarkObject> MapPdfBookmarkData(ObservableCollection<PDFBookmark> pDFBookmarks)
         {
-            // Any record that throws, for example on a non-numeric page or id, ends the loop. The
-            // records mapped before it are still returned, and the caller counts them.
+            // A record that throws, for example on a non-numeric page or id, is left out. The
+            // records after it are still mapped.
             var pdfBookmarkList = new List<PdfBookMarkObject>();
-            try
+            foreach (var item in pDFBookmarks)
             {
-                foreach (var item in pDFBookmarks)
+                try
                 {
                     var pdfBookmark = new PdfBookMarkObject();
                     pdfBookmark.Bookmark = new PdfBookmarkPayload();
@@ -624,11 +628,11 @@ namespace WinOfflineReader.Commands
                     pdfBookmark.Bookmark.Data.ProductType = "eBook";
                     pdfBookmarkList.Add(pdfBookmark);
                 }
-            }
 
-            catch (Exception ex)
-            {
-                Console.WriteLine("Messagge :: " + ex.ToString());
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Messagge :: " + ex.ToString());
+                }
             }
             return pdfBookmarkList;
 
@@ -755,12 +759,12 @@ namespace WinOfflineReader.Commands
         /// <returns></returns>
         public List<EpubBookmarkRoot> MapEpubBookmarkData(ObservableCollection<Bookmark> epubBookmarks)
         {
-            // Maps local EPUB bookmarks to the server shape. As with the PDF mapper, an exception
-            // stops the loop and keeps the bookmarks already added, and the caller counts them.
+            // Maps local EPUB bookmarks to the server shape. As with the PDF mapper, a bookmark
+            // that throws is left out and the others are still mapped.
             var bookmarks = new List<EpubBookmarkRoot>();
-            try
+            foreach (var item in epubBookmarks)
             {
-                foreach (var item in epubBookmarks)
+                try
                 {
                     var epubBookMark = new EpubBookmarkRoot();
                     epubBookMark.Bookmark = new ScholarEpubBookmark();
@@ -801,10 +805,10 @@ namespace WinOfflineReader.Commands
                     bookmarks.Add(epubBookMark);
 
                 }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("Message :-13-: " + ex.ToString());
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Message :-13-: " + ex.ToString());
+                }
             }
             return bookmarks;
         }
@@ -1052,7 +1056,6 @@ namespace WinOfflineReader.Commands
         /// <param name="results"></param>
         private void epubOfflineHighlightCompleted(Json.SyncEpubNoteResponseParser results)
         {
-            RESTService.Instance.SyncEpubOfflineNoteEvent -= epubOfflineHighlightCompleted;
             if (results != null)
             {
                 if (results.status == "1")
@@ -1164,7 +1167,6 @@ namespace WinOfflineReader.Commands
 
         private void EpubNoteResponseHandler(Json.SyncEpubNoteParser response)
         {
-            RESTService.Instance.SyncEPUBNoteEvent -= EpubNoteResponseHandler;
             if (response != null)
             {
                 if (response.S == "1")
@@ -1241,7 +1243,6 @@ namespace WinOfflineReader.Commands
 
         private void epubOfflineBookmarkCompleted(Json.SyncEpubBookmarkResponseParser results)
         {
-            RESTService.Instance.SyncEpubOfflineBookmarkEvent -= epubOfflineBookmarkCompleted;
             if (results != null)
             {
                 if (results.status == "1")
@@ -1356,7 +1357,6 @@ namespace WinOfflineReader.Commands
 
         private void OnlineEpubBookmarkCompleted(Json.SyncEpubBookmarkParser response)
         {
-            RESTService.Instance.SyncEPUBBookmarkEvent -= OnlineEpubBookmarkCompleted;
             if (response != null)
             {
                 if (response.S == "1")
@@ -1606,7 +1606,6 @@ namespace WinOfflineReader.Commands
 
         private void SyncPDFofflineNoteCompleted(Json.SyncPDFNoteResponseParser results)
         {
-            RESTService.Instance.SyncPDFofflineNoteEvent -= SyncPDFofflineNoteCompleted;
             if (results != null)
             {
                 if (results.S == "1")
@@ -1721,7 +1720,6 @@ namespace WinOfflineReader.Commands
         /// <param name="response"></param>
         private void NoteResponseHandler(Json.SyncNoteParser response)
         {
-            RESTService.Instance.SyncPDFNoteEvent -= NoteResponseHandler;
             if (response != null)
             {
                 if (response.S == "1")
@@ -1867,7 +1865,6 @@ namespace WinOfflineReader.Commands
 
         private void syncOfflineBookmarkCompleted(Json.SyncPDFBookmarkResponseParser results)
         {
-            RESTService.Instance.SyncPDFBookmarkEvent -= syncOfflineBookmarkCompleted;
 
             if (results != null)
             {
@@ -1958,7 +1955,6 @@ namespace WinOfflineReader.Commands
 
         private void resultHandler(Json.SyncPDFBookmarkParser response)
         {
-            RESTService.Instance.SyncPDFBookmarkCompletedEvent -= resultHandler;
             if (response != null)
             {
                 if (response.S == "1")
