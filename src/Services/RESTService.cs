@@ -281,7 +281,7 @@ namespace WinOfflineReader.Services
                 sb.Append("{");
                 for (int i = 0; i < count; i++)
                 {
-                    sb.Append(c.ToString() + paramName[i] + c.ToString()).Append(":").Append(c.ToString() + paramVal[i] + c.ToString()).Append(",");
+                    sb.Append(c.ToString() + paramName[i] + c.ToString()).Append(":").Append(JsonConvert.ToString(paramVal[i])).Append(",");
                 }
                 sb.Append(OfflineModel.Instance.APIsCommonValues);
                 sb.Remove(sb.Length - 1, 1);
@@ -399,17 +399,17 @@ namespace WinOfflineReader.Services
                         sb = new StringBuilder();
                         request.ContentType = "application/json";
                         request.Headers.Add("llp-api-key", "YOUR_LLP_API_KEY");
-                        sb.Append("{").Append(c.ToString() + APIsConstants.APIsLoginParaNameBRIVILIO[0] + c.ToString()).Append(":").Append(c.ToString() + paramVal[4] + c.ToString())
-                                    .Append(",").Append(c.ToString() + APIsConstants.APIsLoginParaNameBRIVILIO[1] + c.ToString()).Append(":").Append(c.ToString() + paramVal[5] + c.ToString()).Append("}");
+                        sb.Append("{").Append(c.ToString() + APIsConstants.APIsLoginParaNameBRIVILIO[0] + c.ToString()).Append(":").Append(JsonConvert.ToString(paramVal[4]))
+                                    .Append(",").Append(c.ToString() + APIsConstants.APIsLoginParaNameBRIVILIO[1] + c.ToString()).Append(":").Append(JsonConvert.ToString(paramVal[5])).Append("}");
                     }
                     else if (OfflineModel.Instance.Scholar)
                     {
                         sb = new StringBuilder();
                         request.ContentType = "application/json";
                         int count = paramName.Length;
-                        sb.Append("{").Append(c.ToString() + APIsConstants.APIsLoginParaNameScholar[0] + c.ToString()).Append(":").Append(c.ToString() + paramVal[0] + c.ToString())
-                                    .Append(",").Append(c.ToString() + APIsConstants.APIsLoginParaNameScholar[1] + c.ToString()).Append(":").Append(c.ToString() + paramVal[1] + c.ToString())
-                                    .Append(",").Append(c.ToString() + APIsConstants.APIsLoginParaNameScholar[2] + c.ToString()).Append(":").Append(c.ToString() + paramVal[2] + c.ToString()).Append("}");
+                        sb.Append("{").Append(c.ToString() + APIsConstants.APIsLoginParaNameScholar[0] + c.ToString()).Append(":").Append(JsonConvert.ToString(paramVal[0]))
+                                    .Append(",").Append(c.ToString() + APIsConstants.APIsLoginParaNameScholar[1] + c.ToString()).Append(":").Append(JsonConvert.ToString(paramVal[1]))
+                                    .Append(",").Append(c.ToString() + APIsConstants.APIsLoginParaNameScholar[2] + c.ToString()).Append(":").Append(JsonConvert.ToString(paramVal[2])).Append("}");
                     }
                     else
                     {
@@ -419,7 +419,7 @@ namespace WinOfflineReader.Services
                         sb.Append("{");
                         for (int i = 0; i < count; i++)
                         {
-                            sb.Append(c.ToString() + paramName[i] + c.ToString()).Append(":").Append(c.ToString() + paramVal[i] + c.ToString()).Append(",");
+                            sb.Append(c.ToString() + paramName[i] + c.ToString()).Append(":").Append(JsonConvert.ToString(paramVal[i])).Append(",");
                         }
                         sb.Append(OfflineModel.Instance.APIsCommonValues);
                         sb.Remove(sb.Length - 1, 1);
@@ -2135,6 +2135,11 @@ namespace WinOfflineReader.Services
                     }
                     catch (Exception ex)
                     {
+                        // A reply that can't be read is a failed fetch: the lists may be half filled,
+                        // so no publishers are left and the listener loads the stored list.
+                        System.IO.File.AppendAllLines(OfflineModel.Instance.LogFile, new List<string> { "GetBooksError" + ex.ToString() });
+                        GetBooksViewModel.Instance.PublisherList.Clear();
+                        if (null != ListCompletedEvent) ListCompletedEvent(LastModified);
                     }
                 }
             }
