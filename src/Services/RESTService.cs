@@ -2136,10 +2136,10 @@ namespace WinOfflineReader.Services
                     catch (Exception ex)
                     {
                         // A reply that can't be read is a failed fetch: the lists may be half filled,
-                        // so no publishers are left and the listener loads the stored list.
-                        System.IO.File.AppendAllLines(OfflineModel.Instance.LogFile, new List<string> { "GetBooksError" + ex.ToString() });
+                        // so no publishers are left; the catch below logs it and raises the event,
+                        // and the listener loads the stored list.
                         GetBooksViewModel.Instance.PublisherList.Clear();
-                        if (null != ListCompletedEvent) ListCompletedEvent(LastModified);
+                        throw;
                     }
                 }
             }
